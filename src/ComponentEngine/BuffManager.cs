@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace ComponentEngine
+{
+	/// <summary>
+	/// Has no members.
+	/// </summary>
+	public class BuffManager
+	{
+	}
+}

@@ -1,0 +1,63 @@
+using UnityEngine;
+
+public class FadeInOut : MonoBehaviour
+{
+    public static Texture2D fadeOutTexture;
+    private float alpha;
+    private float target;
+    private float fadeSpeed = 0.3f;
+    private int drawDepth = -1000;
+    private float fadeDir = -1;
+
+    public static Color color = new Color(0, 0, 0, 0);
+
+    void Awake()
+    {
+        this.SetTexture();
+    }
+
+    void OnGUI()
+    {
+        if (alpha != target)
+        {
+            alpha += fadeDir * fadeSpeed * Time.deltaTime;
+            alpha = Mathf.Clamp01(alpha);
+        }
+
+        color.a = alpha;
+        GUI.color = color;
+        GUI.depth = drawDepth;
+        GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), fadeOutTexture);
+    }
+
+    public void FadeIn()
+    {
+        alpha = 1.0f;
+        target = 0f;
+        fadeDir = -1f;
+    }
+
+    public void FadeOut()
+    {
+        alpha = 0f;
+        target = 1.0f;
+        fadeDir = 1f;
+    }
+
+    public void SetTexture()
+    {
+        fadeOutTexture = (Texture2D)Resources.Load("UI/fade", typeof(Texture2D));
+    }
+
+    public static void DrawAlpha(Rect rect, float a = -1)
+    {
+        if (a == -1)
+            a = 0.5f;
+        color.a = a;
+        Color c = GUI.color;
+        GUI.color = color;
+        GUI.DrawTexture(rect, fadeOutTexture);
+        GUI.color = c;
+    }
+
+}

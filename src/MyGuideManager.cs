@@ -1,0 +1,402 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class MyGuideManager
+{
+	public const float UI_GUIDE_DURATION = 15f;
+
+	public static bool hadLoadAllGuideData;
+
+	private BaseGuideStep currStep;
+
+	private bool currStepTrigerUiEvent;
+
+	private GuideEvent currGuideEvent;
+
+	private List<BaseGuideStep> currAllSteps;
+
+	private static bool isDoingStroy;
+
+	private static IGUI toOpenGUI;
+
+	private int iStroyIndex;
+
+	private GUIResource guideRes;
+
+	private MyGuide currGuide;
+
+	private int iCurrGuide;
+
+	private static Dictionary<int, MyGuide> guideInfo;
+
+	public bool IsGuiding
+	{
+		get
+		{
+			return MyGuideManager.isDoingStroy;
+		}
+	}
+
+	public void FreeData()
+	{
+		MyGuideManager.isDoingStroy = false;
+		MyGuideManager.toOpenGUI = null;
+	}
+
+	/// <summary>
+	/// All guides are saved, including ones never run, as "id,count" pairs joined by '|'.
+	/// </summary>
+	public static void SaveGuideState()
+	{
+		if (MyGuideManager.guideInfo == null || MyGuideManager.guideInfo.Count < 1)
+		{
+			return;
+		}
+		string text = string.Empty;
+		foreach (KeyValuePair<int, MyGuide> current in MyGuideManager.guideInfo)
+		{
+			if (text != string.Empty)
+			{
+				text += "|";
+			}
+			text += string.Format("{0},{1}", current.Key, current.Value.iCurrTime);
+		}
+		PlayerPrefs.SetString(RecordId.GUIDE_STATE, text);
+	}
+
+	public bool TriggerGuide(MyGuide.ETrigger trigger, string parm)
+	{
+		if (MyGuideManager.isDoingStroy)
+		{
+			return false;
+		}
+		if (MyGuideManager.guideInfo != null)
+		{
+			foreach (MyGuide current in MyGuideManager.guideInfo.Values)
+			{
+				if (current.Trigger != null)
+				{
+					if (current.Trigger.Type == trigger)
+					{
+						if (trigger == MyGuide.ETrigger.EEnterScene)
+						{
+							// Enter-scene guides with parameter "-1" fire in any scene.
+							if (current.Trigger.Fir_parm != "-1" && current.Trigger.Fir_parm != parm)
+							{
+								continue;
+							}
+						}
+						else if (current.Trigger.Fir_parm != parm)
+						{
+							continue;
+						}
+						if (this.DoGuide(current))
+						{
+							return true;
+						}
+					}
+				}
+			}
+		}
+		return false;
+	}
+
+	public void LoadGuideDataFromDat()
+	{
+		if (MyGuideManager.hadLoadAllGuideData)
+		{
+			return;
+		}
+		Dictionary<int, int> dictionary = new Dictionary<int, int>();
+		if (Control.isHadRecord)
+		{
+			string @string = PlayerPrefs.GetString(RecordId.GUIDE_STATE);
+			if (@string != null && @string != string.Empty)
+			{
+				string[] array = @string.Split(new char[]
+				{
+					'|'
+				});
+				if (array != null)
+				{
+					for (int i = 0; i < array.Length; i++)
+					{
+						string[] array2 = array[i].Split(new char[]
+						{
+							','
+						});
+						if (array2 != null)
+						{
+							if (array2.Length >= 2)
+							{
+								int num = int.Parse(array2[0]);
+								int value = int.Parse(array2[1]);
+								dictionary.Add(num, value);
+							}
+						}
+					}
+				}
+			}
+		}
+		FileIO fileIO = new FileIO("ti_yindao.dat", true);
+		if (fileIO.CheckFile())
+		{
+			try
+			{
+				MyGuideManager.guideInfo = new Dictionary<int, MyGuide>();
+				int @short = (int)fileIO.GetShort();
+				Debuger.LogWarning("ti_yindao count =  " + @short);
+				for (int j = 0; j < @short; j++)
+				{
+					MyGuide myGuide = new MyGuide();
+					myGuide.iGuideId = fileIO.GetInt();
+					myGuide.ComputeSteps(fileIO.GetString());
+					myGuide.ComputeTrigger(fileIO.GetString());
+					myGuide.ComputeConditions(fileIO.GetString());
+					// A max of -1 means the guide can repeat without limit.
+					myGuide.iMaxTime = (int)fileIO.GetShort();
+					myGuide.iCurrTime = 0;
+					if (dictionary.ContainsKey(myGuide.iGuideId))
+					{
+						myGuide.iCurrTime = dictionary[myGuide.iGuideId];
+					}
+					// A later record with the same guide id replaces the earlier one.
+					if (MyGuideManager.guideInfo.ContainsKey(myGuide.iGuideId))
+					{
+						MyGuideManager.guideInfo[myGuide.iGuideId] = myGuide;
+					}
+					else
+					{
+						MyGuideManager.guideInfo.Add(myGuide.iGuideId, myGuide);
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				Debuger.Log(ex.ToString());
+			}
+		}
+		fileIO.Close();
+		MyGuideManager.hadLoadAllGuideData = true;
+	}
+
+	public bool DoGuide(MyGuide guide)
+	{
+		if (guide.iMaxTime != -1 && guide.iMaxTime <= guide.iCurrTime)
+		{
+			return false;
+		}
+		if (!guide.MeetTheConditions())
+		{
+			return false;
+		}
+		if (this.guideRes == null)
+		{
+			this.guideRes = new GUIResource("GuideGUI", true, -1, -1, false);
+		}
+		this.currGuide = guide;
+		this.currAllSteps = new List<BaseGuideStep>();
+		if (this.currGuide.AllSteps != null)
+		{
+			foreach (BaseGuideStep current in this.currGuide.AllSteps)
+			{
+				this.currAllSteps.Add(current);
+			}
+		}
+		// The steps are copied into a separate list so clearing it on exit leaves the guide's own
+		// step list intact.
+		this.InitToStroyMode();
+		return true;
+	}
+
+	public bool DoGuide(int task)
+	{
+		return MyGuideManager.guideInfo.ContainsKey(task) && this.DoGuide(MyGuideManager.guideInfo[task]);
+	}
+
+	private void InitToStroyMode()
+	{
+		Debuger.LogError(" -----------InitToStroyMode----------  " + this.currGuide.iGuideId);
+		Statistics.OnMission(1, string.Format("引导:{0}", this.currGuide.iGuideId), string.Empty);
+		MyGuideManager.isDoingStroy = true;
+		this.iStroyIndex = 0;
+		// Pause is a counter: each entry adds one and ExitStroyMode removes one, so the two calls
+		// must always stay paired.
+		Control.Pause++;
+		this.DisplayStroy();
+	}
+
+	private void ExitStroyMode()
+	{
+		Statistics.OnMission(2, string.Format("引导:{0}", this.currGuide.iGuideId), string.Empty);
+		MyGuideManager.isDoingStroy = false;
+		this.currAllSteps.Clear();
+		this.currGuide.iCurrTime++;
+		this.currGuide = null;
+		if (MyGuideManager.toOpenGUI != null)
+		{
+			Control.guiManager.OpenGUI(MyGuideManager.toOpenGUI);
+			MyGuideManager.toOpenGUI = null;
+		}
+		Control.Pause--;
+	}
+
+	public void Update()
+	{
+		if (!MyGuideManager.isDoingStroy)
+		{
+			return;
+		}
+		if (this.currStep == null)
+		{
+			return;
+		}
+		// One shared timer serves both the start delay and the end delay; the isStartDelay and
+		// isEndDelay flags tell which phase it is timing. Setting it to -1 stops it counting
+		// again.
+		if (this.currStep.fDelay > 0f)
+		{
+			this.currStep.fDelay -= Time.deltaTime;
+			if (this.currStep.fDelay <= 0f)
+			{
+				this.currStep.fDelay = -1f;
+				if (this.currStep.isStartDelay)
+				{
+					this.currStep.isStartDelay = false;
+					this.currStep.isStart = true;
+				}
+				else if (this.currStep.isEndDelay)
+				{
+					this.currStep.isEndDelay = false;
+					this.currStep.isFinish = true;
+					this.DisplayStroy();
+				}
+			}
+		}
+		if (!this.currStep.isStart)
+		{
+			return;
+		}
+		this.currGuideEvent = this.currStep.Action();
+		this.DoGuideEvent();
+	}
+
+	public void Draw()
+	{
+		if (!MyGuideManager.isDoingStroy)
+		{
+			return;
+		}
+		if (this.currStep == null || !this.currStep.isStart)
+		{
+			return;
+		}
+		this.currStep.DrawMarskWindow();
+		this.currGuideEvent = this.currStep.Draw(this.guideRes);
+		this.DoGuideEvent();
+	}
+
+	public void DoGuideEvent()
+	{
+		switch (this.currGuideEvent)
+		{
+		case GuideEvent.EFinish:
+			this.FinishCurrSubStep();
+			break;
+		case GuideEvent.EExit:
+			this.ExitStroyMode();
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Skips null steps and starts the next real step. When no steps remain the guide exits, so a
+	/// guide with no steps ends at once.
+	/// </summary>
+	public void DisplayStroy()
+	{
+		while (this.currAllSteps.Count > this.iStroyIndex)
+		{
+			this.currStep = this.currAllSteps[this.iStroyIndex];
+			if (this.currStep == null)
+			{
+				this.iStroyIndex++;
+			}
+			else
+			{
+				this.DoStep(this.currStep);
+				return;
+			}
+		}
+		this.ExitStroyMode();
+	}
+
+	/// <summary>
+	/// While a guide runs, UI input is allowed only when the current step accepts it. Accepting
+	/// also finishes the step, and the step's own flag decides whether the UI event itself goes
+	/// through.
+	/// </summary>
+	public bool CanTriggerUiEvent()
+	{
+		if (!MyGuideManager.isDoingStroy)
+		{
+			return true;
+		}
+		if (this.currStep != null && !this.currStep.isStart)
+		{
+			return false;
+		}
+		if (this.currStep.CanTriggerUiEvent())
+		{
+			this.currStepTrigerUiEvent = this.currStep.trigerUIEvent;
+			this.FinishCurrSubStep();
+			return this.currStepTrigerUiEvent;
+		}
+		return false;
+	}
+
+	private void DoStep(BaseGuideStep step)
+	{
+		if (step == null)
+		{
+			return;
+		}
+		if (step.fStartDelay > 0f)
+		{
+			step.fDelay = step.fStartDelay;
+			step.isStartDelay = true;
+			step.isStart = false;
+		}
+		else
+		{
+			step.isStart = true;
+		}
+		// Start is called even while a start delay is pending, so a step can end or exit the guide
+		// immediately.
+		this.currGuideEvent = step.Start(this.guideRes);
+		this.DoGuideEvent();
+		Control.audioManager.PlayVoice(step.strSoundAsset);
+	}
+
+	public void FinishCurrSubStep()
+	{
+		if (this.currStep == null || this.currStep.isEndDelay)
+		{
+			return;
+		}
+		// With an end delay the index is not advanced here; Update marks the step finished once
+		// the delay runs out and then redisplays.
+		if (this.currStep.fEndDelay > 0f)
+		{
+			this.currStep.isEndDelay = true;
+			this.currStep.fDelay = this.currStep.fEndDelay;
+		}
+		else
+		{
+			this.currStep.isFinish = true;
+			this.iStroyIndex++;
+			this.DisplayStroy();
+		}
+	}
+}

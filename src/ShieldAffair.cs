@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Unity calls Start before the first frame and Update every frame. Both are empty.
+/// </summary>
+public class ShieldAffair : MonoBehaviour
+{
+	private void Start()
+	{
+	}
+
+	private void Update()
+	{
+	}
+}
