@@ -20,6 +20,7 @@ public class SkillItem
     public int	                    iPosition;												// 投放位置 (用于技能重铸,从技能列表拖动到指定槽中)
     public bool                     isNormalSkill;                                          // 是否是普通技能，也就是在技能表编辑器中填写的那些技能。部分类型的技能显示会需要用得到。
     public int	                    iState;													// 状态: 0：普通 1：灰色 (用于技能重铸,从技能列表拖动到指定槽中)
+    public const int                ETALENT_NOT_ACTIVATION = 0;                             // 状态: 未激活（未获得）
     public float                    fProgress;                                              // 冷却状态 1.0:完成 0.0:开始
     public float                    fColdTime;                                              // 冷却时间 单位：秒
     public Texture					grayTexPicture;											// 技能灰化图标				
@@ -279,7 +280,7 @@ public class StoreData
     /// <summary>
     /// 初始化商品对象内的道具列表
     /// </summary>
-    public void InitGoods(string good,bool extra)
+    public void InitGoods(string good,bool extra = false)
     {
         if (good == null)
             return;

@@ -55,18 +55,17 @@ public class MonsterManager
 					baseMonster.iDodge = fileIO.GetInt();
 					baseMonster.iCrit = fileIO.GetInt();
 					baseMonster.iTenacity = fileIO.GetInt();
-					// These float fields are stored as whole integers in the file and only widened
-					// here, so they never carry a fractional part from the data.
-					baseMonster.fRecoveryHp = (float)fileIO.GetInt();
-					baseMonster.fRecoveryEnergy = (float)fileIO.GetInt();
-					baseMonster.fAttackRecHp = (float)fileIO.GetInt();
-					baseMonster.fAttackRecEnergy = (float)fileIO.GetInt();
-					baseMonster.fHarmAddRate = (float)fileIO.GetInt();
-					baseMonster.fHarmRedRate = (float)fileIO.GetInt();
-					baseMonster.fCritHurtRate = (float)fileIO.GetInt();
-					baseMonster.fMoveSpeed = (float)fileIO.GetInt();
-					baseMonster.fReduceSkillCold = (float)fileIO.GetInt();
-					baseMonster.fAttackInterval = (float)fileIO.GetInt();
+					// These fields are whole integers, as in the file.
+					baseMonster.fRecoveryHp = fileIO.GetInt();
+					baseMonster.fRecoveryEnergy = fileIO.GetInt();
+					baseMonster.fAttackRecHp = fileIO.GetInt();
+					baseMonster.fAttackRecEnergy = fileIO.GetInt();
+					baseMonster.fHarmAddRate = fileIO.GetInt();
+					baseMonster.fHarmRedRate = fileIO.GetInt();
+					baseMonster.fCritHurtRate = fileIO.GetInt();
+					baseMonster.fMoveSpeed = fileIO.GetInt();
+					baseMonster.fReduceSkillCold = fileIO.GetInt();
+					baseMonster.fAttackInterval = fileIO.GetInt();
 					baseMonster.iDefenseNeed = fileIO.GetInt();
 					baseMonster.iCritNeed = fileIO.GetInt();
 					baseMonster.iDodgeNeed = fileIO.GetInt();

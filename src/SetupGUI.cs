@@ -220,7 +220,7 @@ public class SetupGUI : IGUI
     {
         // The event type is recorded before the focus and guide checks, so it is stored even when
         // the event is then dropped.
-        Control.guiManager.currentEventType = eventType;
+        Control.guiManager.currentGUIEventType = eventType;
 
         if (!gData.isFocus || !Control.inputManager.enabled)
         {
@@ -264,7 +264,7 @@ public class SetupGUI : IGUI
                 }
                 else
                 {
-                    Control.netManager.NotifyExchange(this.strExchangeNum);
+                    Control.netManager.ExchangeSncode(this.strExchangeNum);
                 }
                 break;
             case GUIEventType.SET_UP_NOTICE: // 游戏公告

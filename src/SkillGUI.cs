@@ -325,7 +325,7 @@ public class SkillGUI : IGUI, IPropModify
 
     public void GUIEvent(int eventType)
     {
-        Control.guiManager.currentEventType = eventType;
+        Control.guiManager.currentGUIEventType = eventType;
 
         // Unlike SetupGUI, input enable state is not checked here, only focus and the guide.
         if (!gdata.isFocus)

@@ -455,7 +455,7 @@ public class StoreManager
             succeededBuy = null;
         }
         Statistics.OnReward(1, store.strName);
-        Control.netManager.A_SL(NetManager.LogType.Recharge, 1, store.bConsumeType, store.FinalPrice, store.strName);
+        Control.netManager.SendLog(NetManager.LogType.EPay, 1, store.bConsumeType, store.FinalPrice, store.strName);
         // Once a limited item reaches its buy limit, its time-limited gift is removed from the
         // list.
         if (store.iMaxBuyTime != -1 && store.iHadBuyTime >= store.iMaxBuyTime && timeLimitGift != null)
