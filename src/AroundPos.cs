@@ -23,5 +23,24 @@ public class AroundPos
         allPos = new List<float>();
 	}
 
-   
+    /// <summary>
+    /// 追击者的站位：每个追击者占一个角度槽（0, +30, -30, +60, ... 度），
+    /// 在本单位指向追击者的方向上按槽旋转，距离为给定半径
+    /// </summary>
+    public Vector3 GetPos(DomeUnitCore who, float radius)
+    {
+        float angle;
+        if (!allRole.TryGetValue(who.iRealId, out angle))
+        {
+            for (int i = 0; allPos.Contains(angle); i++)
+                angle = ((i + 2) / 2) * 30f * (i % 2 == 0 ? 1f : -1f);
+            allRole.Add(who.iRealId, angle);
+            allPos.Add(angle);
+        }
+        Vector3 dir = who.Position.CurrPosition - actor.position;
+        dir.y = 0;
+        if (dir.sqrMagnitude <= 0)
+            dir = actor.forward;
+        return actor.position + Quaternion.Euler(0, angle, 0) * dir.normalized * radius;
+    }
 }

@@ -102,7 +102,7 @@ public class PlayerManager
 		if (InitPlayersData())
 		{
 			Control.netManager.SendLog(NetManager.LogType.ELogin, 0, (byte)1, 1, String.Empty);
-			Control.netManager.A_ADL();
+			Control.netManager.GameLogin();
 		}
 	}
 	

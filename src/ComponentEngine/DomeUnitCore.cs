@@ -298,6 +298,20 @@ namespace ComponentEngine
         /// <summary>
         /// 基体物体
         /// </summary>
+        private AroundPos aroundPos;
+        /// <summary>
+        /// 围绕本单位给追击者分配的站位（第一次使用时创建）
+        /// </summary>
+        public AroundPos AroundPos
+        {
+            get
+            {
+                if (aroundPos == null)
+                    aroundPos = new AroundPos(BaseGameObject.transform);
+                return aroundPos;
+            }
+        }
+
         public GameObject BaseGameObject
         {
             get

@@ -11,6 +11,8 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60f;
         public float farClipPlane { get; set; } = 1000f;
+        /// <summary>Where the camera renders: the screen when null.</summary>
+        public RenderTexture targetTexture { get; set; }
 
         /// <summary>The camera tagged "MainCamera".</summary>
         public static Camera main
@@ -209,6 +211,7 @@ namespace UnityEngine
         public void SetColor(string prop, Color color) { colors[prop] = color; }
         public void SetFloat(string prop, float value) { floats[prop] = value; }
         public void SetTexture(string prop, Texture texture) { textures[prop] = texture; }
+        public void SetTexture(int nameID, Texture texture) { textures[nameID.ToString()] = texture; }
 
         private Texture GetTexture(string prop)
         {
@@ -223,8 +226,22 @@ namespace UnityEngine
         public virtual int height { get; protected set; }
     }
 
+    /// <summary>A texture a camera renders into (nothing is rendered here).</summary>
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+            name = "RenderTexture";
+        }
+
+        public void Release() { }
+    }
+
     public enum TextureFormat
     {
+        RGB24 = 3,
         RGBA32 = 4,
     }
 
@@ -235,6 +252,16 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
             name = string.Empty;
+        }
+
+        /// <summary>Takes a PNG's size (nothing is decoded); false, and the texture unchanged, for other data.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            byte[] sig = { 137, 80, 78, 71, 13, 10, 26, 10 };
+            if (data == null || data.Length < 24 || !data.Take(8).SequenceEqual(sig)) return false;
+            width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+            height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+            return true;
         }
     }
 
@@ -250,6 +277,19 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float maxDistance { get; set; } = 500f;
+        public float volume { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+
+        /// <summary>Clips have no length here: a source plays until Stop (or another Play).</summary>
+        public bool isPlaying { get; private set; }
+
+        /// <summary>The clips PlayOneShot was given, in order.</summary>
+        public readonly List<AudioClip> oneShots = new List<AudioClip>();
+
+        public void Play() { isPlaying = clip != null; }
+        public void Stop() { isPlaying = false; }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) oneShots.Add(clip); }
     }
 
     public class Terrain : Behaviour

@@ -62,6 +62,12 @@ namespace UnityEngine
 
         public static void DrawTexture(Rect position, Texture image) { Record("Texture", position, TextureName(image)); }
 
+        /// <summary>The style's background (stretched by its border) with the text on it.</summary>
+        public static void Box(Rect position, string text, GUIStyle style)
+        {
+            Record("Box", position, string.IsNullOrEmpty(text) && style != null ? TextureName(style.normal.background) : text);
+        }
+
         public static bool Button(Rect position, string text) { return Button(position, text, null); }
 
         public static bool Button(Rect position, string text, GUIStyle style)
@@ -184,7 +190,10 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public TouchPhase phase { get; internal set; }
+        public int fingerId { get; set; }
+        public TouchPhase phase { get; set; }
+        /// <summary>Screen pixels from the bottom left, as Unity gives it.</summary>
+        public Vector2 position { get; set; }
     }
 
     /// <summary>Mouse and touch state made from the queued taps: down on one frame, up on the next.</summary>
@@ -205,8 +214,11 @@ namespace UnityEngine
             queue.Enqueue(new Tap { pos = new Vector2(x, y), text = text });
         }
 
+        private static Tap last;
+
         internal static void BeginFrame()
         {
+            if (down != null) last = down;
             up = down;
             down = up == null && queue.Count > 0 ? queue.Dequeue() : null;
         }
@@ -216,7 +228,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             queue.Clear();
-            down = up = null;
+            down = up = last = null;
         }
 
         /// <summary>The tap of this frame, when it falls inside the screen rect and no other control took it.</summary>
@@ -228,6 +240,31 @@ namespace UnityEngine
         }
 
         public static bool GetMouseButtonDown(int button) { return button == 0 && down != null; }
+
+        /// <summary>Held: the tap's down frame (a tap is released on the next frame).</summary>
+        public static bool GetMouseButton(int button) { return button == 0 && down != null; }
+
+        public static bool GetMouseButtonUp(int button) { return button == 0 && up != null; }
+
+        /// <summary>Where the last tap was, in screen pixels from the bottom left, as Unity gives it.</summary>
+        public static Vector3 mousePosition
+        {
+            get
+            {
+                Tap t = down ?? up ?? last;
+                return t == null ? Vector3.zero : new Vector3(t.pos.x, Screen.height - t.pos.y, 0f);
+            }
+        }
+
+        /// <summary>A tap is one finger: Began on its down frame, Ended on the next.</summary>
+        public static int touchCount { get { return down != null || up != null ? 1 : 0; } }
+
+        public static Touch GetTouch(int index)
+        {
+            if (index != 0 || touchCount == 0) throw new ArgumentOutOfRangeException("index");
+            Tap t = down ?? up;
+            return new Touch { fingerId = 0, phase = down != null ? TouchPhase.Began : TouchPhase.Ended, position = new Vector2(t.pos.x, Screen.height - t.pos.y) };
+        }
 
         public static bool GetKeyDown(KeyCode key) { return false; }
     }

@@ -427,7 +427,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal int readyFrame;
-        internal System.Action onDone;
         public bool isDone { get { return Time.frameCount >= readyFrame; } }
         public float progress { get { return isDone ? 1f : 0f; } }
     }

@@ -40,6 +40,9 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit().</summary>
         public static bool QuitRequested { get; internal set; }
 
+        /// <summary>Exceptions thrown by the scripts' messages since the last Reset, in order.</summary>
+        public static readonly List<Exception> Exceptions = new List<Exception>();
+
         /// <summary>What the last frame's OnGUI passes drew.</summary>
         public static readonly List<GuiRecord> Drawn = new List<GuiRecord>();
 
@@ -155,6 +158,7 @@ namespace UnityEngine
             posted.Clear();
             levels.Clear();
             Drawn.Clear();
+            Exceptions.Clear();
             pendingLevel = null;
             QuitRequested = quitSent = false;
             Time.Reset();
@@ -191,8 +195,10 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
+                // As in Unity, an exception in a message is logged and the frame goes on.
+                Exceptions.Add(e.InnerException);
+                Console.Error.WriteLine("Exception in {0}.{1}: {2}", target.GetType().Name, name, e.InnerException);
+                return;
             }
             IEnumerator routine = result as IEnumerator;
             if (routine != null) StartCoroutine((MonoBehaviour)target, routine);
@@ -254,7 +260,19 @@ namespace UnityEngine
             while (co.stack.Count > 0)
             {
                 IEnumerator top = co.stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Exceptions.Add(e);
+                    Console.Error.WriteLine("Exception in coroutine of {0}: {1}", co.owner.GetType().Name, e);
+                    co.stack.Clear();
+                    break;
+                }
+                if (!more)
                 {
                     co.stack.Pop();
                     continue;
@@ -404,6 +422,22 @@ namespace UnityEngine
         public static AsyncOperation LoadLevelAsync(string name) { return Simulation.LoadLevel(name); }
 
         public static void Quit() { Simulation.QuitRequested = true; }
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        internal static LogCallback logCallback;
+
+        /// <summary>The handler gets every message of Debug.Log/LogWarning/LogError.</summary>
+        public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
+    }
+
+    public enum LogType
+    {
+        Error,
+        Assert,
+        Warning,
+        Log,
+        Exception,
     }
 
     public static class Screen
@@ -416,5 +450,18 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
+    }
+
+    /// <summary>The player log: messages go to the console (errors and warnings to stderr).</summary>
+    public static class Debug
+    {
+        public static void Log(object message) { Console.Error.WriteLine(message); Tell(message, LogType.Log); }
+        public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); Tell(message, LogType.Warning); }
+        public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); Tell(message, LogType.Error); }
+
+        private static void Tell(object message, LogType type)
+        {
+            if (Application.logCallback != null) Application.logCallback(message == null ? "Null" : message.ToString(), string.Empty, type);
+        }
     }
 }

@@ -1,0 +1,9 @@
+/// <summary>
+/// 碰撞形状
+/// </summary>
+public enum CollisionShape {
+	Square,
+	Fan,
+	Circular,
+	Sphere
+}

@@ -1,0 +1,12 @@
+namespace ComponentEngine
+{
+    /// <summary>
+    /// 场景事件状态
+    /// </summary>
+    public enum EEventStatus
+    {
+        EActive,
+        EUnActive,
+        EDel,
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// 摄像机泛光特效
+/// </summary>
+public class FastBloom : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// 界面提示框的样式
+/// </summary>
+public enum HintType
+{
+    ENormal,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// 滑动方向
+/// </summary>
+public enum SlideType
+{
+    UpDown,
+    LeftRight,
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// 动作触发方式：自动接续或点击触发
+/// </summary>
+public enum TrigerMode {
+	None,
+	Click
+}
