@@ -18,7 +18,6 @@ public static class Resource
     public const string RES_NAME_FILE = "ti_ziyuan.dat";
 
     public static GUIResource tipsRes;                  //加载小提示资源
-    private static GUIResource login_res;               //登陆界面资源
 
     public static string curLoadingTips = string.Empty; //当前加载提示
 
@@ -38,20 +37,9 @@ public static class Resource
     private static Dictionary<string, GameResource> prefabs = new Dictionary<string, GameResource>();
 
     /// <summary>
-    /// 登陆界面资源，第一次使用时载入
+    /// 登陆界面资源（GUIManager 启动时载入）
     /// </summary>
-    public static GUIResource loginRes
-    {
-        get
-        {
-            if (login_res == null)
-            {
-                login_res = new GUIResource("LoginGUI", true);
-            }
-            return login_res;
-        }
-        set { login_res = value; }
-    }
+    public static GUIResource loginRes;
 
     /// <summary>
     /// 读配置文件，设置资源目录和服务器地址
