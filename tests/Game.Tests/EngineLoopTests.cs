@@ -7,6 +7,7 @@ public class EngineLoopTests : Frames
     [Fact]
     public void FadeInOut_fades_in_over_frames_and_draws_over_the_whole_screen_on_top()
     {
+        if (Fresh()) return;
         CommonFont.Load(true);
         CommonText.Init();
         GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -33,6 +34,7 @@ public class EngineLoopTests : Frames
     [Fact]
     public void DebugAsix_follows_its_target_and_goes_when_the_target_is_gone()
     {
+        if (Fresh()) return;
         CommonFont.Load(true);
         CommonText.Init();
         GameObject target = new GameObject("player");

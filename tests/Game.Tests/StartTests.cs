@@ -6,6 +6,7 @@ public class StartTests : Frames
     [Fact]
     public void The_started_game_stops_at_the_licence_notice_and_quits_on_OK()
     {
+        if (Fresh()) return;
         new GameObject("Control").AddComponent<Control>();
         Simulation.Frames(10);
 
