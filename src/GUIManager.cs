@@ -27,6 +27,7 @@ public class GUIManager : MonoBehaviour
 
     private void Awake()
     {
+        DontDestroyOnLoad(gameObject);
         iMainThreadId = Thread.CurrentThread.ManagedThreadId;
         InitScale();
 

@@ -351,6 +351,9 @@ namespace UnityEngine
             pendingLevel = null;
             foreach (GameObject go in LiveObjects())
                 if (go.transform.parent == null && !go.keepOnLoad) DestroyNow(go);
+            // The scenes themselves are not here; a level comes with what every Unity scene starts with: its camera.
+            GameObject camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
             int index;
             if (!levels.TryGetValue(name, out index))
             {
