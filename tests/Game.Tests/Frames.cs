@@ -14,7 +14,7 @@ using Xunit;
 /// The game keeps much of its state in statics, as a Unity game may: Fresh() runs the test in its own copy of the
 /// game's assemblies, with statics as a new process would have them.
 /// </summary>
-public abstract class Frames
+public abstract partial class Frames
 {
     protected Frames()
     {
