@@ -103,7 +103,7 @@ public class GiftTip
     {
         if (iStoreId == -1)
         {
-            Control.guiManager.OpenGUI(new RaiseForceGUI(clickScene));
+            Control.guiManager.OpenGUI(new RaiseForceGUI(clickScene, closeEvent));
         }
         else
         {

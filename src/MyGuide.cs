@@ -343,9 +343,7 @@ public class MyGuide
                                 return false;
                             }
                             int iid = int.Parse(Conditions[i].parms[0]);
-                            // This reads index 2 although only two entries are checked above; with
-                            // exactly two entries it throws and the condition is treated as met.
-                            if (int.Parse(Conditions[i].parms[2]) == 1)
+                            if (int.Parse(Conditions[i].parms[1]) == 1)
                             {
                                 if (!RewardManager.IsGetDayLoginAward(iid))
                                 {

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// 提升战力界面：战力不足推荐战力时由礼包提示打开（ti_libao_tankuang.dat 中礼包编号为 -1 的提示）。
 /// 从副本信息打开时（带关卡）可前往时装、技能、宠物、商城提升战力，或仍然进入关卡；
-/// 从副本结算处打开时（不带关卡）只有关闭按钮，关闭后补开结算界面，免得玩家停在关卡里。
+/// 从副本结算处打开时（不带关卡）只有关闭按钮，关闭时回调打开结算界面，免得玩家停在关卡里。
 /// </summary>
 public class RaiseForceGUI : IGUI
 {
@@ -19,10 +19,12 @@ public class RaiseForceGUI : IGUI
     private Scene clickScene;
     private int iNeedPower;
     private bool isResultPending;
+    private MyGiftTipManager.CloseGiftTip closeEvent;
 
-    public RaiseForceGUI(Scene scene)
+    public RaiseForceGUI(Scene scene, MyGiftTipManager.CloseGiftTip closeEvent = null)
     {
         clickScene = scene;
+        this.closeEvent = closeEvent;
     }
 
     public void Init()
@@ -61,6 +63,10 @@ public class RaiseForceGUI : IGUI
             guiRes = null;
         }
         gdata = null;
+        if (closeEvent != null)
+        {
+            closeEvent();
+        }
     }
 
     public void Action()
@@ -138,17 +144,6 @@ public class RaiseForceGUI : IGUI
         {
             case EVENT_CLOSE:
                 Control.guiManager.CloseGUI(GUIDef.GUI_RaiseForceGUI);
-                if (isResultPending)
-                {
-                    if (SceneManager.hadFinishFuben)
-                    {
-                        ChooseFubenGUI.OpenSceneCompleteGUI();
-                    }
-                    else
-                    {
-                        ChooseFubenGUI.OpenSceneFaiedGUI();
-                    }
-                }
                 break;
             case EVENT_CONTINUE:
                 // 载入关卡会关闭所有界面，包括本界面

@@ -1,0 +1,46 @@
+using System.Linq;
+using UnityEngine;
+
+public abstract partial class Frames
+{
+    /// <summary>A new player taps start and skips the story: the guide stage loads and its guide begins.</summary>
+    protected static void EnterGuideStageAsNewPlayer()
+    {
+        StartBehindCheck();
+        Simulation.Frames(30);
+        Simulation.Tap(640, 550);
+        Simulation.Frames(3);
+        TapButton("跳过");
+        Simulation.Frames(30);
+    }
+
+    /// <summary>Plays the guide stage's guide: talk, attack, talk, skill.</summary>
+    protected static void PlayGuideStageGuide()
+    {
+        TapAt(640, 640);
+        TapAt(1185, 615);
+        TapAt(640, 640);
+        TapAt(1040, 530);
+    }
+
+    protected static void TapAt(float x, float y)
+    {
+        Simulation.Tap(x, y);
+        Simulation.Frames(3);
+    }
+
+    protected static bool Shows(string text)
+    {
+        return Simulation.Drawn.Any(r => r.Text == text);
+    }
+
+    /// <summary>Taps attack until a guide begins (or the tries run out).</summary>
+    protected static void AttackUntilGuide(int tries = 300)
+    {
+        for (int i = 0; i < tries && !Control.myGuideManager.IsGuiding; i++)
+        {
+            Simulation.Tap(1185, 615);
+            Simulation.Frames(10);
+        }
+    }
+}
