@@ -23,6 +23,23 @@ public abstract partial class Frames
         TapAt(1040, 530);
     }
 
+    /// <summary>Clears the guide stage, returns to the main screen and enters stage 101 from the stage list's guide.</summary>
+    protected static void ClearGuideStageAndEnter101()
+    {
+        EnterGuideStageAsNewPlayer();
+        PlayGuideStageGuide();
+        AttackUntilGuide();
+        TapAt(640, 640);
+        Simulation.Frames(30);
+        TapButton("返回主城");
+        Simulation.Frames(60);
+        TapAt(1170, 610);
+        TapAt(640, 640);
+        TapAt(910, 235);
+        TapAt(640, 598);
+        Simulation.Frames(60);
+    }
+
     protected static void TapAt(float x, float y)
     {
         Simulation.Tap(x, y);

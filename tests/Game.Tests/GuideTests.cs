@@ -74,3 +74,82 @@ public class GuideTests : Frames
         Assert.Empty(Simulation.Exceptions);
     }
 }
+public class GiftTipTests : Frames
+{
+    private static void DieInStage()
+    {
+        SceneManager.sceneCore.LocalPlayerUnit.CombatPart.SetAttribute(ComponentEngine.EnumAttrType.iCurrHp, 1);
+        for (int i = 0; i < 300 && !Control.guiManager.IsHaveOpenGUI() && !Control.myGuideManager.IsGuiding; i++)
+        {
+            Simulation.Frames(10);
+        }
+    }
+
+    [Fact]
+    public void Dying_in_the_guide_stage_plays_its_guide_and_then_offers_a_free_revive()
+    {
+        if (Fresh()) return;
+        EnterGuideStageAsNewPlayer();
+        PlayGuideStageGuide();
+        DieInStage();
+        Assert.True(Shows("胜败乃兵家常事，这次免费为你复活！"));
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_ReliveGUI));
+        TapAt(640, 640);
+        Assert.True(Shows("本次可免费复活"));
+        TapButton("复  活");
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_ReliveGUI));
+        Assert.True(SceneManager.sceneCore.LocalPlayerUnit.CombatPart.iCurrHp > 1);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Failing_stage_101_offers_its_gift_once_a_day_then_the_fail_screen()
+    {
+        if (Fresh()) return;
+        ClearGuideStageAndEnter101();
+        DieInStage();
+        TapButton("放  弃");
+        Assert.True(Shows("[big_libao_xinshou]"));
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_CompleteFubenGUI));
+        TapButton("[UI/ui_fbjm_guanbi]");
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GiftGUI));
+        Assert.True(Shows("挑战失败"));
+        Simulation.Pause(true);
+        Assert.Equal("1,1", PlayerPrefs.GetString(RecordId.GIFT_TIP_STATE));
+        Assert.Empty(Simulation.Exceptions);
+
+        RunFresh(nameof(SameDay));
+        PlayerPrefs.SetString(RecordId.LAST_EXIT_TIME, System.DateTime.Now.AddDays(-1).ToString());
+        PlayerPrefs.Save();
+        RunFresh(nameof(NextDay));
+    }
+
+    public void SameDay()
+    {
+        StartBehindCheck();
+        Assert.False(MyGiftTipManager.TriggerGift("战斗界面", GiftTip.ETrigger.EFailScene, "101"));
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GiftGUI));
+    }
+
+    public void NextDay()
+    {
+        StartBehindCheck();
+        Assert.True(MyGiftTipManager.TriggerGift("战斗界面", GiftTip.ETrigger.EFailScene, "101"));
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_GiftGUI));
+    }
+
+    [Fact]
+    public void A_raise_power_tip_shown_after_a_stage_opens_the_result_screen_once_when_closed()
+    {
+        if (Fresh()) return;
+        ClearGuideStageAndEnter101();
+        new GiftTip { iStoreId = -1 }.OpenGiftUI("战斗界面", null, ChooseFubenGUI.OpenSceneFaiedGUI);
+        Simulation.Frames(2);
+        Assert.True(Shows("提升战力"));
+        Assert.False(Shows("时装"));            // from a stage's end only closing is offered
+        TapButton("[UI/ui_fbjm_guanbi]");
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_RaiseForceGUI));
+        Assert.Single(Simulation.Drawn, r => r.Text == "挑战失败");
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
