@@ -152,4 +152,64 @@ public class GiftTipTests : Frames
         Assert.Single(Simulation.Drawn, r => r.Text == "挑战失败");
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void Entering_a_stage_short_of_power_offers_raising_it_and_its_boss_starts_a_guide()
+    {
+        if (Fresh()) return;
+        EnterGuideStageAsNewPlayer();
+        PlayGuideStageGuide();
+        AttackUntilGuide();
+        TapAt(640, 640);
+        Simulation.Frames(30);
+        TapButton("返回主城");
+        Simulation.Frames(60);
+        ChooseFubenGUI.ModifySceneApp(101, 3);
+        ChooseFubenGUI.ModifySceneApp(102, 3);
+        TapAt(1170, 610);
+        TapAt(910, 235);                        // 2-1 狼谷
+        TapButton("[UI/ui_fbjm_go]");
+        Assert.True(Shows("推荐战力:2500"));
+        Assert.True(Shows("时装"));
+        TapButton("继续挑战");
+        Simulation.Frames(60);
+        Assert.Equal(201, SceneManager.sceneCore.iBaseId);
+
+        AttackUntilGuide(600);
+        Assert.True(Shows("狼王来了！它的扑咬威力很大，记得用技能拉开距离。"));
+        Assert.True(Control.IsPause);
+        TapAt(640, 640);
+        Assert.False(Control.myGuideManager.IsGuiding);
+        Assert.False(Control.myGuideManager.DoGuide(5));
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
+
+public class GuideRuleTests : Frames
+{
+    [Fact]
+    public void A_login_award_condition_holds_only_for_the_award_state_it_names()
+    {
+        if (Fresh()) return;
+        StartBehindCheck();
+        MyGuide taken = new MyGuide();
+        taken.ComputeConditions("11#1,1");
+        MyGuide notTaken = new MyGuide();
+        notTaken.ComputeConditions("11#1,0");
+        Assert.False(RewardManager.IsGetDayLoginAward(1));
+        Assert.False(taken.MeetTheConditions());
+        Assert.True(notTaken.MeetTheConditions());
+    }
+
+    [Fact]
+    public void Starting_a_guide_by_an_unknown_id_or_before_the_guides_load_does_nothing()
+    {
+        if (Fresh()) return;
+        Assert.False(new MyGuideManager().DoGuide(1));
+        StartBehindCheck();
+        Assert.False(Control.myGuideManager.DoGuide(99));
+        Assert.False(Control.myGuideManager.IsGuiding);
+        Assert.False(Control.IsPause);
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
