@@ -677,9 +677,9 @@ public class StoreData
                 return "元宝";
             case 2:
                 return "铜钱";
-            case 5:
-                return "世界BOSS币";
             case 4:
+                return "世界BOSS币";
+            case 5:
                 return "竞技币";
         }
         return string.Empty;

@@ -465,11 +465,12 @@ public class ChooseFubenGUI:IGUI
                                 condition = new ShiftTimeLessThanConditon();
                                 break;
                             }
-                        // Unknown condition types are skipped. The row's star and parameter fields
-                        // are not read, so the reads for the rows after it start at the wrong
-                        // place.
+                        // 未知条件类型跳过，仍读完该行的星级和参数
                         default:
                             {
+                                mFile.GetByte();
+                                mFile.GetString();
+                                mFile.GetString();
                                 continue;
                             }
                     }
@@ -492,6 +493,7 @@ public class ChooseFubenGUI:IGUI
             {
                 Debuger.Log(e.ToString());
             }
+            mFile.Close();
         }
     }
 
@@ -527,6 +529,7 @@ public class ChooseFubenGUI:IGUI
             {
                 Debuger.Log(e.ToString());
             }
+            mFile.Close();
         }
     }
 
@@ -562,6 +565,7 @@ public class ChooseFubenGUI:IGUI
             {
                 Debuger.Log(e.ToString());
             }
+            fileio.Close();
         }
     }
 
@@ -600,6 +604,7 @@ public class ChooseFubenGUI:IGUI
             {
                 Debuger.Log(e.ToString());
             }
+            fileio.Close();
         }
     }
 

@@ -884,9 +884,9 @@ public class Goods
                 return "元宝";
             case 2:
                 return "铜钱";
-            case 5:
-                return "世界BOSS币";
             case 4:
+                return "世界BOSS币";
+            case 5:
                 return "竞技币";
             default:
                 break;

@@ -501,7 +501,7 @@ public class FashionManagr
                     }
                     else
                     {
-                        value += (nextAttr[i].AffectValue - nextAttr[i].AffectValue);
+                        value = nextAttr[i].AffectValue;
                     }
                     attr[nextAttr[i].eAttrType] = value;
                 }
@@ -637,7 +637,7 @@ public class FashionManagr
             if (null == states)
                 continue;
             string[] state = states.Split(',');
-            if (null == state || state.Length < 3)
+            if (null == state || state.Length < 5)
                 continue;
 
             try

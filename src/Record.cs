@@ -142,8 +142,7 @@ public class Record
         else if (ingot < 0)
         {
             strMsg = "消耗元宝  " + Mathf.Abs(ingot);
-            // Spent ingot is added to iUsedCoins here, not to iUsedIngot.
-            iUsedCoins += Mathf.Abs(ingot);
+            iUsedIngot += Mathf.Abs(ingot);
 
             Statistics.UseCoins(name, number, "元宝", Mathf.Abs(ingot));
 

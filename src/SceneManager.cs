@@ -90,7 +90,7 @@ public class SceneManager : MonoBehaviour
                 toOpenGUI = null;
             }
 
-            if(currSceneData.iApp == (byte)ESceneType.ENormal)
+            if(currSceneData.iBigType == ESceneType.ENormal)
             {
                 Statistics.OnMission((int)Statistics.EMissionStatus.Begin, string.Format("关卡:{0}", currSceneData.strName), string.Empty);
             }
@@ -496,7 +496,7 @@ public class SceneManager : MonoBehaviour
         }
 
         sceneCore.CheckCondition(EConditionType.EFinishFuben, null);
-        if(currSceneData.iApp == (byte)ESceneType.ENormal)
+        if(currSceneData.iBigType == ESceneType.ENormal)
         {
             Statistics.OnMission((int)Statistics.EMissionStatus.Finish, string.Format("关卡:{0}", currSceneData.strName), string.Empty);
         }
@@ -695,7 +695,7 @@ public class SceneManager : MonoBehaviour
     public void CalcCompleteReward(ref EFirstAwardState first_state, ref List<Props> firstReward, ref List<Props> completeReward)
     {
         first_state = EFirstAwardState.ECannotget;
-        if (currSceneData.iApp == (byte)ESceneType.EGuide)
+        if (currSceneData.iBigType == ESceneType.EGuide)
             first_state = EFirstAwardState.EHadget;
 
         if (currSceneData.firstCompleteReward != null)

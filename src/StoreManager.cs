@@ -393,9 +393,8 @@ public class StoreManager
         {
             return;
         }
-        // The callback is added even when the purchase never finishes, so it runs on the next
-        // finished purchase.
-        succeededBuy += succed;
+        // 上一次未完成购买的回调不再保留
+        succeededBuy = succed;
         if (store.bConsumeType == 0)
         {
             Control.guiManager.OpenGUI(new WaitForReqGUI(1));
