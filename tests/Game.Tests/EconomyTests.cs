@@ -61,6 +61,25 @@ public abstract partial class Frames
         return PlayerPrefs.GetInt(key) ^ PlayerPrefs.GetInt(RecordId.PLAYER_MONEY_RANDOM);
     }
 
+    /// <summary>Taps 购买 under the store item with this name.</summary>
+    protected static void BuyInStore(string name)
+    {
+        Rect n = Simulation.Drawn.First(d => d.Kind == "Label" && d.Text == name).Rect;
+        Rect b = Simulation.Drawn.Last(d => d.Kind == "Label" && d.Text == "购  买" && Mathf.Abs(d.Rect.x - n.x - 30) < 2).Rect;
+        TapAt(b.x + b.width / 2, b.y + b.height / 2);
+    }
+
+    /// <summary>Closes every popup and screen over the hub as their close buttons would.</summary>
+    protected static void BackToHub()
+    {
+        for (int i = 0; i < 5 && Control.guiManager.IsHaveOpenGUI(); i++)
+        {
+            GuiRecord close = Simulation.Drawn.LastOrDefault(d => d.Kind == "Button" && (d.Text ?? "").Contains("guanbi"));
+            if (close == null) break;
+            TapAt(close.Rect.x + close.Rect.width / 2, close.Rect.y + close.Rect.height / 2);
+        }
+    }
+
     // 主城按钮
     protected static void OpenStore() { TapAt(75, 515); }
     protected static void OpenPets() { TapAt(250, 660); }
@@ -82,6 +101,71 @@ public class EconomyTests : Frames
         Assert.Equal(1, PlayerPrefs.GetInt(RecordId.IS_EXIST_RECORD));
         Assert.Contains("1,3", PlayerPrefs.GetString(RecordId.SCENE_STATE));
         Assert.True(SavedMoney(RecordId.PLAYER_CURR_COINS) > 20000);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Fragments_bought_with_ingot_take_the_price_give_the_goods_and_count_as_used_ingot()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int ingot = PlayerManager.currRecord.Ingot;
+        OpenStore();
+        TapButton("碎  片");
+        BuyInStore("狐狸碎片");
+
+        Assert.True(Shows("恭喜,获得物品"));
+        Assert.Equal(ingot - 80, PlayerManager.currRecord.Ingot);
+        Assert.Equal(10, PropsManager.GetPropsCount(1005));
+        Assert.Equal(ingot - 80, SavedMoney(RecordId.PLAYER_CURR_INGOT));
+        Assert.Equal(80, PlayerPrefs.GetInt(RecordId.PLAYER_USED_INGOT));
+        Assert.Equal(0, PlayerPrefs.GetInt(RecordId.PLAYER_USED_COINS));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_buy_short_of_ingot_is_refused_with_a_tip_naming_ingot()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenStore();
+        TapButton("碎  片");
+        while (PlayerManager.currRecord.Ingot >= 80)
+        {
+            BuyInStore("狐狸碎片");
+            Simulation.Frames(60);
+            BackToHub();
+            OpenStore();
+            TapButton("碎  片");
+        }
+        int ingot = PlayerManager.currRecord.Ingot;
+        int count = PropsManager.GetPropsCount(1005);
+        BuyInStore("狐狸碎片");
+
+        Assert.True(Shows("需求元宝不足,自动前往购买!"));
+        Assert.Equal(ingot, PlayerManager.currRecord.Ingot);
+        Assert.Equal(count, PropsManager.GetPropsCount(1005));
+    }
+
+    [Fact]
+    public void A_real_money_buy_answered_unpaid_grants_nothing_and_only_pay_ok_grants_the_pack()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenStore();
+        BuyInStore("VIP礼包");
+        Simulation.Frames(5);
+
+        Assert.True(Shows("购买失败！"));
+        Assert.False(PlayerManager.currRecord.canAutoFight);
+        Assert.Equal(0, StoreManager.GetStoreById(1).iHadBuyTime);
+
+        GameObject.Find("Control").SendMessage("DeviceCallback", "1:pay:ok");
+        Simulation.Frames(2);
+        Assert.True(Shows("购买成功！"));
+        Assert.True(PlayerManager.currRecord.canAutoFight);
+        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.AUTO_FIGHT_STATE));
+        Assert.Contains("1,1", PlayerPrefs.GetString(RecordId.STORE_STATE));
         Assert.Empty(Simulation.Exceptions);
     }
 }
