@@ -43,11 +43,14 @@ public abstract partial class Frames
         Simulation.Frames(2);
     }
 
-    /// <summary>Taps the middle of the (image) button whose label the last frame drew with this text.</summary>
+    /// <summary>
+    /// Taps near the left end of the (image) button whose label the last frame drew with this text (the hub's
+    /// own buttons, drawn first, take a tap inside them even under a popup).
+    /// </summary>
     protected static void TapLabel(string text)
     {
         Rect r = Simulation.Drawn.Last(d => d.Kind == "Label" && d.Text == text).Rect;
-        TapAt(r.x + r.width / 2, r.y + r.height / 2);
+        TapAt(r.x + Mathf.Min(20, r.width / 2), r.y + r.height / 2);
     }
 
     protected static bool Shows(string text)
@@ -166,6 +169,91 @@ public class EconomyTests : Frames
         Assert.True(PlayerManager.currRecord.canAutoFight);
         Assert.Equal(1, PlayerPrefs.GetInt(RecordId.AUTO_FIGHT_STATE));
         Assert.Contains("1,1", PlayerPrefs.GetString(RecordId.STORE_STATE));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_pet_is_summoned_from_bought_fragments_levelled_up_and_sent_to_battle_and_is_saved()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenStore();
+        TapButton("碎  片");
+        BuyInStore("狐狸碎片");
+        Simulation.Frames(60);
+        BackToHub();
+        OpenPets();
+        TapLabel("获  得");
+        Simulation.Frames(30);
+        BackToHub();
+        OpenPets();
+
+        Assert.Equal(0, PropsManager.GetPropsCount(1005));
+        TapLabel("升  级");
+        Assert.True(Shows("升级成功"));
+        Simulation.Frames(70);
+        TapLabel("出  战");
+        Assert.True(Shows("休  息"));
+        Simulation.Pause(true);
+        Assert.Equal("11,2,0", PlayerPrefs.GetString(RecordId.PET_STATE));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Where_to_get_a_missing_star_stone_opens_its_sources()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenWeapons();
+        TapLabel("获取材料");
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_OrigionGUI));
+        Assert.True(Shows("挖宝获得"));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_skill_is_upgraded_for_its_books_and_the_level_is_saved()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int books = PropsManager.GetPropsCount(1003);
+        OpenSkills();
+        TapLabel("升   级");
+
+        Assert.True(Shows("升级成功"));
+        Assert.Equal(books - 2, PropsManager.GetPropsCount(1003));
+        Simulation.Pause(true);
+        Assert.Contains("102,1,2", PlayerPrefs.GetString(RecordId.SKILL_STATE));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void The_first_login_award_is_claimed_once()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int coins = PlayerManager.currRecord.Coins;
+        OpenAwards();
+        TapLabel("领  取");
+
+        Assert.True(PlayerManager.currRecord.Coins > coins);
+        Assert.True(Shows("已领取"));
+        Assert.False(Shows("领  取"));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void The_free_dig_grants_goods_and_its_count_is_saved()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int ingot = PlayerManager.currRecord.Ingot;
+        OpenDig();
+        TapButton("免费");
+
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_OneDigAwardGUI));
+        Assert.Equal(ingot, PlayerManager.currRecord.Ingot);
+        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.ONE_DIG_TIME));
         Assert.Empty(Simulation.Exceptions);
     }
 }
