@@ -1,0 +1,259 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public abstract partial class Frames
+{
+    /// <summary>A new player plays the guide stage to its end (as the guide leads) and goes back to the hub.</summary>
+    protected static void PlayGuideToHub()
+    {
+        StartBehindCheck();
+        Simulation.Frames(60);
+        TapAt(640, 550);                    // 开始游戏
+        TapButton("跳过");
+        Simulation.Frames(5);
+        TapAt(800, 650);                    // 引导对话
+        Simulation.Frames(10);
+        Attack(50);
+        TapAt(800, 650);
+        Simulation.Frames(10);
+        TapAt(1040, 530);                   // 引导要求点技能
+        Simulation.Frames(10);
+        TapAt(800, 650);
+        Simulation.Frames(10);
+        for (int i = 0; i < 300 && !Simulation.Drawn.Any(r => r.Text == "返回主城"); i++) Attack(1);
+        TapButton("返回主城");
+        Simulation.Frames(30);
+    }
+
+    /// <summary>Taps the attack button n times.</summary>
+    protected static void Attack(int n)
+    {
+        for (int i = 0; i < n; i++)
+        {
+            Simulation.Tap(1185, 615);
+            Simulation.Frames(3);
+        }
+    }
+
+    protected static void TapAt(float x, float y)
+    {
+        Simulation.Tap(x, y);
+        Simulation.Frames(2);
+    }
+
+    /// <summary>
+    /// Taps near the left end of the (image) button whose label the last frame drew with this text (the hub's
+    /// own buttons, drawn first, take a tap inside them even under a popup).
+    /// </summary>
+    protected static void TapLabel(string text)
+    {
+        Rect r = Simulation.Drawn.Last(d => d.Kind == "Label" && d.Text == text).Rect;
+        TapAt(r.x + Mathf.Min(20, r.width / 2), r.y + r.height / 2);
+    }
+
+    protected static bool Shows(string text)
+    {
+        return Simulation.Drawn.Any(r => r.Text == text);
+    }
+
+    /// <summary>The currency the record keeps masked, as saved.</summary>
+    protected static int SavedMoney(string key)
+    {
+        return PlayerPrefs.GetInt(key) ^ PlayerPrefs.GetInt(RecordId.PLAYER_MONEY_RANDOM);
+    }
+
+    /// <summary>Taps 购买 under the store item with this name.</summary>
+    protected static void BuyInStore(string name)
+    {
+        Rect n = Simulation.Drawn.First(d => d.Kind == "Label" && d.Text == name).Rect;
+        Rect b = Simulation.Drawn.Last(d => d.Kind == "Label" && d.Text == "购  买" && Mathf.Abs(d.Rect.x - n.x - 30) < 2).Rect;
+        TapAt(b.x + b.width / 2, b.y + b.height / 2);
+    }
+
+    /// <summary>Closes every popup and screen over the hub as their close buttons would.</summary>
+    protected static void BackToHub()
+    {
+        for (int i = 0; i < 5 && Control.guiManager.IsHaveOpenGUI(); i++)
+        {
+            GuiRecord close = Simulation.Drawn.LastOrDefault(d => d.Kind == "Button" && (d.Text ?? "").Contains("guanbi"));
+            if (close == null) break;
+            TapAt(close.Rect.x + close.Rect.width / 2, close.Rect.y + close.Rect.height / 2);
+        }
+    }
+
+    // 主城按钮
+    protected static void OpenStore() { TapAt(75, 515); }
+    protected static void OpenPets() { TapAt(250, 660); }
+    protected static void OpenSkills() { TapAt(370, 660); }
+    protected static void OpenWeapons() { TapAt(490, 660); }
+    protected static void OpenAwards() { TapAt(1205, 155); }
+    protected static void OpenDig() { TapAt(75, 395); }
+}
+
+public class EconomyTests : Frames
+{
+    [Fact]
+    public void A_new_player_clears_the_guide_stage_and_the_hub_opens_with_the_record_saved()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_MainGUI));
+        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.IS_EXIST_RECORD));
+        Assert.Contains("1,3", PlayerPrefs.GetString(RecordId.SCENE_STATE));
+        Assert.True(SavedMoney(RecordId.PLAYER_CURR_COINS) > 20000);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Fragments_bought_with_ingot_take_the_price_give_the_goods_and_count_as_used_ingot()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int ingot = PlayerManager.currRecord.Ingot;
+        OpenStore();
+        TapButton("碎  片");
+        BuyInStore("狐狸碎片");
+
+        Assert.True(Shows("恭喜,获得物品"));
+        Assert.Equal(ingot - 80, PlayerManager.currRecord.Ingot);
+        Assert.Equal(10, PropsManager.GetPropsCount(1005));
+        Assert.Equal(ingot - 80, SavedMoney(RecordId.PLAYER_CURR_INGOT));
+        Assert.Equal(80, PlayerPrefs.GetInt(RecordId.PLAYER_USED_INGOT));
+        Assert.Equal(0, PlayerPrefs.GetInt(RecordId.PLAYER_USED_COINS));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_buy_short_of_ingot_is_refused_with_a_tip_naming_ingot()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenStore();
+        TapButton("碎  片");
+        while (PlayerManager.currRecord.Ingot >= 80)
+        {
+            BuyInStore("狐狸碎片");
+            Simulation.Frames(60);
+            BackToHub();
+            OpenStore();
+            TapButton("碎  片");
+        }
+        int ingot = PlayerManager.currRecord.Ingot;
+        int count = PropsManager.GetPropsCount(1005);
+        BuyInStore("狐狸碎片");
+
+        Assert.True(Shows("需求元宝不足,自动前往购买!"));
+        Assert.Equal(ingot, PlayerManager.currRecord.Ingot);
+        Assert.Equal(count, PropsManager.GetPropsCount(1005));
+    }
+
+    [Fact]
+    public void A_real_money_buy_answered_unpaid_grants_nothing_and_only_pay_ok_grants_the_pack()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenStore();
+        BuyInStore("VIP礼包");
+        Simulation.Frames(5);
+
+        Assert.True(Shows("购买失败！"));
+        Assert.False(PlayerManager.currRecord.canAutoFight);
+        Assert.Equal(0, StoreManager.GetStoreById(1).iHadBuyTime);
+
+        GameObject.Find("Control").SendMessage("DeviceCallback", "1:pay:ok");
+        Simulation.Frames(2);
+        Assert.True(Shows("购买成功！"));
+        Assert.True(PlayerManager.currRecord.canAutoFight);
+        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.AUTO_FIGHT_STATE));
+        Assert.Contains("1,1", PlayerPrefs.GetString(RecordId.STORE_STATE));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_pet_is_summoned_from_bought_fragments_levelled_up_and_sent_to_battle_and_is_saved()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenStore();
+        TapButton("碎  片");
+        BuyInStore("狐狸碎片");
+        Simulation.Frames(60);
+        BackToHub();
+        OpenPets();
+        TapLabel("获  得");
+        Simulation.Frames(30);
+        BackToHub();
+        OpenPets();
+
+        Assert.Equal(0, PropsManager.GetPropsCount(1005));
+        TapLabel("升  级");
+        Assert.True(Shows("升级成功"));
+        Simulation.Frames(70);
+        TapLabel("出  战");
+        Assert.True(Shows("休  息"));
+        Simulation.Pause(true);
+        Assert.Equal("11,2,0", PlayerPrefs.GetString(RecordId.PET_STATE));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Where_to_get_a_missing_star_stone_opens_its_sources()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenWeapons();
+        TapLabel("获取材料");
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_OrigionGUI));
+        Assert.True(Shows("挖宝获得"));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_skill_is_upgraded_for_its_books_and_the_level_is_saved()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int books = PropsManager.GetPropsCount(1003);
+        OpenSkills();
+        TapLabel("升   级");
+
+        Assert.True(Shows("升级成功"));
+        Assert.Equal(books - 2, PropsManager.GetPropsCount(1003));
+        Simulation.Pause(true);
+        Assert.Contains("102,1,2", PlayerPrefs.GetString(RecordId.SKILL_STATE));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void The_first_login_award_is_claimed_once()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int coins = PlayerManager.currRecord.Coins;
+        OpenAwards();
+        TapLabel("领  取");
+
+        Assert.True(PlayerManager.currRecord.Coins > coins);
+        Assert.True(Shows("已领取"));
+        Assert.False(Shows("领  取"));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void The_free_dig_grants_goods_and_its_count_is_saved()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int ingot = PlayerManager.currRecord.Ingot;
+        OpenDig();
+        TapButton("免费");
+
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_OneDigAwardGUI));
+        Assert.Equal(ingot, PlayerManager.currRecord.Ingot);
+        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.ONE_DIG_TIME));
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
