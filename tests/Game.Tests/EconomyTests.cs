@@ -37,12 +37,6 @@ public abstract partial class Frames
         }
     }
 
-    protected static void TapAt(float x, float y)
-    {
-        Simulation.Tap(x, y);
-        Simulation.Frames(2);
-    }
-
     /// <summary>
     /// Taps near the left end of the (image) button whose label the last frame drew with this text (the hub's
     /// own buttons, drawn first, take a tap inside them even under a popup).
@@ -51,11 +45,6 @@ public abstract partial class Frames
     {
         Rect r = Simulation.Drawn.Last(d => d.Kind == "Label" && d.Text == text).Rect;
         TapAt(r.x + Mathf.Min(20, r.width / 2), r.y + r.height / 2);
-    }
-
-    protected static bool Shows(string text)
-    {
-        return Simulation.Drawn.Any(r => r.Text == text);
     }
 
     /// <summary>The currency the record keeps masked, as saved.</summary>

@@ -80,6 +80,19 @@ public abstract partial class Frames
         return Simulation.Drawn.Single(r => r.Kind == kind && r.Text == text);
     }
 
+    /// <summary>Whether the last frame drew this text.</summary>
+    protected static bool Shows(string text)
+    {
+        return Simulation.Drawn.Any(r => r.Text == text);
+    }
+
+    /// <summary>Taps at screen pixels (x, y from the top left) and runs the frames the tap takes.</summary>
+    protected static void TapAt(float x, float y)
+    {
+        Simulation.Tap(x, y);
+        Simulation.Frames(3);
+    }
+
     /// <summary>Taps the middle of the button the last frame drew with this text, and runs the frames the tap takes.</summary>
     protected static void TapButton(string text)
     {

@@ -40,17 +40,6 @@ public abstract partial class Frames
         Simulation.Frames(60);
     }
 
-    protected static void TapAt(float x, float y)
-    {
-        Simulation.Tap(x, y);
-        Simulation.Frames(3);
-    }
-
-    protected static bool Shows(string text)
-    {
-        return Simulation.Drawn.Any(r => r.Text == text);
-    }
-
     /// <summary>Taps attack until a guide begins (or the tries run out).</summary>
     protected static void AttackUntilGuide(int tries = 300)
     {
