@@ -78,7 +78,7 @@ public class ClickBoxGUI
         this.aStrMoneyChats = new string[] { "发财了~", "我要当土豪~", "喔~斯国一", "求包养~", "拿去花~", "咱有钱", "今晚跟我睡", "铜钱也是钱", "有钱任性" };
         this.aStrMoneyNames = new string[] { "ui_zjm_tongqian" };
 
-        this.iGetMoney = defaultGetMoney;
+        this.iGetMoney = (int[])defaultGetMoney.Clone();
     }
 
     public void GetClickBoxAward(ref List<Props> list)
@@ -93,7 +93,7 @@ public class ClickBoxGUI
 
     public void FreeData()
     {
-        this.iGetMoney = defaultGetMoney;
+        this.iGetMoney = (int[])defaultGetMoney.Clone();
     }
 
     public void Free()
@@ -184,8 +184,7 @@ public class ClickBoxGUI
             // Adds 1 to 9 coins per coin roll.
             int iGet = Random.Range(1, 10);
             // iName indexes both aStrMoneyNames and iGetMoney, so both arrays need the same
-            // length. iGetMoney starts as the shared static defaultGetMoney array, so this adds
-            // into that array.
+            // length.
             iGetMoney[iName] = iGetMoney[iName] + iGet;
 
             strChat = string.Format("+{0}", iGet); 

@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// 安装管理器：把包内资源复制到资源目录（只在使用外部资源时需要）。
 /// 要安装的文件列在 Resources/install.txt 中，每行一个 Resources 下的相对路径（如 Data/ti_scene.dat）；
-/// 复制到 Resource.RES_DIR 下的同一路径。全部复制成功后在资源目录写入 install.ver（内容为资源版本号），下次启动不再安装。
+/// 复制到资源目录（Application.persistentDataPath/res/，即使用外部资源时的 Resource.RES_DIR）下的同一路径。全部复制成功后在资源目录写入 install.ver（内容为资源版本号），下次启动不再安装。
 /// </summary>
 public class InstallManager : MonoBehaviour
 {
@@ -17,7 +17,7 @@ public class InstallManager : MonoBehaviour
     public const string INSTALL_LIST = "install";
     public const string INSTALL_MARK = "install.ver";
 
-    private const int COPY_BYTES_PER_FRAME = 512 * 1024;
+    private const int COPY_BYTES_PER_FRAME = 8 * 1024;
     private const double BYTES_PER_M = 1024.0 * 1024.0;
 
     private int iStatus = STATUS_NONE;
@@ -29,13 +29,7 @@ public class InstallManager : MonoBehaviour
     /// </summary>
     public bool Install()
     {
-        if (!Config.EXTERNAL_RES)
-        {
-            iStatus = STATUS_FINISH;
-            return true;
-        }
-
-        string mark = Resource.RES_DIR + INSTALL_MARK;
+        string mark = InstallDir + INSTALL_MARK;
         if (File.Exists(mark) && File.ReadAllText(mark).Trim() == Config.VERSION)
         {
             iStatus = STATUS_FINISH;
@@ -66,6 +60,7 @@ public class InstallManager : MonoBehaviour
 
         if (lMaxBytes == 0)
         {
+            Directory.CreateDirectory(InstallDir);
             File.WriteAllText(mark, Config.VERSION);
             iStatus = STATUS_FINISH;
             return true;
@@ -84,7 +79,7 @@ public class InstallManager : MonoBehaviour
         {
             try
             {
-                string path = Resource.RES_DIR + file.Key;
+                string path = InstallDir + file.Key;
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 File.WriteAllBytes(path, file.Value);
             }
@@ -107,6 +102,12 @@ public class InstallManager : MonoBehaviour
             File.WriteAllText(mark, Config.VERSION);
         }
         iStatus = STATUS_FINISH;
+    }
+
+    /// <summary> 资源目录 </summary>
+    public static string InstallDir
+    {
+        get { return Application.persistentDataPath + "/res/"; }
     }
 
     public int GetStatus()

@@ -246,6 +246,7 @@ public class MainGUI : IGUI, IPropModify
         // Drawn through logoEffectMat to get the moving highlight. GUI.DrawTexture cannot take a
         // material.
         UnityEngine.Graphics.DrawTexture(leftRect[leftRectIndex], guiRes.images[16], logoEffectMat);
+        systemRect[59] = MarkRect(leftRect[leftRectIndex]);
         if (GUI.Button(leftRect[leftRectIndex], string.Empty, leftBtnStyle))
         {
             GUIEvent(12);
@@ -254,6 +255,7 @@ public class MainGUI : IGUI, IPropModify
 
         // The last slot needs no increment, because nothing is drawn after it in the left column.
         GUI.DrawTexture(leftRect[leftRectIndex], guiRes.images[17]);
+        systemRect[57] = MarkRect(leftRect[leftRectIndex]);
         if (GUI.Button(leftRect[leftRectIndex], string.Empty, leftBtnStyle))
         {
             GUIEvent(11);
@@ -308,6 +310,11 @@ public class MainGUI : IGUI, IPropModify
             GUIEvent(1);
         }
 
+        if (GUI.Button(guiRes.rects[3], string.Empty, CommonStyle.setBtnStyle))
+        {
+            GUIEvent(0);
+        }
+
         // Marks are drawn after all buttons so they sit on top of them.
         foreach (var item in systemState)
         {
@@ -321,6 +328,14 @@ public class MainGUI : IGUI, IPropModify
         {
             GUI.DrawTexture(guiRes.rects[42], modelView.RenderTarget);
         }
+    }
+
+    /// <summary>
+    /// 提示标记放在按钮上的位置（与宠物按钮的标记同一偏移）
+    /// </summary>
+    Rect MarkRect(Rect button)
+    {
+        return new Rect(button.x + guiRes.rects[2].x - guiRes.rects[26].x, button.y + guiRes.rects[2].y - guiRes.rects[26].y, guiRes.rects[2].width, guiRes.rects[2].height);
     }
 
     public void SetModel(GameObject model)
@@ -347,7 +362,8 @@ public class MainGUI : IGUI, IPropModify
 
         switch (eventType)
         {
-            case 0:
+            case 0://设置
+                Control.guiManager.OpenGUI(new SetupGUI());
                 break;
             case 1://进副本
                 Control.guiManager.OpenGUI(new ChooseFubenGUI(-1, -1));

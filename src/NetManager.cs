@@ -462,7 +462,7 @@ public class NetManager
 	private void ExchangeSncodeA()
 	{
 		string JSONData = 
-			"kwargs={\"sncode\":" + JsonMapper.ToJson(currKey ?? string.Empty)
+			"kwargs={\"sncode\":" + new JsonData(currKey ?? string.Empty).ToJson()
 				+ ",\"playerid\":\"" + Config.DEVICE_ID
 				+ "\",\"empty_bags\":\"" + 20000
 				+ "\"}";
@@ -472,6 +472,12 @@ public class NetManager
 		string result = GetResponseData(JSONData, EXCHANGE_URL);
 
 		NetReq saveReq = new NetReq(NetReq.EXCHANGE);
+		if(result == null)
+		{
+			saveReq.iResult = -2;
+			netReqs.Enqueue(saveReq);
+			return;
+		}
 		
 		try
 		{

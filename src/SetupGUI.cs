@@ -238,9 +238,6 @@ public class SetupGUI : IGUI
             Control.audioManager.PlaySound("ui/anjian", 0f, 0f);
         }
 
-        // 关闭主界面
-        Control.guiManager.CloseGUI(GUIType.MAIN);
-
         switch (eventType)
         {
             case GUIEventType.CLOSE_GUI: // 关闭界面

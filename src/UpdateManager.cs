@@ -49,7 +49,7 @@ public class UpdateManager : MonoBehaviour
         this.control = control;
         iState = STATE_CHECKING;
         string version = LocalVersion;
-        string body = "kwargs={\"version\":" + JsonMapper.ToJson(version) + ",\"str_qudao\":" + JsonMapper.ToJson(Config.CHANNEL_NO) + "}";
+        string body = "kwargs={\"version\":" + new JsonData(version).ToJson() + ",\"str_qudao\":" + new JsonData(Config.CHANNEL_NO).ToJson() + "}";
         Thread thread = new Thread(() => CheckVersion(version, body));
         thread.IsBackground = true;
         thread.Start();

@@ -1,0 +1,50 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using UnityEngine;
+
+public abstract partial class Frames
+{
+    /// <summary>The login screen's start button (drawn with the login button's art, no text).</summary>
+    protected const string StartButton = "[UI/ui_dljm_beijingtu_up]";
+
+    /// <summary>Taps the middle of what the last frame drew with this art or text, and runs the frames the tap takes.</summary>
+    protected static void TapDrawn(string kind, string text)
+    {
+        Rect r = Simulation.Drawn.Last(d => d.Kind == kind && d.Text == text).Rect;
+        Simulation.Tap(r.x + r.width / 2, r.y + r.height / 2);
+        Simulation.Frames(2);
+    }
+
+    /// <summary>Whether the last frame drew this (a label with an outline is drawn more than once).</summary>
+    protected static bool Shows(string kind, string text)
+    {
+        return Simulation.Drawn.Any(r => r.Kind == kind && r.Text == text);
+    }
+
+    /// <summary>Runs frames (with real time for the network threads) until the condition holds or 5 s pass.</summary>
+    protected static void FramesUntil(Func<bool> done)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done() && watch.ElapsedMilliseconds < 5000)
+        {
+            Simulation.Frame();
+            System.Threading.Thread.Sleep(5);
+        }
+    }
+
+    /// <summary>A new player's first start, behind the check, then the guide stage cleared as the game records it, saved.</summary>
+    protected static void StartAndClearGuideStage()
+    {
+        StartBehindCheck();
+        ChooseFubenGUI.ModifySceneApp(ChooseFubenGUI.iGuideScene, 3);
+        Control.playerManager.SaveAllPlayerData();
+    }
+
+    /// <summary>A returning player (saved record) starts behind the check and taps start: the hub.</summary>
+    protected static void EnterHub()
+    {
+        StartBehindCheck();
+        TapButton(StartButton);
+    }
+}
