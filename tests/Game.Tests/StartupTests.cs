@@ -92,6 +92,7 @@ public class StartupTests : Frames
         {
             StartCheckingVersion();
             Assert.Equal(Control.STATUS_CHECKVER, Control.gameStatus);
+            Assert.True(Shows("Label", "正在检查版本，请稍候..."));
             FramesUntil(() => Control.gameStatus != Control.STATUS_CHECKVER);
             Simulation.Frames(5);
             lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("check_version/"));
@@ -121,6 +122,5 @@ public class StartupTests : Frames
         Control.gameStatus = Control.STATUS_INIT2;
         Config.enableUpdate = true;
         Simulation.Frame();
-        Assert.True(Shows("Label", "正在检查版本，请稍候..."));
     }
 }

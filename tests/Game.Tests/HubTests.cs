@@ -1,0 +1,115 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class HubTests : Frames
+{
+    /// <summary>Runs a method of this class in the hub of a returning player (a restart after the guide stage was cleared).</summary>
+    private void InHub(string method)
+    {
+        StartAndClearGuideStage();
+        RunFresh(method);
+    }
+
+    [Fact]
+    public void Each_hub_button_opens_its_screen()
+    {
+        if (Fresh()) return;
+        InHub(nameof(EachHubButtonOpensItsScreen));
+    }
+
+    public void EachHubButtonOpensItsScreen()
+    {
+        EnterHub();
+        foreach (string closed in new[] { "[UI/ui_zjm_jingji]", "[UI/ui_zjm_shijieboss]" })
+        {
+            TapDrawn("Texture", closed);
+            Assert.True(Shows("Label", "暂未开放,敬请期待!"), closed);
+            Control.guiManager.CloseGUI(GUIDef.GUI_TipsInfoGUI);
+            Simulation.Frames(2);
+        }
+        var buttons = new (string kind, string art, int screen)[]
+        {
+            ("Texture", "[UI/ui_zjm_fabao]", GUIDef.GUI_FashionHeadGUI),
+            ("Texture", "[UI/ui_zjm_zhanpao]", GUIDef.GUI_FashionClothGUI),
+            ("Texture", "[UI/ui_zjm_wuqi]", GUIDef.GUI_FashionWeaponGUI),
+            ("Texture", "[UI/ui_zjm_jineng]", GUIDef.GUI_SkillGUI),
+            ("Texture", "[UI/ui_zjm_chongwu]", GUIDef.GUI_PetGUI),
+            ("Texture", "[UI/ui_zjm_jiangli]", GUIDef.GUI_AwardGUI),
+            ("Texture", "[UI/ui_zjm_shangcheng]", GUIDef.GUI_StoreGUI),
+            ("Texture", "[UI/ui_zjm_wabao]", GUIDef.GUI_DigGUI),
+            ("Texture", "[UI/ui_zjm_vip]", GUIDef.GUI_GiftGUI),
+            ("Texture", "[UI/ui_zjm_xianshilibao]", GUIDef.GUI_GiftGUI),
+            ("Button", "[UI/ui_zjm_shezhi]", GUIDef.GUI_SetupGUI),
+            ("Button", "[UI/ui_zjm_chuzheng_up]", GUIDef.GUI_ChooseFubenGUI),
+        };
+        foreach (var b in buttons)
+        {
+            TapDrawn(b.kind, b.art);
+            Assert.True(Control.guiManager.FindGUI(b.screen) != null, b.art);
+            Control.guiManager.CloseGUI(b.screen);
+            Simulation.Frames(2);
+        }
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_MainGUI));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_mark_stays_on_its_button_when_the_left_column_moves_up()
+    {
+        if (Fresh()) return;
+        InHub(nameof(AMarkStaysOnItsButtonWhenTheLeftColumnMovesUp));
+    }
+
+    public void AMarkStaysOnItsButtonWhenTheLeftColumnMovesUp()
+    {
+        EnterHub();
+        GameObject.Find("Control").SendMessage("DeviceCallback", StoreManager.VIP_GIFT + ":pay:ok");
+        Control.guiManager.CloseGUI(GUIDef.GUI_ShowInfoGUI);
+        MainGUI.ModifySystemState(GUIDef.GUI_DigGUI, true);
+        Simulation.Frames(2);
+
+        Assert.False(Shows("Texture", "[UI/ui_zjm_vip]"));
+        Rect dig = Simulation.Drawn.Single(r => r.Text == "[UI/ui_zjm_wabao]").Rect;
+        Assert.Contains(Simulation.Drawn, r => r.Text == "[UI/ui_zjm_tishi]" && r.Rect.Equals(new Rect(dig.x + 80, dig.y - 4, 28, 28)));
+    }
+
+    [Fact]
+    public void Settings_from_the_hub_switch_music_and_sound_off_for_good()
+    {
+        if (Fresh()) return;
+        InHub(nameof(SettingsFromTheHubSwitchMusicAndSoundOff));
+        RunFresh(nameof(SettingsStayOffAfterARestart));
+    }
+
+    public void SettingsFromTheHubSwitchMusicAndSoundOff()
+    {
+        EnterHub();
+        TapButton("[UI/ui_zjm_shezhi]");
+        Assert.Equal(2, Simulation.Drawn.Count(r => r.Text == "[UI/ui_shezhi_gou]"));
+        Drawn("Label", "我的ID：");
+        Drawn("Label", Config.DEVICE_ID);
+
+        foreach (Rect check in Simulation.Drawn.Where(r => r.Text == "[UI/ui_shezhi_gou]").Select(r => r.Rect).ToArray())
+        {
+            Simulation.Tap(check.x + check.width / 2, check.y + check.height / 2);
+            Simulation.Frames(2);
+        }
+        Assert.DoesNotContain(Simulation.Drawn, r => r.Text == "[UI/ui_shezhi_gou]");
+        Assert.All(Control.audioManager.gameObject.GetComponentsInChildren<AudioSource>(), s => Assert.True(s.mute));
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_MainGUI));
+
+        TapButton("[UI/ui_fbjm_guanbi]");
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_SetupGUI));
+        Drawn("Button", "[UI/ui_zjm_chuzheng_up]");
+    }
+
+    public void SettingsStayOffAfterARestart()
+    {
+        EnterHub();
+        Assert.All(Control.audioManager.gameObject.GetComponentsInChildren<AudioSource>(), s => Assert.True(s.mute));
+        TapButton("[UI/ui_zjm_shezhi]");
+        Assert.DoesNotContain(Simulation.Drawn, r => r.Text == "[UI/ui_shezhi_gou]");
+    }
+}
