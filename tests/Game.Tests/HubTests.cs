@@ -113,3 +113,113 @@ public class HubTests : Frames
         Assert.DoesNotContain(Simulation.Drawn, r => r.Text == "[UI/ui_shezhi_gou]");
     }
 }
+
+public class SettingsTests : Frames
+{
+    private void InSettings(string method)
+    {
+        StartAndClearGuideStage();
+        RunFresh(method);
+    }
+
+    private static void OpenSettings()
+    {
+        EnterHub();
+        TapButton("[UI/ui_zjm_shezhi]");
+    }
+
+    /// <summary>Types a code and taps 兑换 once the start's login request is answered (one request at a time).</summary>
+    private static void TypeCode(string code)
+    {
+        System.Threading.Thread.Sleep(1000);
+        Rect field = Simulation.Drawn.Single(r => r.Kind == "TextField").Rect;
+        Simulation.Tap(field.x + 5, field.y + 5, code);
+        Simulation.Frames(2);
+        TapButton("兑   换");
+    }
+
+    [Fact]
+    public void Settings_show_the_notice_and_the_disclaimer()
+    {
+        if (Fresh()) return;
+        InSettings(nameof(SettingsShowTheNoticeAndTheDisclaimer));
+    }
+
+    public void SettingsShowTheNoticeAndTheDisclaimer()
+    {
+        OpenSettings();
+        TapButton("游戏公告");
+        Drawn("Label", "欢迎来到江湖！每日登录可领取签到奖励。");
+        Rect close = Simulation.Drawn.Last(r => r.Text == "[UI/ui_fbjm_guanbi]").Rect;
+        Simulation.Tap(close.xMax - 5, close.yMax - 5);
+        Simulation.Frames(2);
+        TapDrawn("Label", "免责声明");
+        Drawn("Label", "本游戏为单机游戏，所有数据保存在本机。");
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_SetupGUI));
+    }
+
+    [Fact]
+    public void A_gift_code_reaches_the_game_server_which_answers_invalid_and_an_empty_one_is_not_sent()
+    {
+        if (Fresh()) return;
+        InSettings(nameof(AGiftCodeReachesTheGameServer));
+    }
+
+    public void AGiftCodeReachesTheGameServer()
+    {
+        GameServer server = new GameServer(Simulation.ResourcesPath);
+        server.Start();
+        try
+        {
+            OpenSettings();
+            TapButton("兑   换");
+            Assert.True(Shows("Label", "输入内容不能为空"));
+            Simulation.Frames(70);
+
+            TypeCode("VIP888");
+            FramesUntil(() => Shows("Label", "无效兑换码"));
+            Assert.True(Shows("Label", "无效兑换码"));
+            lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("use_sncode/") && r.Contains("\"sncode\":\"VIP888\""));
+            lock (server.Requests) Assert.Single(server.Requests, r => r.StartsWith("use_sncode/"));
+        }
+        finally
+        {
+            server.Stop();
+        }
+    }
+
+    [Fact]
+    public void A_gift_code_without_a_server_tells_of_the_server_error()
+    {
+        if (Fresh()) return;
+        InSettings(nameof(AGiftCodeWithoutAServer));
+    }
+
+    public void AGiftCodeWithoutAServer()
+    {
+        OpenSettings();
+        TypeCode("VIP888");
+        FramesUntil(() => Shows("Label", "服务器错误"));
+        Assert.True(Shows("Label", "服务器错误"));
+    }
+
+    [Fact]
+    public void Exit_asks_first_and_quits_on_OK()
+    {
+        if (Fresh()) return;
+        InSettings(nameof(ExitAsksFirstAndQuitsOnOK));
+    }
+
+    public void ExitAsksFirstAndQuitsOnOK()
+    {
+        OpenSettings();
+        TapButton("退出游戏");
+        Drawn("Label", "确定要离开游戏?");
+        Assert.False(Simulation.QuitRequested);
+        // 确定 reaches into the code field under the question: tap its lower part
+        Rect ok = Drawn("Button", "确定").Rect;
+        Simulation.Tap(ok.x + ok.width / 2, ok.yMax - 8);
+        Simulation.Frames(2);
+        Assert.True(Simulation.QuitRequested);
+    }
+}
