@@ -123,4 +123,33 @@ public class StartupTests : Frames
         Config.enableUpdate = true;
         Simulation.Frame();
     }
+
+    [Fact]
+    public void The_record_saved_when_the_app_goes_to_the_background_survives_a_restart()
+    {
+        if (Fresh()) return;
+        StartAndClearGuideStage();
+        RunFresh(nameof(EarnAndGoToTheBackground));
+        RunFresh(nameof(TheEarningsAreStillThere));
+    }
+
+    public void EarnAndGoToTheBackground()
+    {
+        EnterHub();
+        Record record = PlayerManager.currRecord;
+        PlayerPrefs.SetInt("test_coins", record.Coins + 500);
+        PlayerPrefs.SetInt("test_ingot", record.Ingot + 20);
+        record.ModifyCoins(500);
+        record.ModifyIngot(20);
+        Simulation.Pause(true);
+    }
+
+    public void TheEarningsAreStillThere()
+    {
+        EnterHub();
+        Assert.Equal(PlayerPrefs.GetInt("test_coins"), PlayerManager.currRecord.Coins);
+        Assert.Equal(PlayerPrefs.GetInt("test_ingot"), PlayerManager.currRecord.Ingot);
+        Assert.Contains(ChooseFubenGUI.iGuideScene + ",3", PlayerPrefs.GetString(RecordId.SCENE_STATE));
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
