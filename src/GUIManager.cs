@@ -96,13 +96,17 @@ public class GUIManager : MonoBehaviour
         {
             Control.fightGUI.Draw();
         }
+        // 没有焦点的界面照常绘制，但其控件不响应
         foreach (IGUI gui in guiList.ToArray())
         {
             if (guiList.Contains(gui))
             {
+                GuiData data = gui.GetGUIData();
+                GUI.enabled = data == null || data.isFocus;
                 gui.Draw();
             }
         }
+        GUI.enabled = true;
         GetPropsTipsGUI.Instance.Draw();
         if (Control.myGuideManager != null)
         {
