@@ -94,10 +94,7 @@ public class DropState : MonoBehaviour
                 float y = (-4 * per * per + 4 * per) * DROP_HEIGHT;
                 Vector3 pos = startPos + (endPos - startPos) * per;
                 pos.y += y;
-                if (lGoodsId > 0)
-                {
-                    trans.position = pos;
-                }
+                trans.position = pos;
             }
             else
             {

@@ -604,9 +604,7 @@ public class FightGUI:MonoBehaviour
 	
 	void DrawFubenCondition(BaseCondition[] conditons)
 	{
-		// The time-limit notice is shown whenever fLimitTime is zero or more, matching the "not
-		// cleared within N seconds" text.
-		if (fLimitTime >=0)
+		if (fLimitTime > 0)
 		{
 			GUI.DrawTexture(guiRes.rects[9] , guiRes.images[9]);
 			GUI.DrawTexture(guiRes.rects[28],guiRes.images[28]);
@@ -741,14 +739,11 @@ public class FightGUI:MonoBehaviour
 		}
 	}
 	
-	/// <summary>
-	/// Marks are set to null, not reset; Update and the cooldown checks treat null as ready.
-	/// </summary>
 	public void ResetSkillCold()
 	{
 		for (int i=0; i<skillMarks.Length; i++)
 		{
-			skillMarks[i] = null;
+			skillMarks[i] = new SkillMark(0.0f,null);
 		}	
 	}
 	

@@ -30,13 +30,11 @@ public class BaseShift {
 		name = T._("位移效果") + (++shift_count);
 	}
 	
-	/// <summary>
-	/// ignore_collision is not copied, so a clone always starts with the default false.
-	/// </summary>
 	public BaseShift(BaseShift source) {
 		// The copy suffix is added again each time, so cloning a clone appends it twice.
 		name = source.name + T._("副本");
 		time = source.time;
+		ignore_collision = source.ignore_collision;
 	}
 	
 	public virtual BaseShift Clone() {

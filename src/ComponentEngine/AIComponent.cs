@@ -363,7 +363,7 @@ namespace ComponentEngine {
 		// buff
 		public bool CheckStatus(int buff = -1)
 		{
-			if(currUnitCore.GetAffairState(buff) != 0)
+			if((currUnitCore.GetAffairState(DomeSceneCore.Instance.iCurrSelfFrameNumber) & (uint)buff) != 0)
 			{
 				return true;
 			}

@@ -1298,6 +1298,13 @@ namespace ComponentEngine
         public void ResetStatus()
         {
             is_dying = false;
+            // 出生动画被打断(受击)时，结束回调在恢复时补发
+            if (OnPlaySpecifiedAnimationEnd != null)
+            {
+                PlaySpecifiedAnimationEndDelegate end = OnPlaySpecifiedAnimationEnd;
+                OnPlaySpecifiedAnimationEnd = null;
+                end();
+            }
             if (combatAction != null)
             {
                 //只有非队列组合的action才会被通知执行结束
@@ -1415,6 +1422,7 @@ namespace ComponentEngine
                         unit.BaseGameObject.layer=25;
                     }
                     ShiftImplement impl = hit.shifts[i].CreateImplemention(unit, attacker, dst_pos);
+                    if (impl == null) continue;
                     impl.start();
                     shift_implements.Add(impl);
                 }
@@ -1563,6 +1571,7 @@ namespace ComponentEngine
                         unit.BaseGameObject.layer = 25;
                     }
                     ShiftImplement impl = hit.shifts[i].CreateImplemention(unit, hithelper.attacker);
+                    if (impl == null) continue;
                     impl.start();
                     // When there are several displacements, shift_end holds the target of the last
                     // one.

@@ -50,25 +50,25 @@ namespace ComponentEngine
 				case 4: // (id,<,self_hp=50)
 					if(node.parmV != null && node.parmV.Length > 1)
 					{
-                        b = obj.CheckSelfHp(node.parmV[0], (int)node.parmV[1]);
+                        b = obj.CheckSelfHp(node.parmV[0], node.parmV[1]);
 					}
 					break;
 				case 5: // (id,<,target_hp=50)
 					if(node.parmV != null && node.parmV.Length > 1)
 					{
-                        b = obj.CheckTargetHp(node.parmV[0],(int)node.parmV[1]);
+                        b = obj.CheckTargetHp(node.parmV[0],node.parmV[1]);
 					}
 					break;
 				case 6: // (id,<,self_hp=50)
 					if(node.parmV != null && node.parmV.Length > 1)
 					{
-                        b = obj.CheckSelfEnergy(node.parmV[0], (int)node.parmV[1]);
+                        b = obj.CheckSelfEnergy(node.parmV[0], node.parmV[1]);
 					}
 					break;
 				case 7: // (id,<,target_hp=50)
 					if(node.parmV != null && node.parmV.Length > 1)
 					{
-                        b = obj.CheckTargetEnergy(node.parmV[0], (int)node.parmV[1]);
+                        b = obj.CheckTargetEnergy(node.parmV[0], node.parmV[1]);
 					}
 					break;
 				case 8: // (id, <,distance=5)
