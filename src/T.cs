@@ -315,7 +315,10 @@ public class EndFubenQuestion : IGUIEvent
         if (bType == 0)
             Control.sceneManager.ResetFuben();
         else if (bType == 1)
+        {
+            Control.playerManager.LogoutFuben();
             Control.sceneManager.ExistFuben();
+        }
 
         Control.guiManager.CloseGUI(1);
     }

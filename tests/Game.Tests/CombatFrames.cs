@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using ComponentEngine;
+using UnityEngine;
+
+public abstract partial class Frames
+{
+    /// <summary>Taps the middle of the last thing drawn with this kind and text (image buttons, HUD pictures).</summary>
+    protected static void TapDrawn(string kind, string text, int frames = 2)
+    {
+        Rect r = Simulation.Drawn.Last(d => d.Kind == kind && d.Text == text).Rect;
+        Simulation.Tap(r.x + r.width / 2, r.y + r.height / 2);
+        Simulation.Frames(frames);
+    }
+
+    protected static bool IsDrawn(string kind, string text)
+    {
+        return Simulation.Drawn.Any(d => d.Kind == kind && d.Text == text);
+    }
+
+    /// <summary>The living monsters of the stage being fought.</summary>
+    protected static List<DomeUnitCore> Monsters()
+    {
+        return DomeSceneCore.Instance.GetAllUnits().OfType<DomeUnitCore>()
+            .Where(u => u.uType == EUnitType.EMonster && !u.IsDead).ToList();
+    }
+
+    /// <summary>Taps the attack button until the label is drawn (or the taps run out).</summary>
+    protected static void AttackUntil(string kind, string text, int taps = 60)
+    {
+        for (int i = 0; i < taps && !IsDrawn(kind, text); i++)
+            TapDrawn("Texture", "[UI/ui_zd_gongji]", 15);
+    }
+
+    /// <summary>A new player: login, the story skipped, the guide stage (the first stage) fought to its result screen.</summary>
+    protected static void ClearGuideStage()
+    {
+        StartBehindCheck();
+        Simulation.Frames(30);
+        TapDrawn("Button", "[UI/ui_dljm_beijingtu_up]", 60);
+        TapButton("跳过");
+        Simulation.Frames(90);
+        TapDrawn("Label", "欢迎来到江湖！少侠，先来熟悉一下战斗吧。", 30);
+        TapDrawn("Texture", "[UI/ui_zd_gongji]", 30);
+        TapDrawn("Label", "你领悟了新技能，点击技能按钮就能施放！", 30);
+        TapDrawn("Texture", "[icon_jn_chongfengzhan]", 90);
+        AttackUntil("Label", "挑战成功");
+    }
+
+    /// <summary>From the guide stage's result screen back to the hub, then 1-1 entered as a player does.</summary>
+    protected static void EnterFirstStage()
+    {
+        ClearGuideStage();
+        TapButton("返回主城");
+        Simulation.Frames(90);
+        TapDrawn("Button", "[UI/ui_zjm_chuzheng_up]", 30);
+        TapDrawn("Label", "选择关卡，开始你的冒险吧！", 30);
+        TapDrawn("Button", "[UI/ui_fbjm_go]", 30);
+        TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
+    }
+}

@@ -1,0 +1,91 @@
+using System.Linq;
+using ComponentEngine;
+using UnityEngine;
+using Xunit;
+
+public class CombatTests : Frames
+{
+    [Fact]
+    public void A_new_player_fights_the_guide_stage_to_its_result_screen_and_goes_back_to_the_hub()
+    {
+        if (Fresh()) return;
+        ClearGuideStage();
+
+        Assert.Empty(Monsters());
+        Assert.True(DomeSceneCore.Instance.LocalPlayerUnit.CombatPart.iCurrHp > 0);
+        Drawn("Label", "挑战成功");
+        Drawn("Label", "击败2个山贼  (已完成)");
+
+        TapButton("返回主城");
+        Simulation.Frames(90);
+        Assert.False(PlayerManager.IsInFuben);
+        Drawn("Button", "[UI/ui_zjm_chuzheng_up]");
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Stage_1_1_entered_from_the_hub_builds_the_player_and_its_first_wave()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+
+        Assert.Equal(Control.STATUS_GAMELOOP, Control.gameStatus);
+        Assert.True(PlayerManager.IsInFuben);
+        Assert.Equal(101, DomeSceneCore.Instance.iBaseId);
+        Assert.NotNull(DomeSceneCore.Instance.LocalPlayerUnit);
+        Assert.Equal(new[] { 800, 800 }, Monsters().Select(m => m.CombatPart.iCurrHp));
+        Drawn("Label", "波数1/2");
+        Drawn("Label", "受到攻击不超过20次 (0/20)");
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Clearing_the_first_partition_brings_the_second_and_its_monsters()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        int[] firstWave = Monsters().Select(m => m.iRealId).ToArray();
+
+        AttackUntil("Label", "波数2/2");
+
+        Drawn("Label", "波数2/2");
+        Assert.NotEmpty(Monsters());
+        Assert.DoesNotContain(Monsters(), m => firstWave.Contains(m.iRealId));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Monsters_left_alone_find_the_player_chase_and_hurt_it()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
+        int max = player.CombatPart.iMaxHp;
+        DomeUnitCore[] firstWave = Monsters().ToArray();
+
+        Simulation.Frames(150);
+
+        Assert.True(player.CombatPart.iCurrHp < max);
+        Assert.All(firstWave, m => Assert.True(Vector3.Distance(m.Position.CurrPosition, player.Position.CurrPosition) < 3f));
+    }
+
+    [Fact]
+    public void Pause_stops_the_fight_clock_and_leave_returns_to_the_hub_out_of_the_stage()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+
+        TapDrawn("Button", "[UI/ui_zhanting_up]", 10);
+        string clock = Simulation.Drawn.Single(d => d.Kind == "Label" && d.Text.StartsWith("00:")).Text;
+        Simulation.Frames(60);
+        Drawn("Label", "游戏暂停");
+        Drawn("Label", clock);
+        TapButton("离开副本");
+        TapButton("确定");
+        Simulation.Frames(90);
+
+        Assert.False(PlayerManager.IsInFuben);
+        Drawn("Button", "[UI/ui_zjm_chuzheng_up]");
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
