@@ -88,4 +88,30 @@ public class CombatTests : Frames
         Drawn("Button", "[UI/ui_zjm_chuzheng_up]");
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void Auto_fight_stays_locked_while_unpaid_and_once_bought_the_players_tree_fights()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+
+        TapDrawn("Texture", "[UI/ui_zd_zidongsuo]", 10);
+        TapDrawn("Button", "[UI/ui_anniulvda_up]", 30);
+        TapButton("确定");
+        Assert.False(PlayerManager.currRecord.canAutoFight);
+        Assert.False(PlayerManager.playerState.IsAiControl);
+
+        GameObject.Find("Control").SendMessage("DeviceCallback", StoreManager.VIP_GIFT + ":pay:ok");
+        Simulation.Frames(10);
+        Assert.True(PlayerManager.currRecord.canAutoFight);
+        TapButton("确定");
+        TapDrawn("Button", "[UI/ui_fbjm_guanbi]", 10);
+
+        TapDrawn("Texture", "[UI/ui_zd_zidongsuo]", 10);
+        Assert.True(PlayerManager.playerState.IsAiControl);
+        DomeUnitCore[] firstWave = Monsters().ToArray();
+        Simulation.Frames(450);
+        Assert.All(firstWave, m => Assert.True(m.IsDead));
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
