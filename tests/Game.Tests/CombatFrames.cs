@@ -13,11 +13,6 @@ public abstract partial class Frames
         Simulation.Frames(frames);
     }
 
-    protected static bool IsDrawn(string kind, string text)
-    {
-        return Simulation.Drawn.Any(d => d.Kind == kind && d.Text == text);
-    }
-
     /// <summary>The living monsters of the stage being fought.</summary>
     protected static List<DomeUnitCore> Monsters()
     {
@@ -28,7 +23,7 @@ public abstract partial class Frames
     /// <summary>Taps the attack button until the label is drawn (or the taps run out).</summary>
     protected static void AttackUntil(string kind, string text, int taps = 60)
     {
-        for (int i = 0; i < taps && !IsDrawn(kind, text); i++)
+        for (int i = 0; i < taps && !Shows(kind, text); i++)
             TapDrawn("Texture", "[UI/ui_zd_gongji]", 15);
     }
 

@@ -8,14 +8,6 @@ public abstract partial class Frames
     /// <summary>The login screen's start button (drawn with the login button's art, no text).</summary>
     protected const string StartButton = "[UI/ui_dljm_beijingtu_up]";
 
-    /// <summary>Taps the middle of what the last frame drew with this art or text, and runs the frames the tap takes.</summary>
-    protected static void TapDrawn(string kind, string text)
-    {
-        Rect r = Simulation.Drawn.Last(d => d.Kind == kind && d.Text == text).Rect;
-        Simulation.Tap(r.x + r.width / 2, r.y + r.height / 2);
-        Simulation.Frames(2);
-    }
-
     /// <summary>Whether the last frame drew this (a label with an outline is drawn more than once).</summary>
     protected static bool Shows(string kind, string text)
     {
