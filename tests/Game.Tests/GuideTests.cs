@@ -139,6 +139,30 @@ public class GiftTipTests : Frames
     }
 
     [Fact]
+    public void Clearing_stage_102_offers_the_pet_gift_and_closing_it_shows_the_result_screen()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        AttackUntil("Label", "挑战成功");
+        TapButton("返回主城");
+        Simulation.Frames(90);
+        TapDrawn("Button", "[UI/ui_zjm_chuzheng_up]", 30);
+        TapDrawn("Button", "[UI/ui_fbjm_go]", 30);         // 1-2, opened by clearing 1-1
+        TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
+        Assert.Equal(102, SceneManager.sceneCore.iBaseId);
+
+        AttackUntil("Texture", "[big_libao_chongwu]", 100);
+        Assert.True(Shows("¥12.00"));
+        Assert.False(Shows("挑战成功"));
+        TapButton("[UI/ui_fbjm_guanbi]");
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GiftGUI));
+        Assert.True(Shows("挑战成功"));
+        Simulation.Pause(true);
+        Assert.Equal("2,1", PlayerPrefs.GetString(RecordId.GIFT_TIP_STATE));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
     public void A_raise_power_tip_shown_after_a_stage_opens_the_result_screen_once_when_closed()
     {
         if (Fresh()) return;
