@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -234,6 +235,119 @@ public class GuideRuleTests : Frames
         Assert.False(Control.myGuideManager.DoGuide(99));
         Assert.False(Control.myGuideManager.IsGuiding);
         Assert.False(Control.IsPause);
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
+
+public class GuideStepTests : Frames
+{
+    [Fact]
+    public void A_move_step_and_an_event_step_each_end_on_the_next_screen_tap_which_goes_through()
+    {
+        if (Fresh()) return;
+        StartAndClearGuideStage();
+        RunFresh(nameof(MoveAndEventSteps));
+    }
+
+    public void MoveAndEventSteps()
+    {
+        EnterHub();
+        MyGuide guide = new MyGuide { iMaxTime = 1 };
+        guide.ComputeSteps("3@1#1#200,610,100,100#680,610,100,100#260,560,220,40#拖到这里|5@0");
+        Assert.True(Control.myGuideManager.DoGuide(guide));
+        Simulation.Frames(2);
+        float handX = Drawn("Texture", "[UI/ui_yindao_shouzhi]").Rect.x;
+        Assert.True(Shows("拖到这里"));
+        Simulation.Frames(2);
+        Assert.True(Drawn("Texture", "[UI/ui_yindao_shouzhi]").Rect.x > handX);
+
+        TapDrawn("Texture", "[UI/ui_zjm_jineng]");
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_SkillGUI));
+        Assert.False(Shows("拖到这里"));
+        Assert.True(Control.myGuideManager.IsGuiding);
+        TapButton("[UI/ui_fbjm_guanbi]");
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_SkillGUI));
+        Assert.False(Control.myGuideManager.IsGuiding);
+        Assert.False(Control.IsPause);
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
+
+public class GuideTriggerTests : Frames
+{
+    private const string Welcome = "欢迎来到江湖！少侠，先来熟悉一下战斗吧。";
+
+    [Fact]
+    public void While_a_guide_runs_no_other_guide_or_gift_starts_and_before_the_guide_stage_is_cleared_nothing_is_saved()
+    {
+        if (Fresh()) return;
+        EnterGuideStageAsNewPlayer();
+        Assert.False(Control.myGuideManager.TriggerGuide(MyGuide.ETrigger.ELevelUp, "2"));
+        Assert.False(MyGiftTipManager.TriggerGift("战斗界面", GiftTip.ETrigger.EFailScene, "101"));
+        Assert.True(Shows(Welcome));
+        PlayGuideStageGuide();
+        Assert.True(Control.myGuideManager.TriggerGuide(MyGuide.ETrigger.ELevelUp, "2"));
+        Simulation.Pause(true);
+        Assert.Equal("", PlayerPrefs.GetString(RecordId.GUIDE_STATE));
+
+        RunFresh(nameof(GuideStageAgain));
+    }
+
+    public void GuideStageAgain()
+    {
+        EnterGuideStageAsNewPlayer();
+        Assert.True(Shows(Welcome));
+    }
+
+    /// <summary>A Resources folder of the test's own with these guide and gift-tip tables.</summary>
+    private static void OwnTables(string guides, string tips)
+    {
+        string own = Path.Combine(Simulation.DataPath, "Resources");
+        foreach (string file in Directory.GetFiles(Simulation.ResourcesPath, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(own, Path.GetRelativePath(Simulation.ResourcesPath, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(file, to);
+        }
+        File.WriteAllText(Path.Combine(own, "Data", "ti_yindao.dat"), guides);
+        File.WriteAllText(Path.Combine(own, "Data", "ti_libao_tankuang.dat"), tips);
+        Simulation.ResourcesPath = own;
+    }
+
+    [Fact]
+    public void Closing_a_screen_starts_its_guide_and_opening_one_offers_its_gift_while_the_gift_is_unbought()
+    {
+        if (Fresh()) return;
+        StartAndClearGuideStage();
+        RunFresh(nameof(CloseAndOpenTriggers));
+    }
+
+    public void CloseAndOpenTriggers()
+    {
+        OwnTables("1\n1\t1@技能越强，战力越高！#290,580,900,120#1190,650,40,40\t3,55\t\t1\n",
+            "1\n1\t1,57\t2#0\t1\t-1\n");
+        EnterHub();
+        TapDrawn("Texture", "[UI/ui_zjm_jineng]");
+        Assert.False(Control.myGuideManager.IsGuiding);
+        TapButton("[UI/ui_fbjm_guanbi]");
+        Assert.True(Shows("技能越强，战力越高！"));
+        TapAt(1000, 590);                       // on the talk, off the hub's buttons
+        Assert.False(Control.myGuideManager.IsGuiding);
+
+        TapDrawn("Texture", "[UI/ui_zjm_shangcheng]");
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_StoreGUI));
+        Assert.True(Shows("[big_libao_vip]"));
+        TapButton("[UI/ui_anniulvda_up]");
+        GameObject.Find("Control").SendMessage("DeviceCallback", "1:pay:ok");
+        Simulation.Frames(2);
+        TapButton("确定");
+        TapButton("[UI/ui_fbjm_guanbi]");
+        TapButton("确定");
+        TapButton("[UI/ui_fbjm_guanbi]");
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_StoreGUI));
+        TapDrawn("Texture", "[UI/ui_zjm_shangcheng]");
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_StoreGUI));
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GiftGUI));
         Assert.Empty(Simulation.Exceptions);
     }
 }
