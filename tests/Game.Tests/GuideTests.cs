@@ -315,7 +315,7 @@ public class GuideTriggerTests : Frames
     }
 
     [Fact]
-    public void Closing_a_screen_starts_its_guide_and_opening_one_offers_its_gift_while_the_gift_is_unbought()
+    public void Closing_a_screen_or_entering_any_stage_starts_its_guide_and_opening_one_offers_its_gift_until_bought()
     {
         if (Fresh()) return;
         StartAndClearGuideStage();
@@ -324,7 +324,8 @@ public class GuideTriggerTests : Frames
 
     public void CloseAndOpenTriggers()
     {
-        OwnTables("1\n1\t1@技能越强，战力越高！#290,580,900,120#1190,650,40,40\t3,55\t\t1\n",
+        OwnTables("2\n1\t1@技能越强，战力越高！#290,580,900,120#1190,650,40,40\t3,55\t\t1\n"
+            + "2\t1@哪一关都有我。#290,580,900,120#1190,650,40,40\t2,55|1,-1\t\t1\n",
             "1\n1\t1,57\t2#0\t1\t-1\n");
         EnterHub();
         TapDrawn("Texture", "[UI/ui_zjm_jineng]");
@@ -348,6 +349,13 @@ public class GuideTriggerTests : Frames
         TapDrawn("Texture", "[UI/ui_zjm_shangcheng]");
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_StoreGUI));
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GiftGUI));
+
+        TapButton("[UI/ui_fbjm_guanbi]");
+        TapDrawn("Button", "[UI/ui_zjm_chuzheng_up]", 30);
+        TapDrawn("Button", "[UI/ui_fbjm_go]", 30);
+        TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
+        Assert.Equal(101, SceneManager.sceneCore.iBaseId);
+        Assert.True(Shows("哪一关都有我。"));           // the last trigger of a guide counts; -1 is any stage
         Assert.Empty(Simulation.Exceptions);
     }
 }
