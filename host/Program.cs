@@ -1,6 +1,7 @@
 // The host's part of what Unity does at start: a GameObject with Control on it, then frames. Each line typed on
-// stdin is a tap "x y" (screen pixels from the top left, optionally followed by text for a text field) or a
-// number of frames to run; after each, what the screen shows is printed. Ends on EOF or when the game quits.
+// stdin is a tap "x y" (screen pixels from the top left, optionally followed by text for a text field), a drag
+// "x0 y0 x1 y1 frames" (one finger from the first point to the second over that many frames) or a number of frames
+// to run; after each, what the screen shows is printed. Ends on EOF or when the game quits.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -17,9 +18,16 @@ internal static class Program
         while (!Simulation.QuitRequested && (line = Console.ReadLine()) != null)
         {
             string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-            float x, y;
+            string[] drag = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            float x, y, x1, y1;
             int n;
-            if (parts.Length >= 2 && float.TryParse(parts[0], out x) && float.TryParse(parts[1], out y))
+            if (drag.Length == 5 && float.TryParse(drag[0], out x) && float.TryParse(drag[1], out y) && float.TryParse(drag[2], out x1)
+                && float.TryParse(drag[3], out y1) && int.TryParse(drag[4], out n))
+            {
+                Simulation.Drag(x, y, x1, y1, n);
+                Run(n + 2);
+            }
+            else if (parts.Length >= 2 && float.TryParse(parts[0], out x) && float.TryParse(parts[1], out y))
             {
                 Simulation.Tap(x, y, parts.Length > 2 ? parts[2] : null);
                 Run(FramesPerStep);

@@ -196,7 +196,11 @@ namespace UnityEngine
         public Vector2 position { get; set; }
     }
 
-    /// <summary>Mouse and touch state made from the queued taps: down on one frame, up on the next.</summary>
+    /// <summary>
+    /// Mouse and touch state made from the queued taps and drags, one finger at a time. A tap: down on one frame, up
+    /// on the next. A drag: down (Began) at its start, then one frame a step along the line (Moved, or Stationary
+    /// when the step does not move), then up (Ended) at its end. GUI controls answer taps only.
+    /// </summary>
     public static class Input
     {
         internal sealed class Tap
@@ -204,23 +208,46 @@ namespace UnityEngine
             public Vector2 pos;
             public string text;
             public bool used;
+            public Vector2 from, to;    // a drag's line
+            public int frames, step;    // a drag's steps (0 for a tap)
+            public TouchPhase phase;
         }
 
         private static readonly Queue<Tap> queue = new Queue<Tap>();
-        private static Tap down, up;
+        private static Tap finger, last;
 
         internal static void QueueTap(float x, float y, string text)
         {
-            queue.Enqueue(new Tap { pos = new Vector2(x, y), text = text });
+            queue.Enqueue(new Tap { from = new Vector2(x, y), text = text });
         }
 
-        private static Tap last;
+        internal static void QueueDrag(float x0, float y0, float x1, float y1, int frames)
+        {
+            queue.Enqueue(new Tap { from = new Vector2(x0, y0), to = new Vector2(x1, y1), frames = Math.Max(1, frames) });
+        }
 
         internal static void BeginFrame()
         {
-            if (down != null) last = down;
-            up = down;
-            down = up == null && queue.Count > 0 ? queue.Dequeue() : null;
+            if (finger != null)
+            {
+                last = finger;
+                if (finger.phase == TouchPhase.Ended) finger = null;
+                else if (finger.step < finger.frames)
+                {
+                    finger.step++;
+                    float t = (float)finger.step / finger.frames;
+                    Vector2 p = new Vector2(finger.from.x + (finger.to.x - finger.from.x) * t, finger.from.y + (finger.to.y - finger.from.y) * t);
+                    finger.phase = (p - finger.pos).sqrMagnitude < 1e-6f ? TouchPhase.Stationary : TouchPhase.Moved;
+                    finger.pos = p;
+                }
+                else finger.phase = TouchPhase.Ended;
+            }
+            if (finger == null && queue.Count > 0)
+            {
+                finger = queue.Dequeue();
+                finger.pos = finger.from;
+                finger.phase = TouchPhase.Began;
+            }
         }
 
         internal static void EndFrame() { }
@@ -228,42 +255,40 @@ namespace UnityEngine
         internal static void Reset()
         {
             queue.Clear();
-            down = up = last = null;
+            finger = last = null;
         }
 
         /// <summary>The tap of this frame, when it falls inside the screen rect and no other control took it.</summary>
         internal static Tap TakeTap(Rect screen)
         {
-            if (down == null || down.used || !screen.Contains(down.pos)) return null;
-            down.used = true;
-            return down;
+            if (finger == null || finger.phase != TouchPhase.Began || finger.frames > 0 || finger.used || !screen.Contains(finger.pos)) return null;
+            finger.used = true;
+            return finger;
         }
 
-        public static bool GetMouseButtonDown(int button) { return button == 0 && down != null; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && finger != null && finger.phase == TouchPhase.Began; }
 
-        /// <summary>Held: the tap's down frame (a tap is released on the next frame).</summary>
-        public static bool GetMouseButton(int button) { return button == 0 && down != null; }
+        /// <summary>Held: from the down frame until the up frame (a tap is released on the next frame).</summary>
+        public static bool GetMouseButton(int button) { return button == 0 && finger != null && finger.phase != TouchPhase.Ended; }
 
-        public static bool GetMouseButtonUp(int button) { return button == 0 && up != null; }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && finger != null && finger.phase == TouchPhase.Ended; }
 
-        /// <summary>Where the last tap was, in screen pixels from the bottom left, as Unity gives it.</summary>
+        /// <summary>Where the finger is (or last was), in screen pixels from the bottom left, as Unity gives it.</summary>
         public static Vector3 mousePosition
         {
             get
             {
-                Tap t = down ?? up ?? last;
+                Tap t = finger ?? last;
                 return t == null ? Vector3.zero : new Vector3(t.pos.x, Screen.height - t.pos.y, 0f);
             }
         }
 
-        /// <summary>A tap is one finger: Began on its down frame, Ended on the next.</summary>
-        public static int touchCount { get { return down != null || up != null ? 1 : 0; } }
+        public static int touchCount { get { return finger != null ? 1 : 0; } }
 
         public static Touch GetTouch(int index)
         {
             if (index != 0 || touchCount == 0) throw new ArgumentOutOfRangeException("index");
-            Tap t = down ?? up;
-            return new Touch { fingerId = 0, phase = down != null ? TouchPhase.Began : TouchPhase.Ended, position = new Vector2(t.pos.x, Screen.height - t.pos.y) };
+            return new Touch { fingerId = 0, phase = finger.phase, position = new Vector2(finger.pos.x, Screen.height - finger.pos.y) };
         }
 
         public static bool GetKeyDown(KeyCode key) { return false; }

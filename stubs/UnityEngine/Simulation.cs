@@ -74,6 +74,12 @@ namespace UnityEngine
         /// <summary>Queues a tap at screen pixels (x, y from the top left); text is what a text field tapped there receives.</summary>
         public static void Tap(float x, float y, string text = null) { Input.QueueTap(x, y, text); }
 
+        /// <summary>
+        /// Queues a drag of one finger from (x0, y0) to (x1, y1) in screen pixels: down at the start, one step a frame
+        /// for the given frames, up at the end on the frame after.
+        /// </summary>
+        public static void Drag(float x0, float y0, float x1, float y1, int frames) { Input.QueueDrag(x0, y0, x1, y1, frames); }
+
         /// <summary>Runs one frame: Start, FixedUpdate, Update, coroutines, LateUpdate, OnGUI.</summary>
         public static void Frame()
         {

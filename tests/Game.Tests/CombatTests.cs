@@ -114,4 +114,23 @@ public class CombatTests : Frames
         Assert.All(firstWave, m => Assert.True(m.IsDead));
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void Dragging_the_joystick_walks_the_player_that_way_and_letting_go_stops_it()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
+        Vector3 start = player.Position.CurrPosition;
+        Vector3 right = Control.sceneManager.mainCameraScript.transform.TransformDirection(Vector3.right);
+
+        Simulation.Drag(150, 550, 350, 550, 30);
+        Simulation.Frames(32);
+        Vector3 walked = player.Position.CurrPosition - start;
+        Simulation.Frames(30);
+
+        Assert.True(Vector3.Dot(walked, right) > 4f);
+        Assert.True(Vector3.Distance(player.Position.CurrPosition, start + walked) < 0.5f);
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
