@@ -1,0 +1,69 @@
+using System.Linq;
+using ComponentEngine;
+using UnityEngine;
+using Xunit;
+
+public class CombatJobTests : Frames
+{
+    private static int MonstersHp()
+    {
+        return Monsters().Sum(m => m.CombatPart.iCurrHp);
+    }
+
+    [Fact]
+    public void Skill_buttons_chain_the_attack_combo_cast_a_bullet_skill_and_hold_it_while_it_cools()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
+        Simulation.Frames(60);
+
+        System.Collections.Generic.List<string> combo = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < 3; i++)
+        {
+            TapDrawn("Texture", "[UI/ui_zd_gongji]", 0);
+            for (int f = 0; f < 12; f++)
+            {
+                Simulation.Frame();
+                if (!combo.Contains(player.Action.current_animation)) combo.Add(player.Action.current_animation);
+            }
+        }
+        Simulation.Frames(30);
+        Assert.Equal(new[] { "gongji1", "gongji2", "gongji3" }, combo);
+
+        int before = MonstersHp();
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 30);
+        Assert.True(MonstersHp() < before);
+        SkillItem[] items = PlayerManager.CurrQuickSkillItems;
+        Control.fightGUI.GetSkillSurColdTime(ref items);
+        Assert.Equal(5f, items[1].fColdTime);
+
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
+        Assert.Equal(ActorStatus.Free, player.Action.current_status);
+        Simulation.Frames(120);
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
+        Assert.Equal(ActorStatus.PlayAction, player.Action.current_status);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_hit_takes_the_formula_damage_off_the_monster_and_floats_it_and_the_charge_pushes_monsters_back()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        Simulation.Frames(60);
+        TapDrawn("Texture", "[UI/ui_zd_gongji]", 8);
+        DomeUnitCore monster = Monsters().Single(m => m.CombatPart.iCurrHp < 800);
+
+        // attack 310 × (1 − (defence 30 − armour break 25) / (defence need 500 + 30)) = 307, no crit
+        Assert.Equal(800 - 307, monster.CombatPart.iCurrHp);
+        Assert.Equal(new[] { "[UI/Number/ui_shuzi2_3]", "[UI/Number/ui_shuzi2_0]", "[UI/Number/ui_shuzi2_7]" },
+            Simulation.Drawn.Where(d => d.Text.StartsWith("[UI/Number/ui_shuzi2_")).Select(d => d.Text));
+
+        Simulation.Frames(20);
+        Vector3 spot = monster.Position.CurrPosition;
+        TapDrawn("Texture", "[icon_jn_chongfengzhan]", 30);
+        Assert.True(Vector3.Distance(monster.Position.CurrPosition, spot) > 3f);
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
