@@ -66,4 +66,42 @@ public class CombatJobTests : Frames
         Assert.True(Vector3.Distance(monster.Position.CurrPosition, spot) > 3f);
         Assert.Empty(Simulation.Exceptions);
     }
+
+    private static void FramesUntil(string text, int limit = 6000)
+    {
+        for (int i = 0; i < limit && !Shows(text); i++) Simulation.Frame();
+    }
+
+    [Fact]
+    public void A_fallen_player_relives_for_the_stages_ingots_or_gives_up_to_the_fail_screen()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        PlayerManager.currRecord.Ingot = 15;
+        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
+
+        FramesUntil("你已阵亡");
+        Assert.True(player.IsDead);
+        Drawn("Label", "<color=green>10</color>");
+        TapButton("复  活");
+        Simulation.Frames(10);
+        Assert.Equal(5, PlayerManager.currRecord.Ingot);
+        Assert.False(player.IsDead);
+        Assert.Equal(player.CombatPart.iMaxHp, player.CombatPart.iCurrHp);
+
+        FramesUntil("你已阵亡");
+        TapButton("复  活");
+        Drawn("Label", "需求元宝不足,自动前往购买!");
+        Assert.True(player.IsDead);
+        Assert.Equal(5, PlayerManager.currRecord.Ingot);
+        Simulation.Frames(90);
+        Drawn("Label", "商  城");
+
+        TapDrawn("Button", "[UI/ui_fbjm_guanbi]", 10);
+        TapButton("放  弃");
+        Simulation.Frames(60);
+        TapDrawn("Button", "[UI/ui_fbjm_guanbi]", 30);
+        Drawn("Label", "挑战失败");
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
