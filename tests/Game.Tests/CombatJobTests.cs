@@ -104,4 +104,40 @@ public class CombatJobTests : Frames
         Drawn("Label", "挑战失败");
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void Restart_from_the_pause_screen_fights_the_stage_again_from_its_first_wave()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        AttackUntil("Label", "波数2/2");
+
+        TapDrawn("Button", "[UI/ui_zhanting_up]", 10);
+        TapButton("重新开始");
+        TapButton("确定");
+        Simulation.Frames(120);
+
+        Assert.True(PlayerManager.IsInFuben);
+        Drawn("Label", "波数1/2");
+        Assert.Equal(new[] { 800, 800 }, Monsters().Select(m => m.CombatPart.iCurrHp));
+        Assert.Equal(DomeSceneCore.Instance.LocalPlayerUnit.CombatPart.iMaxHp, DomeSceneCore.Instance.LocalPlayerUnit.CombatPart.iCurrHp);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Stage_1_1_counts_its_three_stars_clear_time_and_hurts_to_the_result_screen()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        Simulation.Frames(60);
+        Assert.Contains(Simulation.Drawn, d => d.Text.StartsWith("受到攻击不超过20次 (") && d.Text != "受到攻击不超过20次 (0/20)");
+
+        AttackUntil("Label", "挑战成功");
+
+        Drawn("Label", "通关副本  (已完成)");
+        Drawn("Label", "120秒内通关  (已完成)");
+        Drawn("Label", "受到攻击不超过20次  (已完成)");
+        Assert.Equal(3, ChooseFubenGUI.GetSceneApp(101));
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
