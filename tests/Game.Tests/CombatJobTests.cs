@@ -140,4 +140,17 @@ public class CombatJobTests : Frames
         Assert.Equal(3, ChooseFubenGUI.GetSceneApp(101));
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void The_hub_shows_the_players_model_loaded_through_its_model_view()
+    {
+        if (Fresh()) return;
+        ClearGuideStage();
+        TapButton("返回主城");
+        Simulation.Frames(90);
+
+        // The view draws its render texture only once ModelViewSync has handed MainGUI.SetModel the model.
+        Drawn("Texture", "[RenderTexture]");
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
