@@ -1,0 +1,156 @@
+using System.Linq;
+using ComponentEngine;
+using UnityEngine;
+using Xunit;
+
+public class CombatJobTests : Frames
+{
+    private static int MonstersHp()
+    {
+        return Monsters().Sum(m => m.CombatPart.iCurrHp);
+    }
+
+    [Fact]
+    public void Skill_buttons_chain_the_attack_combo_cast_a_bullet_skill_and_hold_it_while_it_cools()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
+        Simulation.Frames(60);
+
+        System.Collections.Generic.List<string> combo = new System.Collections.Generic.List<string>();
+        for (int i = 0; i < 3; i++)
+        {
+            TapDrawn("Texture", "[UI/ui_zd_gongji]", 0);
+            for (int f = 0; f < 12; f++)
+            {
+                Simulation.Frame();
+                if (!combo.Contains(player.Action.current_animation)) combo.Add(player.Action.current_animation);
+            }
+        }
+        Simulation.Frames(30);
+        Assert.Equal(new[] { "gongji1", "gongji2", "gongji3" }, combo);
+
+        int before = MonstersHp();
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 30);
+        Assert.True(MonstersHp() < before);
+        SkillItem[] items = PlayerManager.CurrQuickSkillItems;
+        Control.fightGUI.GetSkillSurColdTime(ref items);
+        Assert.Equal(5f, items[1].fColdTime);
+
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
+        Assert.Equal(ActorStatus.Free, player.Action.current_status);
+        Simulation.Frames(120);
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
+        Assert.Equal(ActorStatus.PlayAction, player.Action.current_status);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_hit_takes_the_formula_damage_off_the_monster_and_floats_it_and_the_charge_pushes_monsters_back()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        Simulation.Frames(60);
+        TapDrawn("Texture", "[UI/ui_zd_gongji]", 8);
+        DomeUnitCore monster = Monsters().Single(m => m.CombatPart.iCurrHp < 800);
+
+        // attack 310 × (1 − (defence 30 − armour break 25) / (defence need 500 + 30)) = 307, no crit
+        Assert.Equal(800 - 307, monster.CombatPart.iCurrHp);
+        Assert.Equal(new[] { "[UI/Number/ui_shuzi2_3]", "[UI/Number/ui_shuzi2_0]", "[UI/Number/ui_shuzi2_7]" },
+            Simulation.Drawn.Where(d => d.Text.StartsWith("[UI/Number/ui_shuzi2_")).Select(d => d.Text));
+
+        Simulation.Frames(20);
+        Vector3 spot = monster.Position.CurrPosition;
+        TapDrawn("Texture", "[icon_jn_chongfengzhan]", 30);
+        Assert.True(Vector3.Distance(monster.Position.CurrPosition, spot) > 3f);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    private static void FramesUntil(string text, int limit = 6000)
+    {
+        for (int i = 0; i < limit && !Shows(text); i++) Simulation.Frame();
+    }
+
+    [Fact]
+    public void A_fallen_player_relives_for_the_stages_ingots_or_gives_up_to_the_fail_screen()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        PlayerManager.currRecord.Ingot = 15;
+        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
+
+        FramesUntil("你已阵亡");
+        Assert.True(player.IsDead);
+        Drawn("Label", "<color=green>10</color>");
+        TapButton("复  活");
+        Simulation.Frames(10);
+        Assert.Equal(5, PlayerManager.currRecord.Ingot);
+        Assert.False(player.IsDead);
+        Assert.Equal(player.CombatPart.iMaxHp, player.CombatPart.iCurrHp);
+
+        FramesUntil("你已阵亡");
+        TapButton("复  活");
+        Drawn("Label", "需求元宝不足,自动前往购买!");
+        Assert.True(player.IsDead);
+        Assert.Equal(5, PlayerManager.currRecord.Ingot);
+        Simulation.Frames(90);
+        Drawn("Label", "商  城");
+
+        TapDrawn("Button", "[UI/ui_fbjm_guanbi]", 10);
+        TapButton("放  弃");
+        Simulation.Frames(60);
+        TapDrawn("Button", "[UI/ui_fbjm_guanbi]", 30);
+        Drawn("Label", "挑战失败");
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Restart_from_the_pause_screen_fights_the_stage_again_from_its_first_wave()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        AttackUntil("Label", "波数2/2");
+
+        TapDrawn("Button", "[UI/ui_zhanting_up]", 10);
+        TapButton("重新开始");
+        TapButton("确定");
+        Simulation.Frames(120);
+
+        Assert.True(PlayerManager.IsInFuben);
+        Drawn("Label", "波数1/2");
+        Assert.Equal(new[] { 800, 800 }, Monsters().Select(m => m.CombatPart.iCurrHp));
+        Assert.Equal(DomeSceneCore.Instance.LocalPlayerUnit.CombatPart.iMaxHp, DomeSceneCore.Instance.LocalPlayerUnit.CombatPart.iCurrHp);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Stage_1_1_counts_its_three_stars_clear_time_and_hurts_to_the_result_screen()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        Simulation.Frames(60);
+        Assert.Contains(Simulation.Drawn, d => d.Text.StartsWith("受到攻击不超过20次 (") && d.Text != "受到攻击不超过20次 (0/20)");
+
+        AttackUntil("Label", "挑战成功");
+
+        Drawn("Label", "通关副本  (已完成)");
+        Drawn("Label", "120秒内通关  (已完成)");
+        Drawn("Label", "受到攻击不超过20次  (已完成)");
+        Assert.Equal(3, ChooseFubenGUI.GetSceneApp(101));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void The_hub_shows_the_players_model_loaded_through_its_model_view()
+    {
+        if (Fresh()) return;
+        ClearGuideStage();
+        TapButton("返回主城");
+        Simulation.Frames(90);
+
+        // The view draws its render texture only once ModelViewSync has handed MainGUI.SetModel the model.
+        Drawn("Texture", "[RenderTexture]");
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
