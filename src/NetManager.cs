@@ -455,6 +455,7 @@ public class NetManager
 		}
 		currKey = key;
 		isReq = true;
+		Control.guiManager.OpenGUI(new WaitForReqGUI(2, null));
 		processThread = new Thread(ExchangeSncodeA);
 		processThread.Start();
 	}
@@ -466,8 +467,6 @@ public class NetManager
 				+ ",\"playerid\":\"" + Config.DEVICE_ID
 				+ "\",\"empty_bags\":\"" + 20000
 				+ "\"}";
-		
-		Control.guiManager.OpenGUI(new WaitForReqGUI(2, null));
 		
 		string result = GetResponseData(JSONData, EXCHANGE_URL);
 

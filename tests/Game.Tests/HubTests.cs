@@ -177,8 +177,11 @@ public class SettingsTests : Frames
             Simulation.Frames(70);
 
             TypeCode("VIP888");
+            System.Threading.Thread.Sleep(300);             // 应答在下一帧之前到达
             FramesUntil(() => Shows("Label", "无效兑换码"));
             Assert.True(Shows("Label", "无效兑换码"));
+            Simulation.Frames(2);
+            Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_WaitForReqGUI));
             lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("use_sncode/") && r.Contains("\"sncode\":\"VIP888\""));
             lock (server.Requests) Assert.Single(server.Requests, r => r.StartsWith("use_sncode/"));
         }

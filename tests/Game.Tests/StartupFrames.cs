@@ -40,3 +40,25 @@ public abstract partial class Frames
         TapButton(StartButton);
     }
 }
+
+public abstract partial class Frames
+{
+    /// <summary>The record's keys as saved, with coins and ingot unmasked (the mask is new at each start).</summary>
+    protected static System.Collections.Generic.Dictionary<string, string> SavedRecord()
+    {
+        string[] masked = { RecordId.PLAYER_CURR_COINS, RecordId.PLAYER_CURR_INGOT, RecordId.PLAYER_MONEY_RANDOM, RecordId.LAST_EXIT_TIME };
+        var saved = typeof(RecordId).GetFields().Select(f => (string)f.GetValue(null)).Where(k => !masked.Contains(k))
+            .ToDictionary(k => k, k => PlayerPrefs.GetString(k));
+        saved["coins"] = SavedMoney(RecordId.PLAYER_CURR_COINS).ToString();
+        saved["ingot"] = SavedMoney(RecordId.PLAYER_CURR_INGOT).ToString();
+        return saved;
+    }
+
+    /// <summary>Attacks until the last frame drew the result screen's coin award, and answers it.</summary>
+    protected static int ClearStageForCoins()
+    {
+        AttackUntil("Label", "挑战成功", 200);
+        int coin = Simulation.Drawn.FindLastIndex(d => d.Text == "[UI/ui_zjm_tongqian]");
+        return int.Parse(Simulation.Drawn[coin + 1].Text);
+    }
+}

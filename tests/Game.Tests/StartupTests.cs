@@ -153,3 +153,114 @@ public class StartupTests : Frames
         Assert.Empty(Simulation.Exceptions);
     }
 }
+
+public class RecordTests : Frames
+{
+    [Fact]
+    public void Going_to_the_background_in_a_stage_opens_one_pause_screen_and_saves_the_record()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        Assert.DoesNotContain("4,1", PlayerPrefs.GetString(RecordId.GUIDE_STATE));
+
+        Simulation.Pause(true);
+        Simulation.Pause(true);
+        Simulation.Frames(2);
+        string clock = Simulation.Drawn.Single(d => d.Kind == "Label" && d.Text.StartsWith("00:")).Text;
+        Simulation.Frames(60);
+        Drawn("Label", "游戏暂停");
+        Drawn("Label", clock);
+        Assert.Contains("3,1|4,1", PlayerPrefs.GetString(RecordId.GUIDE_STATE));
+
+        Simulation.Pause(false);
+        TapButton("继续游戏");
+        Assert.False(Control.IsPause);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Every_systems_state_is_read_back_after_a_restart()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        var before = SavedRecord();
+        OpenStore();
+        TapButton("碎  片");
+        BuyInStore("狐狸碎片");
+        Simulation.Frames(60);
+        BackToHub();
+        OpenPets();
+        TapLabel("获  得");
+        Simulation.Frames(30);
+        BackToHub();
+        OpenSkills();
+        TapLabel("升   级");
+        Simulation.Frames(70);
+        BackToHub();
+        OpenDig();
+        TapButton("免费");
+        Simulation.Frames(70);
+        BackToHub();
+        OpenAwards();
+        TapLabel("领  取");
+        Simulation.Frames(70);
+        TapDrawn("Button", "[UI/ui_hdjm_renwu_up]");
+        TapDrawn("Button", "领  取", 70);
+        TapDrawn("Button", "[UI/ui_hdjm_chengjiu_up]");
+        TapDrawn("Button", "领  取", 70);
+        BackToHub();
+        TapDrawn("Texture", "[UI/ui_zjm_zhanpao]");
+        TapDrawn("Texture", "[UI/ui_szjm_shengji_up]");
+        TapLabel("升   级");
+        Simulation.Frames(70);
+        BackToHub();
+        Simulation.Pause(true);
+
+        var after = SavedRecord();
+        string[] systems = { RecordId.PROPS_STATE, RecordId.FASHION_STATE, RecordId.PET_STATE, RecordId.SKILL_STATE, RecordId.STORE_STATE,
+            RecordId.ONE_DIG_TIME, RecordId.DAY_MISSION_STATE, RecordId.ACHIEVEMENT_STATE, RecordId.LOGIN_DAY, "coins", "ingot" };
+        Assert.All(systems, k => Assert.NotEqual(before[k], after[k]));
+        Assert.Contains("1,1", after[RecordId.GUIDE_STATE]);
+        RunFresh(nameof(EveryStateIsReadBack));
+    }
+
+    /// <summary>After a restart: the record written from what the game read back is the record it read.</summary>
+    public void EveryStateIsReadBack()
+    {
+        var saved = SavedRecord();
+        EnterHub();
+        foreach (var f in typeof(RecordId).GetFields())
+            if ((string)f.GetValue(null) != RecordId.IS_EXIST_RECORD) PlayerPrefs.SetString((string)f.GetValue(null), "");
+        Simulation.Pause(true);
+        Assert.Equal(saved, SavedRecord());
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Coins_from_the_loading_box_join_that_stages_award_only_and_pickups_show_their_banner()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        int box = 0;
+        for (int load = 0; load < 2; load++)            // 重新开始：再次载入，宝箱重新计数
+        {
+            TapDrawn("Button", "[UI/ui_zhanting_up]", 10);
+            TapButton("重新开始");
+            TapButton("确定");
+            TapDrawn("Texture", "[UI/ui_jiazai_baoxiang]", 1);
+            box = int.Parse(Simulation.Drawn.Last(d => d.Kind == "Label" && d.Text.StartsWith("+")).Text.Substring(1));
+            Assert.InRange(box, 1, 9);
+            Simulation.Frames(120);
+        }
+
+        for (int i = 0; i < 60 && !Shows("Label", "<color=#ffd933>获得　</color><color=#33e633>铜钱 x50</color>"); i++)
+            TapDrawn("Texture", "[UI/ui_zd_gongji]", 10);
+        Assert.True(Shows("Label", "<color=#ffd933>获得　</color><color=#33e633>铜钱 x50</color>"));
+        int coins = PlayerManager.currRecord.Coins;
+        int award = ClearStageForCoins();
+        int drops = Control.sceneManager.DropProps.Where(p => p.iTempleteId == 2).Sum(p => p.iCurrStack);
+        Assert.Equal(800 + 1500 + drops + box, award);           // 通关奖励 + 首次三星 + 掉落 + 本次宝箱
+        Assert.Equal(coins + award, PlayerManager.currRecord.Coins);
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
