@@ -100,7 +100,11 @@ public class GUIManager : MonoBehaviour
         {
             if (guiList.Contains(gui))
             {
+                // 没有焦点的界面不响应点击，点击留给上层界面
+                GuiData gdata = gui.GetGUIData();
+                GUI.enabled = gdata == null || gdata.isFocus;
                 gui.Draw();
+                GUI.enabled = true;
             }
         }
         GetPropsTipsGUI.Instance.Draw();

@@ -189,7 +189,7 @@ public class EconomyTests : Frames
     }
 
     [Fact]
-    public void Where_to_get_a_missing_star_stone_opens_its_sources()
+    public void Where_to_get_a_missing_star_stone_opens_its_sources_and_a_source_opens_its_screen()
     {
         if (Fresh()) return;
         PlayGuideToHub();
@@ -197,6 +197,9 @@ public class EconomyTests : Frames
         TapLabel("获取材料");
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_OrigionGUI));
         Assert.True(Shows("挖宝获得"));
+        TapLabel("挖宝");
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_DigGUI));
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_OrigionGUI));
         Assert.Empty(Simulation.Exceptions);
     }
 
