@@ -166,6 +166,7 @@ public class OrigionGUI : IGUI, IPropModify
                 guiRes.rects[11],
                 guiRes.rects[10],
                 guiRes.rects[8]);
+            if (gdata == null) return;  //前往后界面已关闭
             DrawStoreList();
         }
         else
