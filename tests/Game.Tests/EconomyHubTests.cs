@@ -50,4 +50,49 @@ public class EconomyHubTests : Frames
         Assert.Contains("3,1", PlayerPrefs.GetString(RecordId.STORE_STATE));
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void A_costume_is_unlocked_for_fragments_or_ingot_equipped_starred_and_levelled_up_and_saved()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        foreach (string name in new[] { "时装碎片", "升星石" })
+        {
+            OpenStore();
+            TapButton("碎  片");
+            BuyInStore(name);
+            Simulation.Frames(60);
+            BackToHub();
+        }
+        int ingot = PlayerManager.currRecord.Ingot;
+        int stones = PropsManager.GetPropsCount(1001);
+        OpenWeapons();
+        TapAt(650, 180);                    // 青锋剑
+        TapLabel("解   锁");
+        Assert.Equal(0, PropsManager.GetPropsCount(1007));
+        TapLabel("装  备");
+        Assert.True(Shows("已装备"));
+        TapLabel("升   星");
+        Assert.Equal(0, PropsManager.GetPropsCount(1002));
+        Assert.True(Shows("升星成功"));
+        Simulation.Frames(60);
+        TapAt(1115, 292);                   // 升级页
+        TapLabel("升   级");
+        Assert.True(Shows("Lv.2"));
+        Assert.Equal(stones - 2, PropsManager.GetPropsCount(1001));
+        Simulation.Frames(60);
+        BackToHub();
+
+        TapAt(610, 660);                    // 战袍
+        TapAt(650, 180);                    // 青云衫
+        TapLabel("立即解锁");
+        Assert.Equal(ingot - 100, PlayerManager.currRecord.Ingot);
+        Assert.True(Shows("装  备"));
+        Simulation.Pause(true);
+        string state = PlayerPrefs.GetString(RecordId.FASHION_STATE);
+        Assert.Contains("2,2,2,2,1", state);
+        Assert.Contains("2,1,1,1,0", state);
+        Assert.Contains("0,2,1,1,0", state);
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
