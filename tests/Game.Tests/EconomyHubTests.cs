@@ -3,6 +3,30 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
+public abstract partial class Frames
+{
+    /// <summary>From the hub: fight button, stage 1-1's go button (the guide points at it), enter, fight to the result screen.</summary>
+    protected static void ClearStage101FromHub()
+    {
+        TapAt(1170, 610);                   // 出征
+        TapAt(640, 640);                    // 引导提示
+        TapAt(910, 235);                    // 1-1
+        TapAt(640, 598);                    // 进入
+        Simulation.Frames(60);
+        FightToResult();
+    }
+
+    /// <summary>Attacks (and follows a guide's prompt) until the stage's result screen shows.</summary>
+    protected static void FightToResult()
+    {
+        for (int i = 0; i < 600 && !Shows("返回主城"); i++)
+        {
+            if (Control.myGuideManager.IsGuiding) TapAt(640, 640);
+            Attack(1);
+        }
+    }
+}
+
 public class EconomyHubTests : Frames
 {
     /// <summary>The device answers the last real-money buy as paid (only a test may).</summary>
@@ -93,6 +117,53 @@ public class EconomyHubTests : Frames
         Assert.Contains("2,2,2,2,1", state);
         Assert.Contains("2,1,1,1,0", state);
         Assert.Contains("0,2,1,1,0", state);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_stage_is_chosen_entered_and_cleared_its_rewards_granted_and_the_next_stage_opened()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int coins = PlayerManager.currRecord.Coins;
+        TapAt(1170, 610);
+        Assert.True(Shows("第一章 山林匪患"));
+        Assert.True(Shows("尚未开启"));                   // 1-2 锁住
+        TapAt(640, 640);
+        TapAt(910, 235);
+        Assert.True(Shows("首次三星通关奖励"));           // 关卡信息
+        TapAt(640, 598);
+        Simulation.Frames(60);
+        Assert.True(Shows("波数1/2"));
+        FightToResult();
+
+        Assert.True(Shows("挑战成功"));
+        Assert.Equal(coins + 2550, PlayerManager.currRecord.Coins);   // 通关 800 + 首次三星 1500 + 掉落
+        Assert.Contains("101,3|102,0", PlayerPrefs.GetString(RecordId.SCENE_STATE));
+        TapButton("返回主城");
+        Simulation.Frames(30);
+        TapAt(1170, 610);
+        Assert.False(Shows("尚未开启"));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Experience_from_a_stage_levels_the_player_up_and_the_attribute_screen_shows_level_and_power()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int score = PlayerManager.TotalScore;
+        ClearStage101FromHub();
+        TapButton("返回主城");
+        Simulation.Frames(30);
+
+        Assert.Equal(3, PlayerManager.player.Level);
+        Assert.True(PlayerManager.TotalScore > score);
+        Assert.StartsWith("1,3,", PlayerPrefs.GetString(RecordId.PLAYER_ATTR_DATA));
+        Control.guiManager.OpenGUIById(GUIDef.GUI_PlayerAttrGUI, null, "主界面");
+        Simulation.Frames(2);
+        Assert.True(Shows("Lv.3"));
+        Assert.True(Shows(PlayerManager.TotalScore.ToString()));
         Assert.Empty(Simulation.Exceptions);
     }
 }
