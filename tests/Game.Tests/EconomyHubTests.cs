@@ -166,4 +166,60 @@ public class EconomyHubTests : Frames
         Assert.True(Shows(PlayerManager.TotalScore.ToString()));
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void Missions_fed_by_a_level_up_and_a_cleared_stage_are_claimed_and_the_daily_one_resets_the_next_day()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        ClearStage101FromHub();
+        TapButton("返回主城");
+        Simulation.Frames(30);
+        int books = PropsManager.GetPropsCount(1003);
+        int coins = PlayerManager.currRecord.Coins;
+        OpenAwards();
+        TapAt(480, 135);                    // 每日任务
+        Assert.True(Shows("角色提升1级"));
+        TapAt(1015, 570);                   // 角色成长：领取
+        Assert.Equal(books + 2, PropsManager.GetPropsCount(1003));
+        Assert.Equal("已领取", Simulation.Drawn.Last(d => d.Kind == "Button" && d.Rect.y == 540).Text);
+
+        TapAt(690, 135);                    // 成就
+        Assert.True(Shows("<color=green>3</color>/3"));    // 角色达到3级
+        TapAt(1015, 420);                   // 闯关先锋：通关山林小道
+        Assert.Equal(coins + 3000, PlayerManager.currRecord.Coins);
+        Assert.True(Shows("通关山贼营寨"));
+        Simulation.Pause(true);
+        Assert.Contains("3,2,1", PlayerPrefs.GetString(RecordId.DAY_MISSION_STATE));
+        Assert.Empty(Simulation.Exceptions);
+
+        RunFresh(nameof(DailyMissionOfToday));
+        PlayerPrefs.SetString(RecordId.LAST_EXIT_TIME, DateTime.Now.AddDays(-1).ToString());
+        PlayerPrefs.Save();
+        RunFresh(nameof(DailyMissionOfTheNextDay));
+    }
+
+    static void OpenDailyMissionsAfterRestart()
+    {
+        StartBehindCheck();
+        Simulation.Frames(60);
+        TapAt(640, 550);                    // 开始游戏
+        Simulation.Frames(30);
+        OpenAwards();
+        TapAt(480, 135);
+    }
+
+    public void DailyMissionOfToday()
+    {
+        OpenDailyMissionsAfterRestart();
+        Assert.Equal("已领取", Simulation.Drawn.Last(d => d.Kind == "Button" && d.Rect.y == 540).Text);
+    }
+
+    public void DailyMissionOfTheNextDay()
+    {
+        OpenDailyMissionsAfterRestart();
+        Assert.Equal("未能领取", Simulation.Drawn.Last(d => d.Kind == "Button" && d.Rect.y == 540).Text);
+        Assert.True(Shows("<color=red>0</color>/1"));
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
