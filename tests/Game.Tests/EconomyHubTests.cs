@@ -222,4 +222,38 @@ public class EconomyHubTests : Frames
         Assert.True(Shows("<color=red>0</color>/1"));
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void A_skill_learnt_from_a_mission_award_is_upgraded_to_its_max_level()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenSkills();
+        TapAt(790, 180);                    // 旋风斩
+        Assert.True(Shows("使用道具「秘籍·旋风斩」习得"));
+        BackToHub();
+        ClearStage101FromHub();
+        TapButton("返回主城");
+        Simulation.Frames(30);
+        OpenAwards();
+        TapAt(690, 135);
+        TapAt(1015, 420);                   // 闯关先锋的奖励含秘籍·旋风斩
+        Simulation.Frames(60);
+        BackToHub();
+
+        int books = PropsManager.GetPropsCount(1003);
+        OpenSkills();
+        TapAt(790, 180);
+        Assert.False(Shows("使用道具「秘籍·旋风斩」习得"));
+        TapLabel("升   级");
+        Simulation.Frames(60);
+        TapLabel("升   级");
+        Simulation.Frames(60);
+        Assert.True(Shows("已满级"));
+        Assert.True(Shows("Lv.3"));
+        Assert.Equal(books - 6, PropsManager.GetPropsCount(1003));
+        Simulation.Pause(true);
+        Assert.Contains("104,1,3", PlayerPrefs.GetString(RecordId.SKILL_STATE));
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
