@@ -131,6 +131,7 @@ public class OneDigAwardGUI : IGUI
                 if (GUI.Button(guiRes.rects[12], string.Empty, CommonStyle.bigGreenSquareBtnStyle))
                 {
                     GUIEvent(2);
+                    if (gdata == null) return;  //挖十次后界面已关闭
                 }
                 GUI.DrawTexture(guiRes.rects[14], guiRes.images[13]);
                 GUI.Label(guiRes.rects[16], DigManager.iTenDigPrice.ToString(), CommonText.str30rightStyles[0]);

@@ -256,4 +256,32 @@ public class EconomyHubTests : Frames
         Assert.Contains("104,1,3", PlayerPrefs.GetString(RecordId.SKILL_STATE));
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void After_the_free_dig_a_dig_costs_ingot_ten_digs_list_ten_goods_and_a_dig_short_of_ingot_is_refused()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        OpenDig();
+        TapButton("免费");
+        Simulation.Frames(60);
+        int ingot = PlayerManager.currRecord.Ingot;
+        TapAt(440, 525);                    // 挖宝一次
+        Assert.Equal(ingot - 20, PlayerManager.currRecord.Ingot);
+        Assert.Equal(2, PlayerPrefs.GetInt(RecordId.ONE_DIG_TIME));
+        Simulation.Frames(60);
+        TapAt(840, 525);                    // 挖宝十次
+        Assert.True(Shows("恭喜,获得物品"));
+        Assert.Equal(10, Simulation.Drawn.Last(d => d.Kind == "Label" && d.Text.Contains("X")).Text.Split('\n').Length);
+        Assert.Equal(ingot - 200, PlayerManager.currRecord.Ingot);
+        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.TEN_DIG_TIME));
+
+        BackToHub();
+        OpenDig();
+        TapAt(440, 525);
+        Assert.True(Shows("需求元宝不足,自动前往购买!"));
+        Assert.Equal(ingot - 200, PlayerManager.currRecord.Ingot);
+        Assert.Equal(2, PlayerPrefs.GetInt(RecordId.ONE_DIG_TIME));
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
