@@ -470,6 +470,7 @@ public class ActivityMainGUI : IGUI, IPropModify
         if (GUI.Button(guiRes.rects[58], "重  玩", CommonStyle.orangeSquareBtnStyle))
         {
             GUIEvent((int)GUIEventType.RESET_FUBEN);
+            return;     //重玩关闭了所有界面
         }
         // 闯关按钮
         if (GUI.Button(guiRes.rects[61], "闯  关", CommonStyle.orangeSquareBtnStyle))

@@ -12,6 +12,7 @@ public class CompleteFubenGUI : IGUI
     private const int EVENT_AGAIN = 0;
     private const int EVENT_LEAVE = 1;
     private const int EVENT_CLICK_AWARD = 2;
+    private const int EVENT_STRONGER = 3;
     private const int MAX_STAR = 3;
     private const int EXP_ID = 3;
     private const string AWARD_NAME = "副本结算";
@@ -248,6 +249,10 @@ public class CompleteFubenGUI : IGUI
         {
             GUIEvent(EVENT_LEAVE);
         }
+        if (!isFinish && GUI.Button(guiRes.rects[17], "提升战力", CommonStyle.orangeSquareBtnStyle))
+        {
+            GUIEvent(EVENT_STRONGER);
+        }
     }
 
     private void DrawAwards(Rect icon_rect, Rect number_rect)
@@ -291,6 +296,12 @@ public class CompleteFubenGUI : IGUI
                 // 先退出副本状态（关闭所有界面），再释放场景回到主界面
                 Control.playerManager.LogoutFuben();
                 Control.sceneManager.ExistFuben();
+                break;
+            case EVENT_STRONGER:
+                // 离开副本，以强化总界面代替主界面（其“重玩”重开本关，关闭时回到主界面）
+                Control.playerManager.LogoutFuben();
+                Control.sceneManager.FreeScene(false);
+                Control.guiManager.OpenGUI(new ActivityMainGUI());
                 break;
             case EVENT_CLICK_AWARD:
                 if (clickAward != null)

@@ -284,4 +284,40 @@ public class EconomyHubTests : Frames
         Assert.Equal(2, PlayerPrefs.GetInt(RecordId.ONE_DIG_TIME));
         Assert.Empty(Simulation.Exceptions);
     }
+
+    /// <summary>From the hub into stage 1-1, where the player falls and gives up; the gift offered then is closed.</summary>
+    static void FailStage101FromHub()
+    {
+        TapAt(1170, 610);
+        TapAt(640, 640);
+        TapAt(910, 235);
+        TapAt(640, 598);
+        Simulation.Frames(60);
+        SceneManager.sceneCore.LocalPlayerUnit.CombatPart.SetAttribute(ComponentEngine.EnumAttrType.iCurrHp, 1);
+        for (int i = 0; i < 300 && !Control.guiManager.IsHaveOpenGUI(); i++) Simulation.Frames(10);
+        TapButton("放  弃");
+        BackToHub();                        // 失败后的礼包
+    }
+
+    [Fact]
+    public void After_a_failed_stage_the_power_up_screen_opens_its_tabs_and_closes_into_the_hub()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        FailStage101FromHub();
+        Assert.True(Shows("挑战失败"));
+        TapButton("提升战力");
+        Simulation.Frames(10);
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_ActivityMainGUI));
+        Assert.True(Shows("铁刀"));
+        TapAt(30, 475);                     // 技能页
+        Assert.True(Shows("剑气斩"));
+        TapAt(1250, 78);                    // 关闭
+        Simulation.Frames(5);
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_ActivityMainGUI));
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_MainGUI));
+        OpenStore();
+        Assert.True(Shows("商  城"));
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
