@@ -92,6 +92,7 @@ public class OneDigAwardGUI : IGUI
         if (GUI.Button(guiRes.rects[87], string.Empty, CommonStyle.closeBtnStyle))
         {
             GUIEvent(0);
+            if (gdata == null) return;  //已关闭
         }
 
         GUI.DrawTexture(guiRes.rects[3], guiRes.images[3]);
