@@ -164,7 +164,8 @@ public class InputManager : MonoBehaviour
             case TouchPhase.Began:
                 pressPos = pos;
                 isInLimitArea = rectJoystickArea.Contains(pos);
-                if (moveJoystick != null && isInLimitArea)
+                // 有界面打开时（结算、复活等）点击留给界面，不拖动摇杆
+                if (moveJoystick != null && isInLimitArea && !Control.guiManager.IsHaveOpenGUI())
                 {
                     moveJoystick.basePos = pos;
                     moveJoystick.isDrag = true;

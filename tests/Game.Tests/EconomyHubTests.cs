@@ -320,4 +320,19 @@ public class EconomyHubTests : Frames
         Assert.True(Shows("商  城"));
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void Again_on_a_failed_stage_plays_the_stage_once_more()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        FailStage101FromHub();
+        TapButton("再来一次");
+        Simulation.Frames(150);
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_CompleteFubenGUI));
+        Assert.True(Shows("波数1/2"));
+        Assert.False(Shows("挑战失败"));
+        Assert.True(SceneManager.sceneCore.LocalPlayerUnit.CombatPart.iCurrHp > 1);
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
