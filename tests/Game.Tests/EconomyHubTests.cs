@@ -144,6 +144,13 @@ public class EconomyHubTests : Frames
         Simulation.Frames(30);
         TapAt(1170, 610);
         Assert.False(Shows("尚未开启"));
+        Assert.True(Shows("再战"));                       // 已通关的 1-1
+        TapButton("[UI/ui_zuobiaofang_up]");              // 上一章
+        Assert.True(Shows("序章 初入江湖"));
+        Assert.True(Shows("新手试炼"));
+        Assert.DoesNotContain(Simulation.Drawn, d => d.Text == "[UI/ui_zuobiaofang_up]");
+        TapAt(995, 116);                                  // 下一章
+        Assert.True(Shows("第一章 山林匪患"));
         Assert.Empty(Simulation.Exceptions);
     }
 
