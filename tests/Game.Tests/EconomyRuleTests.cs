@@ -92,4 +92,36 @@ public class EconomyRuleTests : Frames
         Assert.True(PropsManager.GetPropsCount(1001) >= 15);
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void A_costume_level_is_capped_by_the_player_level_and_then_by_its_star_and_a_refused_level_up_costs_nothing()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int stones = PropsManager.GetPropsCount(1001);
+        OpenWeapons();
+        TapAt(1115, 292);                   // 升级页：铁刀
+        TapLabel("升   级");
+        Assert.True(Shows("升级成功"));
+        Simulation.Frames(70);
+        TapLabel("升   级");
+        Assert.True(Shows("装备等级无法超过角色等级"));
+        Assert.Equal(stones - 2, PropsManager.GetPropsCount(1001));
+        Simulation.Frames(70);
+        BackToHub();
+
+        ClearStage101FromHub();             // 角色升到 3 级
+        TapButton("返回主城");
+        Simulation.Frames(30);
+        stones = PropsManager.GetPropsCount(1001);
+        OpenWeapons();
+        TapAt(1115, 292);
+        TapLabel("升   级");
+        Assert.True(Shows("Lv.3"));
+        Simulation.Frames(70);
+        TapLabel("升   级");
+        Assert.True(Shows("装备等级，不能超过星等限制等级，请移步升星界面"));
+        Assert.Equal(stones - 3, PropsManager.GetPropsCount(1001));
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
