@@ -73,12 +73,14 @@ namespace UnityEngine
         public static bool Button(Rect position, string text, GUIStyle style)
         {
             string shown = string.IsNullOrEmpty(text) && style != null && style.normal.background != null ? TextureName(style.normal.background) : text;
-            return enabled && Input.TakeTap(Record("Button", position, shown)) != null;
+            Rect screen = Record("Button", position, shown);
+            return enabled && Input.TakeTap(screen) != null;
         }
 
         public static bool Button(Rect position, Texture image, GUIStyle style)
         {
-            return enabled && Input.TakeTap(Record("Button", position, TextureName(image))) != null;
+            Rect screen = Record("Button", position, TextureName(image));
+            return enabled && Input.TakeTap(screen) != null;
         }
 
         public static string TextField(Rect position, string text, GUIStyle style)

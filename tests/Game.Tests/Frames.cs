@@ -93,10 +93,10 @@ public abstract partial class Frames
         Simulation.Frames(3);
     }
 
-    /// <summary>Taps the middle of the button the last frame drew with this text, and runs the frames the tap takes.</summary>
+    /// <summary>Taps the middle of the button the last frame drew with this text (the top one), and runs the frames the tap takes.</summary>
     protected static void TapButton(string text)
     {
-        Rect r = Drawn("Button", text).Rect;
+        Rect r = Simulation.Drawn.Last(d => d.Kind == "Button" && d.Text == text).Rect;
         Simulation.Tap(r.x + r.width / 2, r.y + r.height / 2);
         Simulation.Frames(2);
     }

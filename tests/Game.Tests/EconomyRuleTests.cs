@@ -1,0 +1,127 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class EconomyRuleTests : Frames
+{
+    static void Paid(int storeId)
+    {
+        GameObject.Find("Control").SendMessage("DeviceCallback", storeId + ":pay:ok");
+        Simulation.Frames(2);
+    }
+
+    [Fact]
+    public void Extra_goods_come_with_the_first_purchase_only_and_a_sold_out_pack_cannot_be_bought_again()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int ingot = PlayerManager.currRecord.Ingot;
+        for (int i = 0; i < 2; i++)
+        {
+            OpenStore();
+            TapButton("元  宝");
+            BuyInStore("60元宝");
+            Simulation.Frames(5);
+            TapButton("确定");              // 购买失败！
+            Paid(11);
+            TapButton("确定");
+            BackToHub();
+        }
+        Assert.Equal(ingot + 60 + 60 + 60, PlayerManager.currRecord.Ingot);
+
+        OpenStore();
+        BuyInStore("VIP礼包");
+        Simulation.Frames(5);
+        TapButton("确定");
+        Paid(1);
+        TapButton("确定");
+        BackToHub();
+        TapAt(75, 395);                     // 商城（VIP 按钮已撤下）
+        Assert.True(Shows("限购1/1"));
+        TapLabel("已售罄");
+        Simulation.Frames(5);
+        Assert.False(Shows("购买失败！"));
+        Assert.Equal(1, StoreManager.GetStoreById(1).iHadBuyTime);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Money_props_costumes_pets_store_counts_and_digs_are_kept_across_a_restart()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        foreach (string name in new[] { "时装碎片", "狐狸碎片" })
+        {
+            OpenStore();
+            TapButton("碎  片");
+            BuyInStore(name);
+            Simulation.Frames(60);
+            BackToHub();
+        }
+        OpenPets();
+        TapLabel("获  得");
+        Simulation.Frames(30);
+        BackToHub();
+        OpenWeapons();
+        TapAt(650, 180);
+        TapLabel("解   锁");
+        Simulation.Frames(60);
+        BackToHub();
+        OpenDig();
+        TapButton("免费");
+        Simulation.Frames(60);
+        BackToHub();
+        Assert.Equal(40, PlayerManager.currRecord.Ingot);
+        Simulation.Pause(true);
+        Assert.Empty(Simulation.Exceptions);
+
+        RunFresh(nameof(Restarted));
+    }
+
+    public void Restarted()
+    {
+        StartBehindCheck();
+        Assert.Equal(40, PlayerManager.currRecord.Ingot);
+        Assert.Equal(160, PlayerPrefs.GetInt(RecordId.PLAYER_USED_INGOT));
+        Assert.Equal(1, StoreManager.GetStoreById(35).iHadBuyTime);
+        Assert.Equal(1, StoreManager.GetStoreById(36).iHadBuyTime);
+        Assert.True(PetManager.IsHadPet(11));
+        Assert.True(FashionManagr.GetFashionAttr(EFashionType.EWeapon).Exists(f => f.bQuality == 2 && f.hadGet));
+        Assert.Equal(1, DigManager.iOneDigTime);
+        Assert.True(PropsManager.GetPropsCount(1001) >= 15);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_costume_level_is_capped_by_the_player_level_and_then_by_its_star_and_a_refused_level_up_costs_nothing()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int stones = PropsManager.GetPropsCount(1001);
+        OpenWeapons();
+        TapAt(1115, 292);                   // 升级页：铁刀
+        TapLabel("升   级");
+        Assert.True(Shows("升级成功"));
+        Simulation.Frames(70);
+        TapLabel("升   级");
+        Assert.True(Shows("装备等级无法超过角色等级"));
+        Assert.Equal(stones - 2, PropsManager.GetPropsCount(1001));
+        Simulation.Frames(70);
+        BackToHub();
+
+        ClearStage101FromHub();             // 角色升到 3 级
+        TapButton("返回主城");
+        Simulation.Frames(30);
+        stones = PropsManager.GetPropsCount(1001);
+        OpenWeapons();
+        TapAt(1115, 292);
+        TapLabel("升   级");
+        Assert.True(Shows("Lv.3"));
+        Simulation.Frames(70);
+        TapLabel("升   级");
+        Assert.True(Shows("装备等级，不能超过星等限制等级，请移步升星界面"));
+        Assert.Equal(stones - 3, PropsManager.GetPropsCount(1001));
+        Assert.Empty(Simulation.Exceptions);
+    }
+}
