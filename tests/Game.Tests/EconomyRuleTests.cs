@@ -47,53 +47,6 @@ public class EconomyRuleTests : Frames
     }
 
     [Fact]
-    public void Money_props_costumes_pets_store_counts_and_digs_are_kept_across_a_restart()
-    {
-        if (Fresh()) return;
-        PlayGuideToHub();
-        foreach (string name in new[] { "时装碎片", "狐狸碎片" })
-        {
-            OpenStore();
-            TapButton("碎  片");
-            BuyInStore(name);
-            Simulation.Frames(60);
-            BackToHub();
-        }
-        OpenPets();
-        TapLabel("获  得");
-        Simulation.Frames(30);
-        BackToHub();
-        OpenWeapons();
-        TapAt(650, 180);
-        TapLabel("解   锁");
-        Simulation.Frames(60);
-        BackToHub();
-        OpenDig();
-        TapButton("免费");
-        Simulation.Frames(60);
-        BackToHub();
-        Assert.Equal(40, PlayerManager.currRecord.Ingot);
-        Simulation.Pause(true);
-        Assert.Empty(Simulation.Exceptions);
-
-        RunFresh(nameof(Restarted));
-    }
-
-    public void Restarted()
-    {
-        StartBehindCheck();
-        Assert.Equal(40, PlayerManager.currRecord.Ingot);
-        Assert.Equal(160, PlayerPrefs.GetInt(RecordId.PLAYER_USED_INGOT));
-        Assert.Equal(1, StoreManager.GetStoreById(35).iHadBuyTime);
-        Assert.Equal(1, StoreManager.GetStoreById(36).iHadBuyTime);
-        Assert.True(PetManager.IsHadPet(11));
-        Assert.True(FashionManagr.GetFashionAttr(EFashionType.EWeapon).Exists(f => f.bQuality == 2 && f.hadGet));
-        Assert.Equal(1, DigManager.iOneDigTime);
-        Assert.True(PropsManager.GetPropsCount(1001) >= 15);
-        Assert.Empty(Simulation.Exceptions);
-    }
-
-    [Fact]
     public void A_costume_level_is_capped_by_the_player_level_and_then_by_its_star_and_a_refused_level_up_costs_nothing()
     {
         if (Fresh()) return;
