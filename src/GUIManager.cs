@@ -343,7 +343,7 @@ public class GUIManager : MonoBehaviour
                 OpenGUI(new StoryGUI());
                 break;
             case GUIDef.GUI_GiftGUI:
-                OpenGUI(new GiftGUI(source, GetIntParm(parms, 0, -1)));
+                OpenGUI(new GiftGUI(source, GetIntParm(parms, 0, -1), GetIntParm(parms, 1, 0) != 0));
                 break;
             case GUIDef.GUI_PetGUI:
                 OpenGUI(new PetGUI());

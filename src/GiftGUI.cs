@@ -269,6 +269,7 @@ public class GiftGUI : IGUI, IPropModify
                 GUIEvent(EVENT_GO_CONSUME);
             }
             GUI.matrix = tempMatrix;
+            if (gdata == null) return;  //试用后界面已关闭
             GUIUtility.ScaleAroundPivot(new Vector2(fFlagScale, fFlagScale), clickFlagPivot);
             GUI.DrawTexture(guiRes.rects[12], guiRes.images[12]);
             GUI.matrix = tempMatrix;
@@ -334,8 +335,8 @@ public class GiftGUI : IGUI, IPropModify
                 //免费试用
                 if (currStoreData != null)
                 {
-                    currStoreData.HandleTryUse();
                     Control.guiManager.CloseGUI(gdata.id);
+                    currStoreData.HandleTryUse();
                 }
                 break;
             case EVENT_GO_CONSUME:

@@ -300,7 +300,7 @@ public class GuideTriggerTests : Frames
     }
 
     /// <summary>A Resources folder of the test's own with these guide and gift-tip tables.</summary>
-    private static void OwnTables(string guides, string tips)
+    internal static void OwnTables(string guides, string tips)
     {
         string own = Path.Combine(Simulation.DataPath, "Resources");
         foreach (string file in Directory.GetFiles(Simulation.ResourcesPath, "*", SearchOption.AllDirectories))
