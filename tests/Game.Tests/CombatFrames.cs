@@ -48,9 +48,46 @@ public abstract partial class Frames
         ClearGuideStage();
         TapButton("返回主城");
         Simulation.Frames(90);
+        EnterFirstStageFromHub();
+    }
+
+    /// <summary>From the hub, 1-1 entered through the stage list's guide.</summary>
+    protected static void EnterFirstStageFromHub()
+    {
         TapDrawn("Button", "[UI/ui_zjm_chuzheng_up]", 30);
         TapDrawn("Label", "选择关卡，开始你的冒险吧！", 30);
         TapDrawn("Button", "[UI/ui_fbjm_go]", 30);
         TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
+    }
+
+    /// <summary>1-1 cleared, back to the hub, then 1-2 (opened by that clear) entered.</summary>
+    protected static void EnterSecondStage()
+    {
+        EnterFirstStage();
+        AttackUntil("Label", "挑战成功");
+        TapButton("返回主城");
+        Simulation.Frames(90);
+        TapDrawn("Button", "[UI/ui_zjm_chuzheng_up]", 30);
+        TapDrawn("Button", "[UI/ui_fbjm_go]", 30);
+        TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
+    }
+
+    /// <summary>Closes the popups a grant opens (their 确定 and close buttons), topmost first.</summary>
+    protected static void CloseGrantPopups()
+    {
+        for (int i = 0; i < 8; i++)
+        {
+            GuiRecord b = Simulation.Drawn.LastOrDefault(d => d.Kind == "Button"
+                && (d.Text == "确定" || d.Text == "[UI/ui_anniulv_up]" || d.Text.Contains("guanbi")));
+            if (b == null) return;
+            TapAt(b.Rect.x + b.Rect.width / 2, b.Rect.y + b.Rect.height / 2);
+        }
+    }
+
+    /// <summary>The ids of the living pets on the field.</summary>
+    protected static int[] PetsOnField()
+    {
+        return DomeSceneCore.Instance.GetAllUnits().OfType<DomeUnitCore>()
+            .Where(u => u.uType == EUnitType.EPet && !u.IsDead).Select(u => u.iRealId).ToArray();
     }
 }

@@ -153,4 +153,80 @@ public class CombatJobTests : Frames
         Drawn("Texture", "[RenderTexture]");
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void A_hurt_player_gets_back_its_recovery_share_of_max_hp_each_regen_tick()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        CombatPartComponent player = DomeSceneCore.Instance.LocalPlayerUnit.CombatPart;
+
+        System.Collections.Generic.List<int> rises = new System.Collections.Generic.List<int>();
+        for (int f = 0, last = player.iCurrHp; f < 240; f++, last = player.iCurrHp)
+        {
+            Simulation.Frame();
+            if (player.iCurrHp > last) rises.Add(player.iCurrHp - last);
+        }
+
+        // 每秒（关卡的回复间隔）回复 生命上限 2760 × 生命恢复 10‰ = 27
+        Assert.True(player.iCurrHp < player.iMaxHp);
+        Assert.True(rises.Count >= 3);
+        Assert.All(rises, r => Assert.Equal(27, r));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Pets_sent_to_battle_show_their_portraits_switch_on_a_tap_and_the_next_comes_when_one_dies()
+    {
+        if (Fresh()) return;
+        ClearGuideStage();
+        TapButton("返回主城");
+        Simulation.Frames(90);
+        GameObject.Find("Control").SendMessage("DeviceCallback", "3:pay:ok");     // 宠物礼包：小狐狸
+        Props[] extra = null;
+        PropsManager.HandleGetProps(ref extra, 42, 1);                            // 宠物·小熊猫，如挖宝所得
+        Simulation.Frames(10);
+        CloseGrantPopups();
+        OpenPets();
+        TapLabel("小熊猫");
+        TapLabel("出  战");
+        TapLabel("小狐狸");
+        TapLabel("出  战");
+        BackToHub();
+        EnterFirstStageFromHub();
+
+        Drawn("Texture", "[icon_cw_xiongmao]");
+        Drawn("Texture", "[icon_cw_huli]");
+        Assert.Equal(new[] { 12 }, PetsOnField());
+
+        TapDrawn("Texture", "[icon_cw_huli]", 30);
+        Assert.Equal(new[] { 11 }, PetsOnField());
+        Assert.Equal(1200, PetManager.pets[1].iCurrHp);
+
+        for (int f = 0; f < 3000 && PetManager.pets[0].iGuid == 11; f++) Simulation.Frame();
+        Simulation.Frames(30);
+        Assert.True(PetManager.pets[1].isDead);
+        Assert.Equal(new[] { 12 }, PetsOnField());
+        Assert.True(PetManager.pets[0].combatPart.iCurrHp > 1000);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void Stage_1_2_not_cleared_within_its_300_seconds_ends_in_the_fail_screen()
+    {
+        if (Fresh()) return;
+        EnterSecondStage();
+        Drawn("Label", "300秒内未通关");
+
+        Simulation.Drag(150, 550, 350, 550, 9300);        // 一直跑开，怪追不上
+        Simulation.Frames(8900);
+        Assert.False(Shows("挑战失败"));
+        Simulation.Frames(100);
+
+        Drawn("Label", "挑战失败");
+        Drawn("Label", "通关副本  (未完成)");
+        Assert.False(DomeSceneCore.Instance.LocalPlayerUnit.IsDead);
+        Assert.Equal(0, ChooseFubenGUI.GetSceneApp(102));
+        Assert.Empty(Simulation.Exceptions);
+    }
 }
