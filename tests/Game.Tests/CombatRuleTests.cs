@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using System.Linq;
+using ComponentEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules a fight rests on: damage, crit, conditions (called directly).</summary>
+public class CombatRuleTests
+{
+    private static DomeUnitCore Unit(System.Action<CombatPartComponent> set)
+    {
+        DomeUnitCore unit = new DomeUnitCore(new GameObject("unit"));
+        set(unit.AddComponent<CombatPartComponent>());
+        return unit;
+    }
+
+    [Fact]
+    public void A_skill_formula_reads_attacker_and_target_with_precedence_and_a_broken_one_gives_0()
+    {
+        DomeUnitCore attacker = Unit(c => c.iAttack = 310);
+        DomeUnitCore target = Unit(c => { c.iMaxHp = 800; c.iDefense = 30; });
+
+        Assert.Equal(480, FightManager.CalculatorValue("attacker.iAttack * 1.5 + 15", attacker, target, null, null));
+        Assert.Equal(60, FightManager.CalculatorValue("(attacker.iAttack - target.iDefense * 7) / 2 - -10 - target.iMaxHp / 0", attacker, target, null, null));
+        Assert.Equal(0, FightManager.CalculatorValue("attacker.iAttack * (2", attacker, target, null, null));
+    }
+
+    [Fact]
+    public void A_crit_below_the_capped_chance_multiplies_by_the_crit_hurt_rate_and_a_hit_does_at_least_1()
+    {
+        DomeSceneCore.fightManager.CalcCritRate = Utils.CalcCritRate;
+        CombatPartComponent attacker = Unit(c => { c.iCrit = 600; c.fCritHurtRate = 1500; }).CombatPart;
+        CombatPartComponent target = Unit(c => { c.iTenacity = 100; c.iCritNeed = 400; }).CombatPart;
+        float factor = 0;
+
+        // 暴击率 (600 − 100) / (400 + 600) = 0.5，封顶 0.385
+        int damage = 100;
+        attacker.CalcBaseDamage(ref factor, ref damage, target, 0.38f);
+        Assert.Equal(150, damage);
+        damage = 100;
+        attacker.CalcBaseDamage(ref factor, ref damage, target, 0.39f);
+        Assert.Equal(100, damage);
+        Assert.Equal(1000, factor);
+        damage = 0;
+        attacker.CalcBaseDamage(ref factor, ref damage, target, 0.9f);
+        Assert.Equal(1, damage);
+    }
+
+    [Fact]
+    public void Final_damage_takes_harm_rates_and_defence_capped_at_80_percent_and_keeps_1()
+    {
+        DomeSceneCore.fightManager.CalcFinalDamage = Utils.CalcFinaDamage;
+        CombatPartComponent attacker = Unit(c => { c.iPoFang = 100; c.iDefenseNeed = 300; c.fHarmAddRate = 500; }).CombatPart;
+        CombatPartComponent target = Unit(c => { c.iDefense = 200; c.fHarmRedRate = 250; }).CombatPart;
+
+        // 1000 × (1000 + 500 − 250)‰ × (1 − (200 − 100) / (300 + 200))
+        Assert.Equal(1000, target.CalcFinalDamage(attacker, 1000));
+        target.iDefense = 100000;
+        target.fHarmRedRate = 500;
+        Assert.InRange(target.CalcFinalDamage(attacker, 1000), 199, 200);
+        Assert.Equal(1, target.CalcFinalDamage(attacker, 4));
+        attacker.iDefenseNeed = 0;
+        target.iDefense = 0;
+        Assert.Equal(1000, target.CalcFinalDamage(attacker, 1000));
+    }
+
+    private static T Condition<T>(EConditionType type, string calc) where T : BaseCondition, new()
+    {
+        BaseCondition.ConditionCof = new Dictionary<EConditionType, string>();
+        T c = new T { Type = type };
+        c.InitParm(null, calc);
+        c.Reset();
+        return c;
+    }
+
+    [Fact]
+    public void Time_and_hurt_limits_hold_at_the_limit_and_fail_for_good_past_it()
+    {
+        InTimeCondition time = Condition<InTimeCondition>(EConditionType.EInTime, "120");
+        time.Check(new double[] { 120 });
+        Assert.True(time.IsDone);
+        time.Check(new double[] { 120.1 });
+        time.Check(new double[] { 10 });
+        Assert.False(time.IsDone);
+
+        HurtTimeLessThanConditon hurt = Condition<HurtTimeLessThanConditon>(EConditionType.EHurtTimeLessThan, "2");
+        hurt.Check(null);
+        hurt.Check(null);
+        Assert.True(hurt.IsDone);
+        hurt.Check(null);
+        Assert.False(hurt.IsDone);
+        Assert.Equal("(3/2)", hurt.strProgress);
+    }
+
+    [Fact]
+    public void Combo_and_skill_counts_keep_their_best_and_count_only_their_skill()
+    {
+        BattleNumberConditon combo = Condition<BattleNumberConditon>(EConditionType.EBattleNumber, "8");
+        combo.Check(new double[] { 8 });
+        combo.Check(new double[] { 1 });
+        Assert.True(combo.IsDone);
+        Assert.Equal("(8/8)", combo.strProgress);
+
+        UseSkillCondition skill = Condition<UseSkillCondition>(EConditionType.EUseSkill, "102|2");
+        skill.Check(new double[] { 102 });
+        skill.Check(new double[] { 101 });
+        Assert.False(skill.IsDone);
+        skill.Check(new double[] { 102 });
+        Assert.True(skill.IsDone);
+    }
+}
+
+/// <summary>The rules a fight rests on, on the units of a stage being played.</summary>
+public class CombatStageRuleTests : Frames
+{
+    [Fact]
+    public void A_cold_reduction_shortens_the_skills_cooldown_and_the_skill_is_refused_only_until_then()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
+        player.CombatPart.fReduceSkillCold = 500;                       // 冷却减少 50%：5 秒 → 2.5 秒
+
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 45);
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
+        Assert.Equal(ActorStatus.Free, player.Action.current_status);
+        Simulation.Frames(43);
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
+        Assert.Equal(ActorStatus.PlayAction, player.Action.current_status);
+    }
+
+    [Fact]
+    public void Behaviour_nodes_answer_on_a_monster_hp_ratio_by_its_fraction_and_the_attack_radius_by_distance()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        DomeUnitCore monster = Monsters()[0];
+        AIComponent ai = monster.GetComponent<AIComponent>();
+        BTNode halfHp = new BTNode { behaviorID = 4, parmV = new double[] { 0, 0.5 } };         // CheckSelfHp(id,0,0.5)
+        BTNode target = new BTNode { behaviorID = 1, parmV = new double[] { 1 } };              // SetTarget(id,1)
+        BTNode within = new BTNode { behaviorID = 3, parmV = new double[] { 3 } };              // WithinAttackRadius(id,3)
+
+        Assert.False(BTInterface.CallFunction(ai, halfHp));
+        monster.CombatPart.ChangeAttribute(EnumAttrType.iCurrHp, -401);
+        Assert.True(BTInterface.CallFunction(ai, halfHp));
+
+        Assert.True(BTInterface.CallFunction(ai, target));
+        Assert.False(BTInterface.CallFunction(ai, within));
+        Simulation.Frames(150);
+        Assert.True(BTInterface.CallFunction(ai, target));
+        Assert.True(BTInterface.CallFunction(ai, within));
+    }
+
+    [Fact]
+    public void Waves_come_in_the_tables_order_the_timer_adds_wave_12_to_partition_1()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        Assert.Equal(new[] { 1001, 1001 }, Monsters().OrderBy(m => m.iRealId).Select(m => m.iBaseId));
+
+        Simulation.Frames(150);
+
+        Assert.Equal(new[] { 1001, 1001, 1002 }, Monsters().OrderBy(m => m.iRealId).Select(m => m.iBaseId));
+        Drawn("Label", "波数1/2");
+    }
+}
