@@ -130,6 +130,26 @@ public class CombatStageRuleTests : Frames
     }
 
     [Fact]
+    public void A_skill_costing_more_energy_than_left_is_refused_until_regen_refills_it_and_the_cast_spends_it()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
+        player.GetSkillData(PlayerManager.CurrQuickSkillItems[1].iBaseSkillID).iCostEnergy = 30;
+        player.CombatPart.SetAttribute(EnumAttrType.iCurEnergy, 24);
+
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
+        Assert.True(Shows("能量不足"));
+        Assert.Equal(ActorStatus.Free, player.Action.current_status);
+
+        Simulation.Frames(90);                                          // 每秒回复 能量上限 100 × 20‰ = 2
+        Assert.Equal(30, player.CombatPart.iCurrEnergy);
+        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
+        Assert.Equal(ActorStatus.PlayAction, player.Action.current_status);
+        Assert.True(player.CombatPart.iCurrEnergy < 10);
+    }
+
+    [Fact]
     public void Behaviour_nodes_answer_on_a_monster_hp_ratio_by_its_fraction_and_the_attack_radius_by_distance()
     {
         if (Fresh()) return;
