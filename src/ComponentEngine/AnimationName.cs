@@ -30,5 +30,41 @@ namespace ComponentEngine
 			}
 			return MOUNT_PREFIX + name;
 		}
+
+		/// <summary>
+		/// 当前是否在主城场景
+		/// </summary>
+		public static bool IsScene
+		{
+			get { return DomeSceneCore.Instance != null && DomeSceneCore.Instance.eSceneType == ESceneType.EScene; }
+		}
+
+		/// <summary>
+		/// 循环播放名字以 "_key" 结尾（或等于 key）的动画，scale 越大播得越慢
+		/// </summary>
+		public static void PlayLoop(UnityEngine.Animation animation, string key, float scale)
+		{
+			if (!animation || string.IsNullOrEmpty(key))
+			{
+				return;
+			}
+			key = key.ToLower();
+			foreach (UnityEngine.AnimationState state in animation)
+			{
+				string name = state.name.ToLower();
+				if (name == key || name.EndsWith("_" + key))
+				{
+					if (animation.clip == state.clip && animation.isPlaying)
+					{
+						return;
+					}
+					state.speed = 1f / UnityEngine.Mathf.Max(scale, 0.01f);
+					animation.wrapMode = UnityEngine.WrapMode.Loop;
+					animation.clip = state.clip;
+					animation.Play();
+					return;
+				}
+			}
+		}
 	}
 }

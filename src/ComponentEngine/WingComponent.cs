@@ -51,45 +51,12 @@ namespace ComponentEngine
 
         public void PlayIdle()
         {
-            PlayLoop(AnimationName.IDLE(IsScene, false, true), 1f);
+            AnimationName.PlayLoop(animation, AnimationName.IDLE(AnimationName.IsScene, false, true), 1f);
         }
 
         public void PlayMove(float scale)
         {
-            PlayLoop(AnimationName.MOVE(IsScene, false, true, false), scale);
-        }
-
-        private static bool IsScene
-        {
-            get { return DomeSceneCore.Instance != null && DomeSceneCore.Instance.eSceneType == ESceneType.EScene; }
-        }
-
-        /// <summary>
-        /// 循环播放名字以 "_key" 结尾（或等于 key）的动画，scale 越大播得越慢
-        /// </summary>
-        private void PlayLoop(string key, float scale)
-        {
-            if (!animation || string.IsNullOrEmpty(key))
-            {
-                return;
-            }
-            key = key.ToLower();
-            foreach (AnimationState state in animation)
-            {
-                string name = state.name.ToLower();
-                if (name == key || name.EndsWith("_" + key))
-                {
-                    if (animation.clip == state.clip && animation.isPlaying)
-                    {
-                        return;
-                    }
-                    state.speed = 1f / Mathf.Max(scale, 0.01f);
-                    animation.wrapMode = WrapMode.Loop;
-                    animation.clip = state.clip;
-                    animation.Play();
-                    return;
-                }
-            }
+            AnimationName.PlayLoop(animation, AnimationName.MOVE(AnimationName.IsScene, false, true, false), scale);
         }
     }
 }
