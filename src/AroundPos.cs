@@ -41,6 +41,8 @@ public class AroundPos
         dir.y = 0;
         if (dir.sqrMagnitude <= 0)
             dir = actor.forward;
-        return actor.position + Quaternion.Euler(0, angle, 0) * dir.normalized * radius;
+        Vector3 pos = actor.position + Quaternion.Euler(0, angle, 0) * dir.normalized * radius;
+        // 已站在槽位上（浮点误差）却仍在范围外时，往里收一成，否则追击者原地不动、永远够不着
+        return (pos - who.Position.CurrPosition).sqrMagnitude > 0.01f ? pos : actor.position + (pos - actor.position) * 0.9f;
     }
 }

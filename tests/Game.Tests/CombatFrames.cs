@@ -64,6 +64,12 @@ public abstract partial class Frames
     protected static void EnterSecondStage()
     {
         EnterFirstStage();
+        ClearFirstStageToSecond();
+    }
+
+    /// <summary>1-1 (being fought) cleared, back to the hub, then 1-2 entered.</summary>
+    protected static void ClearFirstStageToSecond()
+    {
         AttackUntil("Label", "挑战成功");
         TapButton("返回主城");
         Simulation.Frames(90);

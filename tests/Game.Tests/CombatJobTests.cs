@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using ComponentEngine;
 using UnityEngine;
@@ -208,6 +209,32 @@ public class CombatJobTests : Frames
         Assert.True(PetManager.pets[1].isDead);
         Assert.Equal(new[] { 12 }, PetsOnField());
         Assert.True(PetManager.pets[0].combatPart.iCurrHp > 1000);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_pet_in_stage_1_2_goes_from_monster_to_monster_while_the_player_stands()
+    {
+        if (Fresh()) return;
+        ClearGuideStage();
+        TapButton("返回主城");
+        Simulation.Frames(90);
+        GameObject.Find("Control").SendMessage("DeviceCallback", "3:pay:ok");     // 宠物礼包：小狐狸
+        Simulation.Frames(10);
+        CloseGrantPopups();
+        OpenPets();
+        TapLabel("小狐狸");
+        TapLabel("出  战");
+        BackToHub();
+        EnterFirstStageFromHub();
+        ClearFirstStageToSecond();
+        Assert.Equal(new[] { 11 }, PetsOnField());
+
+        // 玩家不出手，第一波三只怪（山贼、野狼、山贼）的伤都来自宠物
+        List<DomeUnitCore> wave = Monsters();
+        Simulation.Frames(1000);
+        Assert.Equal(3, wave.Count);
+        Assert.All(wave, m => Assert.True(m.IsDead || m.CombatPart.iCurrHp < m.CombatPart.iMaxHp));
         Assert.Empty(Simulation.Exceptions);
     }
 
