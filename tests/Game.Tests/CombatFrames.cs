@@ -30,11 +30,8 @@ public abstract partial class Frames
     /// <summary>A new player: login, the story skipped, the guide stage (the first stage) fought to its result screen.</summary>
     protected static void ClearGuideStage()
     {
-        StartBehindCheck();
-        Simulation.Frames(30);
-        TapDrawn("Button", "[UI/ui_dljm_beijingtu_up]", 60);
-        TapButton("跳过");
-        Simulation.Frames(90);
+        EnterGuideStageAsNewPlayer();
+        Simulation.Frames(60);
         TapDrawn("Label", "欢迎来到江湖！少侠，先来熟悉一下战斗吧。", 30);
         TapDrawn("Texture", "[UI/ui_zd_gongji]", 30);
         TapDrawn("Label", "你领悟了新技能，点击技能按钮就能施放！", 30);

@@ -8,21 +8,7 @@ public abstract partial class Frames
     /// <summary>A new player plays the guide stage to its end (as the guide leads) and goes back to the hub.</summary>
     protected static void PlayGuideToHub()
     {
-        StartBehindCheck();
-        Simulation.Frames(60);
-        TapAt(640, 550);                    // 开始游戏
-        TapButton("跳过");
-        Simulation.Frames(5);
-        TapAt(800, 650);                    // 引导对话
-        Simulation.Frames(10);
-        Attack(50);
-        TapAt(800, 650);
-        Simulation.Frames(10);
-        TapAt(1040, 530);                   // 引导要求点技能
-        Simulation.Frames(10);
-        TapAt(800, 650);
-        Simulation.Frames(10);
-        for (int i = 0; i < 300 && !Simulation.Drawn.Any(r => r.Text == "返回主城"); i++) Attack(1);
+        ClearGuideStage();
         TapButton("返回主城");
         Simulation.Frames(30);
     }
