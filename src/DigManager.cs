@@ -78,6 +78,15 @@ public static class DigManager
         PlayerPrefs.SetInt(RecordId.ONE_DIG_TIME, iOneDigTime);
         PlayerPrefs.SetInt(RecordId.TEN_DIG_TIME, iTenDigTime);
         PlayerPrefs.SetInt(RecordId.ONE_DIG_STATE, iOneDigState);
+        CheckDigState();
+    }
+
+    /// <summary>
+    /// 还有免费次数时主界面挖宝按钮显示提示标记
+    /// </summary>
+    public static void CheckDigState()
+    {
+        MainGUI.ModifySystemState(GUIDef.GUI_DigGUI, iOneDigTime < iFreeOneDigTime || iTenDigTime < iFreeTenDigTime);
     }
 
     /// <summary>

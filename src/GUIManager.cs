@@ -107,11 +107,28 @@ public class GUIManager : MonoBehaviour
             }
         }
         GUI.enabled = true;
+        DrawEconomic();
         GetPropsTipsGUI.Instance.Draw();
         if (Control.myGuideManager != null)
         {
             Control.myGuideManager.Draw();
         }
+    }
+
+    /// <summary>
+    /// 最上层界面要显示金币、元宝栏时，在屏幕顶端画出铜钱和元宝
+    /// </summary>
+    private void DrawEconomic()
+    {
+        IGUI top = GetTopGUI();
+        if (top == null || !top.GetGUIData().isDrawEconomic)
+            return;
+        GUI.matrix = gui_matrix;
+        GUI.DrawTexture(new Rect(780, 4, 36, 36), CommonTexture2.EconomicIcon[2]);
+        GUI.Label(new Rect(820, 4, 140, 36), PlayerManager.currRecord.Coins.ToString(), CommonText.str24leftStyles[0]);
+        GUI.DrawTexture(new Rect(970, 4, 36, 36), CommonTexture2.EconomicIcon[1]);
+        GUI.Label(new Rect(1010, 4, 140, 36), PlayerManager.currRecord.Ingot.ToString(), CommonText.str24leftStyles[0]);
+        GUI.matrix = Matrix4x4.identity;
     }
 
     /// <summary>

@@ -100,6 +100,7 @@ public class MainGUI : IGUI, IPropModify
         PetManager.CheckAllNeed();
         FashionManagr.CheckAllFashionNeed();
         SkillGUI.CheckAllNeed();
+        DigManager.CheckDigState();
     }
 
     /// <summary>
@@ -328,6 +329,10 @@ public class MainGUI : IGUI, IPropModify
         {
             GUI.DrawTexture(guiRes.rects[42], modelView.RenderTarget);
         }
+        if (GUI.Button(guiRes.rects[42], string.Empty, GUIStyle.none))
+        {
+            GUIEvent(2);
+        }
     }
 
     /// <summary>
@@ -367,6 +372,9 @@ public class MainGUI : IGUI, IPropModify
                 break;
             case 1://进副本
                 Control.guiManager.OpenGUI(new ChooseFubenGUI(-1, -1));
+                break;
+            case 2://角色属性
+                Control.guiManager.OpenGUI(new PlayerAttrGUI());
                 break;
             case 3://法宝
                 Control.guiManager.OpenGUI(new FashionGUI(EFashionType.EHead));

@@ -230,6 +230,8 @@ public static class RewardManager
                 mission.strDes = mission.iLimitValue > 0 ? string.Format(mission.strInfo, needValue, mission.iLimitValue) : string.Format(mission.strInfo, needValue);
                 if (mission.Type != AchievementType.EFinishCheckpoint)
                     mission.Value = state[2];
+                else
+                    mission.strProgress = string.Format("<color=red>{0}</color>", needValue);
             }
 
             // 通关成就按关卡记录判断（读关卡记录时任务表还没有读入）

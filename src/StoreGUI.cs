@@ -76,7 +76,8 @@ public class StoreGUI : IGUI, IPropModify
         bNamePos = StoreShow.NAME_POS_TOP;
         StoreManager.GetShowInfo(currType, ref bOutlineType, ref bNamePos);
 
-        storeSlide = new Slide(guiRes.rects[3], Control.inputManager, -1, SlideType.LeftRight, 1000f);
+        // 滑动按屏幕坐标判断：列表区加上界面的位置
+        storeSlide = new Slide(Slide.OffsetRect(guiRes.rects[3], new Vector2(gdata.x, gdata.y)), Control.inputManager, -1, SlideType.LeftRight, 1000f);
         storeSlide.Enable = gdata.isFocus;
         if (currStoreList != null)
         {

@@ -168,8 +168,8 @@ public class EconomyHubTests : Frames
         Assert.Equal(3, PlayerManager.player.Level);
         Assert.True(PlayerManager.TotalScore > score);
         Assert.StartsWith("1,3,", PlayerPrefs.GetString(RecordId.PLAYER_ATTR_DATA));
-        Control.guiManager.OpenGUIById(GUIDef.GUI_PlayerAttrGUI, null, "主界面");
-        Simulation.Frames(2);
+        TapAt(640, 350);                    // 角色模型
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_PlayerAttrGUI));
         Assert.True(Shows("Lv.3"));
         Assert.True(Shows(PlayerManager.TotalScore.ToString()));
         Assert.Empty(Simulation.Exceptions);
@@ -221,6 +221,8 @@ public class EconomyHubTests : Frames
     {
         OpenDailyMissionsAfterRestart();
         Assert.Equal("已领取", Simulation.Drawn.Last(d => d.Kind == "Button" && d.Rect.y == 540).Text);
+        TapAt(690, 135);                    // 成就：闯关先锋的下一档
+        Assert.True(Shows("<color=red>山贼营寨</color>"));
     }
 
     public void DailyMissionOfTheNextDay()

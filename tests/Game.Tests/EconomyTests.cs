@@ -39,12 +39,12 @@ public abstract partial class Frames
         return PlayerPrefs.GetInt(key) ^ PlayerPrefs.GetInt(RecordId.PLAYER_MONEY_RANDOM);
     }
 
-    /// <summary>Taps 购买 under the store item with this name.</summary>
-    protected static void BuyInStore(string name)
+    /// <summary>Taps 购买 under the store item with this name (at this share of its height from the top).</summary>
+    protected static void BuyInStore(string name, float down = 0.5f)
     {
         Rect n = Simulation.Drawn.First(d => d.Kind == "Label" && d.Text == name).Rect;
         Rect b = Simulation.Drawn.Last(d => d.Kind == "Label" && d.Text == "购  买" && Mathf.Abs(d.Rect.x - n.x - 30) < 2).Rect;
-        TapAt(b.x + b.width / 2, b.y + b.height / 2);
+        TapAt(b.x + b.width / 2, b.y + b.height * down);
     }
 
     /// <summary>Closes every popup and screen over the hub as their close buttons would.</summary>
@@ -101,6 +101,48 @@ public class EconomyTests : Frames
         Assert.Empty(Simulation.Exceptions);
     }
 
+    /// <summary>The value the last frame drew beside this icon of the balance (drawn over every screen).</summary>
+    static string Balance(string icon)
+    {
+        return Simulation.Drawn[Simulation.Drawn.FindLastIndex(d => d.Text == icon) + 1].Text;
+    }
+
+    [Fact]
+    public void The_hub_and_the_store_show_coins_and_ingot_as_held_after_a_buy()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int coins = PlayerManager.currRecord.Coins;
+        int ingot = PlayerManager.currRecord.Ingot;
+        Assert.Equal(coins.ToString(), Balance("[UI/ui_zjm_tongqian]"));
+        Assert.Equal(ingot.ToString(), Balance("[UI/ui_zjm_jinyuanbao]"));
+        OpenStore();
+        TapButton("铜  钱");
+        BuyInStore("一万铜钱");
+        TapButton("[UI/ui_fbjm_guanbi]");
+
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_StoreGUI));
+        Assert.Equal((coins + 10000).ToString(), Balance("[UI/ui_zjm_tongqian]"));
+        Assert.Equal((ingot - 10).ToString(), Balance("[UI/ui_zjm_jinyuanbao]"));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void After_a_slide_of_the_store_list_a_tap_on_the_lower_part_of_a_buy_button_buys()
+    {
+        if (Fresh()) return;
+        PlayGuideToHub();
+        int food = PropsManager.GetPropsCount(1004);
+        OpenStore();
+        TapButton("碎  片");
+        Simulation.Drag(1000, 300, 700, 300, 10);
+        Simulation.Frames(15);
+        BuyInStore("宠物口粮", 0.9f);
+
+        Assert.Equal(food + 5, PropsManager.GetPropsCount(1004));
+        Assert.Empty(Simulation.Exceptions);
+    }
+
     [Fact]
     public void A_buy_short_of_ingot_is_refused_with_a_tip_naming_ingot()
     {
@@ -148,7 +190,7 @@ public class EconomyTests : Frames
     }
 
     [Fact]
-    public void A_pet_is_summoned_from_bought_fragments_levelled_up_and_sent_to_battle_and_is_saved()
+    public void A_pet_is_summoned_from_bought_fragments_no_longer_offered_in_a_pack_levelled_up_and_sent_to_battle_and_is_saved()
     {
         if (Fresh()) return;
         PlayGuideToHub();
@@ -160,6 +202,7 @@ public class EconomyTests : Frames
         OpenPets();
         TapLabel("获  得");
         Simulation.Frames(30);
+        Assert.False(MyGiftTipManager.TriggerGift("通关成功", GiftTip.ETrigger.EFinishScene, "102"));   // 通关 1-2 时的宠物礼包
         BackToHub();
         OpenPets();
 
@@ -226,12 +269,17 @@ public class EconomyTests : Frames
         if (Fresh()) return;
         PlayGuideToHub();
         int ingot = PlayerManager.currRecord.Ingot;
+        Rect dig = Simulation.Drawn.Single(r => r.Text == "[UI/ui_zjm_wabao]").Rect;
+        Predicate<GuiRecord> digMark = r => r.Text == "[UI/ui_zjm_tishi]" && r.Rect.x == dig.x + 80 && r.Rect.y == dig.y - 4;
+        Assert.Contains(Simulation.Drawn, digMark);
         OpenDig();
         TapButton("免费");
 
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_OneDigAwardGUI));
         Assert.Equal(ingot, PlayerManager.currRecord.Ingot);
         Assert.Equal(1, PlayerPrefs.GetInt(RecordId.ONE_DIG_TIME));
+        BackToHub();
+        Assert.DoesNotContain(Simulation.Drawn, digMark);
         Assert.Empty(Simulation.Exceptions);
     }
 }
