@@ -1,6 +1,7 @@
 // Stand-in for the game server: an HttpListener on 127.0.0.1 (port from the game's config file) that answers what the
 // game asks. Every gift code is invalid (result -6); logs and logins are accepted; the resource version is the one the
-// served Resources folder carries, so there is nothing to update; res/<path> serves that folder's files.
+// served Resources folder carries, and a client on another version is given all that folder's files to fetch (none when
+// on that version); res/<path> serves that folder's files.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -113,6 +114,9 @@ public sealed class GameServer
                 reply["version"] = version;
                 reply["files"] = new JsonData();
                 reply["files"].SetJsonType(JsonType.Array);
+                if (args.Keys.Contains("version") && (string)args["version"] != version)
+                    foreach (string file in Directory.GetFiles(resourcesDir, "*", SearchOption.AllDirectories))
+                        reply["files"].Add(Path.GetRelativePath(resourcesDir, file).Replace('\\', '/'));
                 break;
             default:
                 context.Response.StatusCode = 404;

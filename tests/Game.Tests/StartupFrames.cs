@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -31,6 +32,21 @@ public abstract partial class Frames
         StartBehindCheck();
         ChooseFubenGUI.ModifySceneApp(ChooseFubenGUI.iGuideScene, 3);
         Control.playerManager.SaveAllPlayerData();
+    }
+
+    /// <summary>A copy of the game's Resources folder in the saved data folder, its config with these key=value lines instead.</summary>
+    protected static string CopyResources(string name, params string[] settings)
+    {
+        string copy = Path.Combine(Simulation.DataPath, name);
+        foreach (string file in Directory.GetFiles(Simulation.ResourcesPath, "*", SearchOption.AllDirectories))
+        {
+            string to = Path.Combine(copy, Path.GetRelativePath(Simulation.ResourcesPath, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            File.Copy(file, to, true);
+        }
+        string config = Path.Combine(copy, "config.txt");
+        File.WriteAllLines(config, File.ReadAllLines(config).Select(l => settings.FirstOrDefault(s => l.StartsWith(s.Remove(s.IndexOf('=') + 1))) ?? l));
+        return copy;
     }
 
     /// <summary>A returning player (saved record) starts behind the check and taps start: the hub.</summary>

@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -83,20 +84,31 @@ public class StartupTests : Frames
     }
 
     [Fact]
-    public void Version_check_asks_the_game_server_then_the_login_follows()
+    public void Update_fetches_the_newer_versions_files_with_its_progress_then_the_login_follows_and_a_restart_fetches_nothing()
     {
         if (Fresh()) return;
-        GameServer server = new GameServer(Simulation.ResourcesPath);
+        string served = CopyResources("served", "version=1.0.1");
+        string[] files = Directory.GetFiles(served, "*", SearchOption.AllDirectories);
+        GameServer server = new GameServer(served);
         server.Start();
         try
         {
-            StartCheckingVersion();
-            Assert.Equal(Control.STATUS_CHECKVER, Control.gameStatus);
-            Assert.True(Shows("Label", "正在检查版本，请稍候..."));
-            FramesUntil(() => Control.gameStatus != Control.STATUS_CHECKVER);
-            Simulation.Frames(5);
-            lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("check_version/"));
-            Drawn("Button", StartButton);
+            StartUpdating();
+            System.Predicate<GuiRecord> progress = r => r.Kind == "Label" && Regex.IsMatch(r.Text, @"^正在更新资源，请稍候\.\.\.（\d+/" + files.Length + "）$");
+            FramesUntil(() => Simulation.Drawn.Exists(progress));
+            Assert.Contains(Simulation.Drawn, progress);
+            LoginFollowsTheCheck();
+            Assert.Equal("1.0.1", PlayerPrefs.GetString(UpdateManager.KEY_RES_VERSION));
+            Assert.All(files, f => Assert.Equal(File.ReadAllBytes(f), File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "res", Path.GetRelativePath(served, f)))));
+
+            int fetched;
+            lock (server.Requests) fetched = server.Requests.Count;
+            RunFresh(nameof(RestartOnTheNewVersionFetchesNothing));
+            lock (server.Requests)
+            {
+                Assert.Contains(server.Requests.Skip(fetched), r => r.StartsWith("check_version/ kwargs={\"version\":\"1.0.1\""));
+                Assert.DoesNotContain(server.Requests.Skip(fetched), r => r.StartsWith("res/"));
+            }
         }
         finally
         {
@@ -104,12 +116,29 @@ public class StartupTests : Frames
         }
     }
 
+    public void RestartOnTheNewVersionFetchesNothing()
+    {
+        StartUpdating();
+        LoginFollowsTheCheck();
+    }
+
+    private static void StartUpdating()
+    {
+        Simulation.ResourcesPath = CopyResources("client", "update=1", "external_res=1");
+        StartCheckingVersion();
+    }
+
     [Fact]
     public void Version_check_without_a_server_still_reaches_the_login()
     {
         if (Fresh()) return;
         StartCheckingVersion();
-        FramesUntil(() => Control.gameStatus != Control.STATUS_CHECKVER);
+        LoginFollowsTheCheck();
+    }
+
+    private static void LoginFollowsTheCheck()
+    {
+        FramesUntil(() => Control.gameStatus != Control.STATUS_CHECKVER && Control.gameStatus != Control.STATUS_UPDATEVER);
         Simulation.Frames(5);
         Drawn("Button", StartButton);
         Assert.Empty(Simulation.Exceptions);
