@@ -84,6 +84,17 @@ public class StartupTests : Frames
     }
 
     [Fact]
+    public void Installed_resources_open_the_guide_stages_scene()
+    {
+        if (Fresh()) return;
+        Simulation.ResourcesPath = CopyResources("client", "install=1", "external_res=1");
+        EnterGuideStageAsNewPlayer();
+        Assert.Equal("cj_xinshoucun", Application.loadedLevelName);
+        Drawn("Label", "波数1/1");
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
     public void Update_fetches_the_newer_versions_files_with_its_progress_then_the_login_follows_and_a_restart_fetches_nothing()
     {
         if (Fresh()) return;
