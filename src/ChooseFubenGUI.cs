@@ -493,7 +493,6 @@ public class ChooseFubenGUI:IGUI
             {
                 Debuger.Log(e.ToString());
             }
-            mFile.Close();
         }
     }
 
@@ -529,7 +528,6 @@ public class ChooseFubenGUI:IGUI
             {
                 Debuger.Log(e.ToString());
             }
-            mFile.Close();
         }
     }
 
@@ -565,7 +563,6 @@ public class ChooseFubenGUI:IGUI
             {
                 Debuger.Log(e.ToString());
             }
-            fileio.Close();
         }
     }
 
@@ -604,7 +601,6 @@ public class ChooseFubenGUI:IGUI
             {
                 Debuger.Log(e.ToString());
             }
-            fileio.Close();
         }
     }
 

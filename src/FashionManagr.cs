@@ -637,7 +637,7 @@ public class FashionManagr
             if (null == states)
                 continue;
             string[] state = states.Split(',');
-            if (null == state || state.Length < 5)
+            if (null == state || state.Length < 3)
                 continue;
 
             try

@@ -16,7 +16,6 @@ public class GUIManager : MonoBehaviour
     private static bool hadLoadFont = false;                        //字号按屏幕放大，只能载入一次
 
     public List<GUIResource> guiResources = new List<GUIResource>(); //打开的界面所用的资源
-    public int currentEventType;                                    //最近的界面事件
     public int currentGUIEventType;                                 //最近的界面事件
 
     private Control control;

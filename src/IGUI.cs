@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// 界面接口：由 GUIManager 打开、关闭、每帧驱动和绘制
 /// </summary>
@@ -17,8 +15,6 @@ public interface IGUI
     void GUIEvent(int eventType);
     /// <summary> 是否为最上层界面（只有最上层界面响应事件） </summary>
     void SetFoucs(bool ok);
-    int CurrentClickButton();
-    void DrawHintBox(Rect targetposition, bool showme, HintType type);
     GuiData GetGUIData();
     /// <summary> 把界面用到的 GUIResource 加入 GUIManager.guiResources </summary>
     void SetGUIResourceList();

@@ -212,7 +212,7 @@ public class MyGuideManager
 
 	public bool DoGuide(int task)
 	{
-		return MyGuideManager.guideInfo != null && MyGuideManager.guideInfo.ContainsKey(task) && this.DoGuide(MyGuideManager.guideInfo[task]);
+		return MyGuideManager.guideInfo.ContainsKey(task) && this.DoGuide(MyGuideManager.guideInfo[task]);
 	}
 
 	private void InitToStroyMode()

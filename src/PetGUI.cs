@@ -510,8 +510,6 @@ public class PetGUI : IGUI, IPropModify
         attrSlide.Enable = ok;
     }
 
-    public int CurrentClickButton() { return 0; }
-    public void DrawHintBox(Rect targetposition, bool showme, HintType type) { }
     public GuiData GetGUIData() { return gdata; }
 
     public void SetGUIResourceList()

@@ -168,8 +168,6 @@ public class PlayerAttrGUI : IGUI, IPropModify
     }
 
     public void SetFoucs(bool ok) { gdata.isFocus = ok; }
-    public int CurrentClickButton() { return 0; }
-    public void DrawHintBox(Rect targetposition, bool showme, HintType type) { }
     public GuiData GetGUIData() { return gdata; }
 
     public void SetGUIResourceList()

@@ -349,8 +349,6 @@ public class StoreGUI : IGUI, IPropModify
         }
     }
 
-    public int CurrentClickButton() { return 0; }
-    public void DrawHintBox(Rect targetposition, bool showme, HintType type) { }
     public GuiData GetGUIData() { return gdata; }
 
     public void SetGUIResourceList()

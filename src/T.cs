@@ -435,8 +435,8 @@ public class DropAssetEvent : IAssetEvent
 
         if (dropData.iTempleteId > 1000)
         {
-            // 品质高于光效种类时用最高的光效
-            Control.assetManager.LoadAsset(new DropEffectAssetEvent(drop_effect[Mathf.Min(dropData.iQuality, drop_effect.Length - 1)], props), Resource.S_DIR + "ef/sk/");
+            // The quality value indexes the effect names, so it must be 0 to 5 or this throws.
+            Control.assetManager.LoadAsset(new DropEffectAssetEvent(drop_effect[dropData.iQuality], props), Resource.S_DIR + "ef/sk/");
         }
         
         return true;

@@ -273,13 +273,12 @@ public static class Utils
     }
 
     /// <summary>
-    /// 最终伤害 = 伤害 × 伤害加成 × (1 − 防御减免)，防御减免 = (防御 − 破防) / (攻方防御系数 + 防御)，最多 0.8，至少 1 点
+    /// 最终伤害 = 伤害 × (伤害加成 − 防御减免)，防御减免 = (防御 − 破防) / (攻方防御系数 + 防御)，最多 0.8，至少 1 点
     /// </summary>
     public static int CalcFinaDamage(int damage, CombatPartComponent attacker, float hitAddRate, int defense)
     {
-        int need = attacker.iDefenseNeed + defense;
-        float defend = need > 0 ? Math.Min(0.8f, (float)Math.Max(defense - attacker.iPoFang, 0) / need) : 0f;
-        return Math.Max(1, (int)(damage * hitAddRate * (1f - defend)));
+        float defend = Math.Min(0.8f, (float)Math.Max(defense - attacker.iPoFang, 0) / (attacker.iDefenseNeed + defense));
+        return Math.Max(1, (int)(damage * (hitAddRate - defend)));
     }
 
     /// <summary>

@@ -1422,7 +1422,6 @@ namespace ComponentEngine
                         unit.BaseGameObject.layer=25;
                     }
                     ShiftImplement impl = hit.shifts[i].CreateImplemention(unit, attacker, dst_pos);
-                    if (impl == null) continue;
                     impl.start();
                     shift_implements.Add(impl);
                 }
@@ -1571,7 +1570,6 @@ namespace ComponentEngine
                         unit.BaseGameObject.layer = 25;
                     }
                     ShiftImplement impl = hit.shifts[i].CreateImplemention(unit, hithelper.attacker);
-                    if (impl == null) continue;
                     impl.start();
                     // When there are several displacements, shift_end holds the target of the last
                     // one.

@@ -277,7 +277,6 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float maxDistance { get; set; } = 500f;
-        public float volume { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
 

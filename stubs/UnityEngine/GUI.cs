@@ -58,7 +58,6 @@ namespace UnityEngine
 
         public static void Label(Rect position, string text) { Record("Label", position, text); }
         public static void Label(Rect position, string text, GUIStyle style) { Record("Label", position, text); }
-        public static void Label(Rect position, Texture image) { Record("Label", position, TextureName(image)); }
 
         public static void DrawTexture(Rect position, Texture image) { Record("Texture", position, TextureName(image)); }
 
@@ -68,18 +67,10 @@ namespace UnityEngine
             Record("Box", position, string.IsNullOrEmpty(text) && style != null ? TextureName(style.normal.background) : text);
         }
 
-        public static bool Button(Rect position, string text) { return Button(position, text, null); }
-
         public static bool Button(Rect position, string text, GUIStyle style)
         {
             string shown = string.IsNullOrEmpty(text) && style != null && style.normal.background != null ? TextureName(style.normal.background) : text;
             Rect screen = Record("Button", position, shown);
-            return enabled && Input.TakeTap(screen) != null;
-        }
-
-        public static bool Button(Rect position, Texture image, GUIStyle style)
-        {
-            Rect screen = Record("Button", position, TextureName(image));
             return enabled && Input.TakeTap(screen) != null;
         }
 
@@ -106,7 +97,6 @@ namespace UnityEngine
     public sealed class GUIContent
     {
         public string text;
-        public GUIContent() { text = string.Empty; }
         public GUIContent(string text) { this.text = text ?? string.Empty; }
     }
 

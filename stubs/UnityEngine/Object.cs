@@ -118,7 +118,6 @@ namespace UnityEngine
 
         public AudioSource audio { get { return GetComponent<AudioSource>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
         public void SetActive(bool value)
         {
@@ -259,8 +258,6 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class { return owner.GetComponent<T>(); }
         public T GetComponentInChildren<T>() where T : class { return owner.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return owner.GetComponentsInChildren<T>(); }
-        public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -292,7 +289,6 @@ namespace UnityEngine
             return Simulation.StartCoroutine(this, routine);
         }
 
-        public void StopAllCoroutines() { Simulation.StopCoroutines(this); }
     }
 
     public class ScriptableObject : Object
@@ -367,8 +363,6 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {

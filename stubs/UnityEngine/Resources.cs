@@ -28,8 +28,6 @@ namespace UnityEngine
                 .FirstOrDefault(f => Path.GetFileName(f) == file || Path.GetFileNameWithoutExtension(f) == file);
         }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             string file = FindFile(path);
@@ -102,8 +100,6 @@ namespace UnityEngine
 
         public string url { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
-        public byte[] bytes { get { return data; } }
         public AssetBundle assetBundle { get { return data == null ? null : new AssetBundle { name = url }; } }
         public void Dispose() { }
     }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public string Kind;
         public Rect Rect;
         public string Text;
-        public override string ToString() { return string.Format("{0} {1} {2}", Kind, Rect, Text); }
     }
 
     /// <summary>What the host drives: one call runs one frame, as Unity's player loop does.</summary>
@@ -219,15 +218,6 @@ namespace UnityEngine
             coroutines.Add(co);
             Advance(co);
             return co;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine co in coroutines.Where(c => c.owner == owner).ToArray())
-            {
-                co.done = true;
-                coroutines.Remove(co);
-            }
         }
 
         private static void StepCoroutines()

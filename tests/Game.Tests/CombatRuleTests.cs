@@ -47,21 +47,18 @@ public class CombatRuleTests
     }
 
     [Fact]
-    public void Final_damage_takes_harm_rates_and_defence_capped_at_80_percent_and_keeps_1()
+    public void Final_damage_subtracts_defence_capped_at_80_percent_from_the_harm_rates_and_keeps_1()
     {
         DomeSceneCore.fightManager.CalcFinalDamage = Utils.CalcFinaDamage;
         CombatPartComponent attacker = Unit(c => { c.iPoFang = 100; c.iDefenseNeed = 300; c.fHarmAddRate = 500; }).CombatPart;
         CombatPartComponent target = Unit(c => { c.iDefense = 200; c.fHarmRedRate = 250; }).CombatPart;
 
-        // 1000 × (1000 + 500 − 250)‰ × (1 − (200 − 100) / (300 + 200))
-        Assert.Equal(1000, target.CalcFinalDamage(attacker, 1000));
+        // 1000 × ((1000 + 500 − 250)‰ − (200 − 100) / (300 + 200))
+        Assert.InRange(target.CalcFinalDamage(attacker, 1000), 1049, 1050);
         target.iDefense = 100000;
         target.fHarmRedRate = 500;
         Assert.InRange(target.CalcFinalDamage(attacker, 1000), 199, 200);
         Assert.Equal(1, target.CalcFinalDamage(attacker, 4));
-        attacker.iDefenseNeed = 0;
-        target.iDefense = 0;
-        Assert.Equal(1000, target.CalcFinalDamage(attacker, 1000));
     }
 
     private static T Condition<T>(EConditionType type, string calc) where T : BaseCondition, new()

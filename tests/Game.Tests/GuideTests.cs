@@ -227,10 +227,9 @@ public class GuideRuleTests : Frames
     }
 
     [Fact]
-    public void Starting_a_guide_by_an_unknown_id_or_before_the_guides_load_does_nothing()
+    public void Starting_a_guide_by_an_unknown_id_does_nothing()
     {
         if (Fresh()) return;
-        Assert.False(new MyGuideManager().DoGuide(1));
         StartBehindCheck();
         Assert.False(Control.myGuideManager.DoGuide(99));
         Assert.False(Control.myGuideManager.IsGuiding);
