@@ -886,6 +886,7 @@ public class ChooseFubenGUI:IGUI
         if (GUI.Button(guiRes.rects[15], string.Empty, CommonStyle.returnBtnStyle))         //返回主城
         {
             GUIEvent(0);
+            if (gdata == null) return;  //已关闭
         }
 
         GUI.DrawTexture(guiRes.rects[53], guiRes.images[53]);                                  //当前章节及选关底框

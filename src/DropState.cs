@@ -86,6 +86,13 @@ public class DropState : MonoBehaviour
 
     void LateUpdate()
     {
+        //通关后还没拾取的掉落立即拾取，计入本关奖励
+        if (SceneManager.hadFinishFuben)
+        {
+            PickUpProp();
+            return;
+        }
+
         if (isDrop)//进入掉落状态
         {
             per = (Time.time - startTime) / DROP_TIME;

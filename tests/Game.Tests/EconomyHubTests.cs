@@ -121,7 +121,7 @@ public class EconomyHubTests : Frames
     }
 
     [Fact]
-    public void A_stage_is_chosen_entered_and_cleared_its_rewards_granted_and_the_next_stage_opened()
+    public void A_stage_is_chosen_entered_and_cleared_its_rewards_granted_the_next_stage_opened_and_the_list_left_for_the_hub()
     {
         if (Fresh()) return;
         PlayGuideToHub();
@@ -138,7 +138,7 @@ public class EconomyHubTests : Frames
         FightToResult();
 
         Assert.True(Shows("挑战成功"));
-        Assert.Equal(coins + 2550, PlayerManager.currRecord.Coins);   // 通关 800 + 首次三星 1500 + 掉落
+        Assert.Equal(coins + 2600, PlayerManager.currRecord.Coins);   // 通关 800 + 首次三星 1500 + 6 只怪的掉落各 50
         Assert.Contains("101,3|102,0", PlayerPrefs.GetString(RecordId.SCENE_STATE));
         TapButton("返回主城");
         Simulation.Frames(30);
@@ -152,6 +152,9 @@ public class EconomyHubTests : Frames
         Assert.True(Shows("序章 初入江湖"));
         TapAt(995, 116);                                  // 下一章
         Assert.True(Shows("第一章 山林匪患"));
+        TapButton("[UI/ui_fanhui_up]");                   // 返回主城
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_ChooseFubenGUI));
+        Assert.True(Shows("[UI/ui_zjm_chuzheng_up]"));
         Assert.Empty(Simulation.Exceptions);
     }
 
