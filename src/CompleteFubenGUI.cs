@@ -248,6 +248,7 @@ public class CompleteFubenGUI : IGUI
         if (GUI.Button(guiRes.rects[16], "返回主城", CommonStyle.bigGreenSquareBtnStyle))
         {
             GUIEvent(EVENT_LEAVE);
+            return;
         }
         if (!isFinish && GUI.Button(guiRes.rects[17], "提升战力", CommonStyle.orangeSquareBtnStyle))
         {

@@ -477,6 +477,8 @@ namespace ComponentEngine
 			if (headCube == null) return;	//如果没有创建headcube则返回
 			// Squared distance, compared against squared limits in IsHeadVisibleToCamera.
 			fDistWithLocalPlayer = ((DomeUnitCore)Entity).SqrDisWithLocalPlayer;
+			// BOSS进入UI_BOSS_DIS内成为最近的BOSS（血条、镜头），离开后不再是
+			scene.ModifyNearestBoss((DomeUnitCore)Entity, fDistWithLocalPlayer > DomeSceneCore.UI_BOSS_DIS * DomeSceneCore.UI_BOSS_DIS);
 			IsHeadVisibleToCamera();
 			if (!isHeadVisibleToCamera) return;	//如果Camerar不能看来就返回了
 

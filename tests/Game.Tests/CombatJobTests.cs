@@ -74,7 +74,7 @@ public class CombatJobTests : Frames
     }
 
     [Fact]
-    public void A_fallen_player_relives_for_the_stages_ingots_or_gives_up_to_the_fail_screen()
+    public void A_fallen_player_relives_for_the_stages_ingots_or_gives_up_to_the_fail_screen_and_the_hub()
     {
         if (Fresh()) return;
         EnterFirstStage();
@@ -103,6 +103,9 @@ public class CombatJobTests : Frames
         Simulation.Frames(60);
         TapDrawn("Button", "[UI/ui_fbjm_guanbi]", 30);
         Drawn("Label", "挑战失败");
+        TapButton("返回主城");
+        Simulation.Frames(30);
+        Drawn("Button", "[UI/ui_zjm_chuzheng_up]");
         Assert.Empty(Simulation.Exceptions);
     }
 

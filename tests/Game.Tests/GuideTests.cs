@@ -179,7 +179,7 @@ public class GiftTipTests : Frames
     }
 
     [Fact]
-    public void Entering_a_stage_short_of_power_offers_raising_it_and_its_boss_starts_a_guide()
+    public void Entering_a_stage_short_of_power_offers_raising_it_and_its_boss_starts_a_guide_and_shows_its_bar_once_near()
     {
         if (Fresh()) return;
         EnterGuideStageAsNewPlayer();
@@ -206,6 +206,12 @@ public class GiftTipTests : Frames
         TapAt(640, 640);
         Assert.False(Control.myGuideManager.IsGuiding);
         Assert.False(Control.myGuideManager.DoGuide(5));
+
+        AttackUntil("Texture", "[UI/ui_zd_bossxuetiaodi]");
+        Simulation.Frames(60);
+        Drawn("Texture", "[UI/ui_zd_bossxuetiaodi]");
+        // 镜头换成关卡的BOSS镜头：高 11（平时 9）
+        Assert.Equal(11f, Control.sceneManager.mainCamera.transform.position.y - SceneManager.sceneCore.LocalPlayerUnit.Position.CurrPosition.y, 1);
         Assert.Empty(Simulation.Exceptions);
     }
 }
