@@ -57,11 +57,12 @@ public abstract partial class Frames
         TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
     }
 
-    /// <summary>1-1 cleared, back to the hub, then 1-2 (opened by that clear) entered.</summary>
+    /// <summary>1-1 cleared, back to the hub, then 1-2 (opened by that clear) entered and fought in the new player pack's free trial.</summary>
     protected static void EnterSecondStage()
     {
         EnterFirstStage();
         ClearFirstStageToSecond();
+        TapDrawn("Label", "免费试用", 150);
     }
 
     /// <summary>1-1 (being fought) cleared, back to the hub, then 1-2 entered.</summary>

@@ -231,6 +231,7 @@ public class CombatJobTests : Frames
         BackToHub();
         EnterFirstStageFromHub();
         ClearFirstStageToSecond();
+        TapDrawn("Label", "免费试用", 150);
         Assert.Equal(new[] { 11 }, PetsOnField());
 
         // 玩家不出手，第一波三只怪（山贼、野狼、山贼）的伤都来自宠物

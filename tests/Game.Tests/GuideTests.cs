@@ -50,7 +50,7 @@ public class GuideTests : Frames
         TapAt(640, 640);
         Assert.False(Control.myGuideManager.IsGuiding);
         Simulation.Pause(true);
-        Assert.Equal("1,1|2,0|3,1|4,0|5,0", PlayerPrefs.GetString(RecordId.GUIDE_STATE));
+        Assert.Equal("1,1|2,0|3,1|4,0|5,0|6,0|7,0|8,0", PlayerPrefs.GetString(RecordId.GUIDE_STATE));
 
         RunFresh(nameof(Restarted));
     }
@@ -143,13 +143,7 @@ public class GiftTipTests : Frames
     public void Clearing_stage_102_offers_the_pet_gift_and_closing_it_shows_the_result_screen()
     {
         if (Fresh()) return;
-        EnterFirstStage();
-        AttackUntil("Label", "挑战成功");
-        TapButton("返回主城");
-        Simulation.Frames(90);
-        TapDrawn("Button", "[UI/ui_zjm_chuzheng_up]", 30);
-        TapDrawn("Button", "[UI/ui_fbjm_go]", 30);         // 1-2, opened by clearing 1-1
-        TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
+        EnterSecondStage();
         Assert.Equal(102, SceneManager.sceneCore.iBaseId);
 
         AttackUntil("Texture", "[big_libao_chongwu]", 100);
@@ -179,7 +173,7 @@ public class GiftTipTests : Frames
     }
 
     [Fact]
-    public void Entering_a_stage_short_of_power_offers_raising_it_and_its_boss_starts_a_guide_and_shows_its_bar_once_near()
+    public void Entering_a_stage_short_of_power_offers_raising_it_then_a_guide_of_any_stage_and_its_boss_starts_a_guide_and_shows_its_bar_once_near()
     {
         if (Fresh()) return;
         EnterGuideStageAsNewPlayer();
@@ -199,6 +193,8 @@ public class GiftTipTests : Frames
         TapButton("继续挑战");
         Simulation.Frames(60);
         Assert.Equal(201, SceneManager.sceneCore.iBaseId);
+        Assert.True(Shows("后面的关卡越来越难，战力不足时先去提升战力吧！"));     // 通关1-2后进入任一关卡
+        TapAt(640, 640);
 
         AttackUntilGuide(600);
         Assert.True(Shows("狼王来了！它的扑咬威力很大，记得用技能拉开距离。"));
@@ -304,23 +300,8 @@ public class GuideTriggerTests : Frames
         Assert.True(Shows(Welcome));
     }
 
-    /// <summary>A Resources folder of the test's own with these guide and gift-tip tables.</summary>
-    internal static void OwnTables(string guides, string tips)
-    {
-        string own = Path.Combine(Simulation.DataPath, "Resources");
-        foreach (string file in Directory.GetFiles(Simulation.ResourcesPath, "*", SearchOption.AllDirectories))
-        {
-            string to = Path.Combine(own, Path.GetRelativePath(Simulation.ResourcesPath, file));
-            Directory.CreateDirectory(Path.GetDirectoryName(to));
-            File.Copy(file, to);
-        }
-        File.WriteAllText(Path.Combine(own, "Data", "ti_yindao.dat"), guides);
-        File.WriteAllText(Path.Combine(own, "Data", "ti_libao_tankuang.dat"), tips);
-        Simulation.ResourcesPath = own;
-    }
-
     [Fact]
-    public void Closing_a_screen_or_entering_any_stage_starts_its_guide_and_opening_one_offers_its_gift_until_bought()
+    public void Opening_the_attribute_screen_offers_its_pack_until_bought_and_closing_it_starts_its_guide()
     {
         if (Fresh()) return;
         StartAndClearGuideStage();
@@ -329,38 +310,28 @@ public class GuideTriggerTests : Frames
 
     public void CloseAndOpenTriggers()
     {
-        OwnTables("2\n1\t1@技能越强，战力越高！#290,580,900,120#1190,650,40,40\t3,55\t\t1\n"
-            + "2\t1@哪一关都有我。#290,580,900,120#1190,650,40,40\t2,55|1,-1\t\t1\n",
-            "1\n1\t1,57\t2#0\t1\t-1\n");
         EnterHub();
-        TapDrawn("Texture", "[UI/ui_zjm_jineng]");
+        TapAt(640, 350);                        // 角色模型
+        Assert.True(Shows("[big_libao_xinshou]"));
+        TapButton("[UI/ui_fbjm_guanbi]");
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GiftGUI));
         Assert.False(Control.myGuideManager.IsGuiding);
         TapButton("[UI/ui_fbjm_guanbi]");
-        Assert.True(Shows("技能越强，战力越高！"));
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_PlayerAttrGUI));
+        Assert.True(Shows("升级、强化时装和技能都能提高战力！"));
         TapAt(1000, 590);                       // on the talk, off the hub's buttons
         Assert.False(Control.myGuideManager.IsGuiding);
 
-        TapDrawn("Texture", "[UI/ui_zjm_shangcheng]");
-        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_StoreGUI));
-        Assert.True(Shows("[big_libao_vip]"));
+        TapAt(640, 350);
+        Assert.True(Shows("[big_libao_xinshou]"));
         TapButton("[UI/ui_anniulvda_up]");
-        GameObject.Find("Control").SendMessage("DeviceCallback", "1:pay:ok");
+        GameObject.Find("Control").SendMessage("DeviceCallback", "2:pay:ok");
         Simulation.Frames(2);
-        TapButton("确定");
-        TapButton("[UI/ui_fbjm_guanbi]");
-        TapButton("确定");
-        TapButton("[UI/ui_fbjm_guanbi]");
-        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_StoreGUI));
-        TapDrawn("Texture", "[UI/ui_zjm_shangcheng]");
-        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_StoreGUI));
+        CloseGrantPopups();
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_PlayerAttrGUI));
+        TapAt(640, 350);
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_PlayerAttrGUI));
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_GiftGUI));
-
-        TapButton("[UI/ui_fbjm_guanbi]");
-        TapDrawn("Button", "[UI/ui_zjm_chuzheng_up]", 30);
-        TapDrawn("Button", "[UI/ui_fbjm_go]", 30);
-        TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
-        Assert.Equal(101, SceneManager.sceneCore.iBaseId);
-        Assert.True(Shows("哪一关都有我。"));           // the last trigger of a guide counts; -1 is any stage
         Assert.Empty(Simulation.Exceptions);
     }
 }
