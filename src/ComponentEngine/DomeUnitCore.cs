@@ -295,9 +295,6 @@ namespace ComponentEngine
 
         }
 
-        /// <summary>
-        /// 基体物体
-        /// </summary>
         private AroundPos aroundPos;
         /// <summary>
         /// 围绕本单位给追击者分配的站位（第一次使用时创建）
@@ -312,6 +309,9 @@ namespace ComponentEngine
             }
         }
 
+        /// <summary>
+        /// 基体物体
+        /// </summary>
         public GameObject BaseGameObject
         {
             get
