@@ -31,20 +31,22 @@ public abstract partial class Frames
     protected static void ClearGuideStage()
     {
         EnterGuideStageAsNewPlayer();
-        Simulation.Frames(60);
-        TapDrawn("Label", "欢迎来到江湖！少侠，先来熟悉一下战斗吧。", 30);
-        TapDrawn("Texture", "[UI/ui_zd_gongji]", 30);
-        TapDrawn("Label", "你领悟了新技能，点击技能按钮就能施放！", 30);
-        TapDrawn("Texture", "[icon_jn_chongfengzhan]", 90);
+        PlayGuideStageGuide();
         AttackUntil("Label", "挑战成功");
+    }
+
+    /// <summary>A new player plays the guide stage to its end (as the guide leads) and goes back to the hub.</summary>
+    protected static void PlayGuideToHub()
+    {
+        ClearGuideStage();
+        TapButton("返回主城");
+        Simulation.Frames(30);
     }
 
     /// <summary>From the guide stage's result screen back to the hub, then 1-1 entered as a player does.</summary>
     protected static void EnterFirstStage()
     {
-        ClearGuideStage();
-        TapButton("返回主城");
-        Simulation.Frames(90);
+        PlayGuideToHub();
         EnterFirstStageFromHub();
     }
 
@@ -55,6 +57,20 @@ public abstract partial class Frames
         TapDrawn("Label", "选择关卡，开始你的冒险吧！", 30);
         TapDrawn("Button", "[UI/ui_fbjm_go]", 30);
         TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
+    }
+
+    /// <summary>From the hub, 1-1 entered through the stage list's guide and fought to its result screen.</summary>
+    protected static void ClearFirstStageFromHub()
+    {
+        EnterFirstStageFromHub();
+        AttackUntil("Label", "挑战成功");
+    }
+
+    /// <summary>The player left with 1 hp falls; frames run until a screen or a guide opens.</summary>
+    protected static void DieInStage()
+    {
+        SceneManager.sceneCore.LocalPlayerUnit.CombatPart.SetAttribute(EnumAttrType.iCurrHp, 1);
+        FramesUntil(() => Control.guiManager.IsHaveOpenGUI() || Control.myGuideManager.IsGuiding, 0);
     }
 
     /// <summary>1-1 cleared, back to the hub, then 1-2 (opened by that clear) entered.</summary>

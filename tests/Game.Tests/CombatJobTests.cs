@@ -68,11 +68,6 @@ public class CombatJobTests : Frames
         Assert.Empty(Simulation.Exceptions);
     }
 
-    private static void FramesUntil(string text, int limit = 6000)
-    {
-        for (int i = 0; i < limit && !Shows(text); i++) Simulation.Frame();
-    }
-
     [Fact]
     public void A_fallen_player_relives_for_the_stages_ingots_or_gives_up_to_the_fail_screen_and_the_hub()
     {
@@ -81,7 +76,7 @@ public class CombatJobTests : Frames
         PlayerManager.currRecord.Ingot = 15;
         DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
 
-        FramesUntil("你已阵亡");
+        FramesUntil(() => Shows("你已阵亡"), 0);
         Assert.True(player.IsDead);
         Drawn("Label", "<color=green>10</color>");
         TapButton("复  活");
@@ -90,7 +85,7 @@ public class CombatJobTests : Frames
         Assert.False(player.IsDead);
         Assert.Equal(player.CombatPart.iMaxHp, player.CombatPart.iCurrHp);
 
-        FramesUntil("你已阵亡");
+        FramesUntil(() => Shows("你已阵亡"), 0);
         TapButton("复  活");
         Drawn("Label", "需求元宝不足,自动前往购买!");
         Assert.True(player.IsDead);
@@ -149,9 +144,7 @@ public class CombatJobTests : Frames
     public void The_hub_shows_the_players_model_loaded_through_its_model_view()
     {
         if (Fresh()) return;
-        ClearGuideStage();
-        TapButton("返回主城");
-        Simulation.Frames(90);
+        PlayGuideToHub();
 
         // The view draws its render texture only once ModelViewSync has handed MainGUI.SetModel the model.
         Drawn("Texture", "[RenderTexture]");
@@ -183,10 +176,8 @@ public class CombatJobTests : Frames
     public void Pets_sent_to_battle_show_their_portraits_switch_on_a_tap_and_the_next_comes_when_one_dies()
     {
         if (Fresh()) return;
-        ClearGuideStage();
-        TapButton("返回主城");
-        Simulation.Frames(90);
-        GameObject.Find("Control").SendMessage("DeviceCallback", "3:pay:ok");     // 宠物礼包：小狐狸
+        PlayGuideToHub();
+        Paid(3);                                                                  // 宠物礼包：小狐狸
         Props[] extra = null;
         PropsManager.HandleGetProps(ref extra, 42, 1);                            // 宠物·小熊猫，如挖宝所得
         Simulation.Frames(10);
@@ -219,11 +210,9 @@ public class CombatJobTests : Frames
     public void A_pet_in_stage_1_2_goes_from_monster_to_monster_while_the_player_stands()
     {
         if (Fresh()) return;
-        ClearGuideStage();
-        TapButton("返回主城");
-        Simulation.Frames(90);
-        GameObject.Find("Control").SendMessage("DeviceCallback", "3:pay:ok");     // 宠物礼包：小狐狸
-        Simulation.Frames(10);
+        PlayGuideToHub();
+        Paid(3);                                                                  // 宠物礼包：小狐狸
+        Simulation.Frames(8);
         CloseGrantPopups();
         OpenPets();
         TapLabel("小狐狸");

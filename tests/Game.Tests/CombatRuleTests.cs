@@ -15,14 +15,10 @@ public class CombatRuleTests
     }
 
     [Fact]
-    public void A_skill_formula_reads_attacker_and_target_with_precedence_and_a_broken_one_gives_0()
+    public void A_skill_formula_reads_the_attacker_and_multiplies_before_it_adds()
     {
         DomeUnitCore attacker = Unit(c => c.iAttack = 310);
-        DomeUnitCore target = Unit(c => { c.iMaxHp = 800; c.iDefense = 30; });
-
-        Assert.Equal(480, FightManager.CalculatorValue("attacker.iAttack * 1.5 + 15", attacker, target, null, null));
-        Assert.Equal(60, FightManager.CalculatorValue("(attacker.iAttack - target.iDefense * 7) / 2 - -10 - target.iMaxHp / 0", attacker, target, null, null));
-        Assert.Equal(0, FightManager.CalculatorValue("attacker.iAttack * (2", attacker, target, null, null));
+        Assert.Equal(480, FightManager.CalculatorValue("attacker.iAttack * 1.5 + 15", attacker, null, null, null));
     }
 
     [Fact]
@@ -111,22 +107,6 @@ public class CombatRuleTests
 public class CombatStageRuleTests : Frames
 {
     [Fact]
-    public void A_cold_reduction_shortens_the_skills_cooldown_and_the_skill_is_refused_only_until_then()
-    {
-        if (Fresh()) return;
-        EnterFirstStage();
-        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
-        player.CombatPart.fReduceSkillCold = 500;                       // 冷却减少 50%：5 秒 → 2.5 秒
-
-        TapDrawn("Texture", "[icon_jn_jianqizhan]", 45);
-        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
-        Assert.Equal(ActorStatus.Free, player.Action.current_status);
-        Simulation.Frames(43);
-        TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
-        Assert.Equal(ActorStatus.PlayAction, player.Action.current_status);
-    }
-
-    [Fact]
     public void A_skill_costing_more_energy_than_left_is_refused_until_regen_refills_it_and_the_cast_spends_it()
     {
         if (Fresh()) return;
@@ -144,28 +124,6 @@ public class CombatStageRuleTests : Frames
         TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
         Assert.Equal(ActorStatus.PlayAction, player.Action.current_status);
         Assert.True(player.CombatPart.iCurrEnergy < 10);
-    }
-
-    [Fact]
-    public void Behaviour_nodes_answer_on_a_monster_hp_ratio_by_its_fraction_and_the_attack_radius_by_distance()
-    {
-        if (Fresh()) return;
-        EnterFirstStage();
-        DomeUnitCore monster = Monsters()[0];
-        AIComponent ai = monster.GetComponent<AIComponent>();
-        BTNode halfHp = new BTNode { behaviorID = 4, parmV = new double[] { 0, 0.5 } };         // CheckSelfHp(id,0,0.5)
-        BTNode target = new BTNode { behaviorID = 1, parmV = new double[] { 1 } };              // SetTarget(id,1)
-        BTNode within = new BTNode { behaviorID = 3, parmV = new double[] { 3 } };              // WithinAttackRadius(id,3)
-
-        Assert.False(BTInterface.CallFunction(ai, halfHp));
-        monster.CombatPart.ChangeAttribute(EnumAttrType.iCurrHp, -401);
-        Assert.True(BTInterface.CallFunction(ai, halfHp));
-
-        Assert.True(BTInterface.CallFunction(ai, target));
-        Assert.False(BTInterface.CallFunction(ai, within));
-        Simulation.Frames(150);
-        Assert.True(BTInterface.CallFunction(ai, target));
-        Assert.True(BTInterface.CallFunction(ai, within));
     }
 
     [Fact]

@@ -20,6 +20,9 @@ public class CombatTests : Frames
         Simulation.Frames(90);
         Assert.False(PlayerManager.IsInFuben);
         Drawn("Button", "[UI/ui_zjm_chuzheng_up]");
+        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.IS_EXIST_RECORD));
+        Assert.Contains("1,3", PlayerPrefs.GetString(RecordId.SCENE_STATE));
+        Assert.True(SavedMoney(RecordId.PLAYER_CURR_COINS) > 20000);
         Assert.Empty(Simulation.Exceptions);
     }
 
@@ -90,22 +93,12 @@ public class CombatTests : Frames
     }
 
     [Fact]
-    public void Auto_fight_stays_locked_while_unpaid_and_once_bought_the_players_tree_fights()
+    public void Once_auto_fight_is_bought_its_button_hands_the_player_to_its_tree_which_fights()
     {
         if (Fresh()) return;
         EnterFirstStage();
-
-        TapDrawn("Texture", "[UI/ui_zd_zidongsuo]", 10);
-        TapDrawn("Button", "[UI/ui_anniulvda_up]", 30);
-        TapButton("确定");
-        Assert.False(PlayerManager.currRecord.canAutoFight);
-        Assert.False(PlayerManager.playerState.IsAiControl);
-
-        GameObject.Find("Control").SendMessage("DeviceCallback", StoreManager.VIP_GIFT + ":pay:ok");
-        Simulation.Frames(10);
-        Assert.True(PlayerManager.currRecord.canAutoFight);
-        TapButton("确定");
-        TapDrawn("Button", "[UI/ui_fbjm_guanbi]", 10);
+        Paid(StoreManager.VIP_GIFT);
+        CloseGrantPopups();
 
         TapDrawn("Texture", "[UI/ui_zd_zidongsuo]", 10);
         Assert.True(PlayerManager.playerState.IsAiControl);

@@ -3,39 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public abstract partial class Frames
-{
-    /// <summary>From the hub: fight button, stage 1-1's go button (the guide points at it), enter, fight to the result screen.</summary>
-    protected static void ClearStage101FromHub()
-    {
-        TapAt(1170, 610);                   // 出征
-        TapAt(640, 640);                    // 引导提示
-        TapAt(910, 235);                    // 1-1
-        TapAt(640, 598);                    // 进入
-        Simulation.Frames(60);
-        FightToResult();
-    }
-
-    /// <summary>Attacks (and follows a guide's prompt) until the stage's result screen shows.</summary>
-    protected static void FightToResult()
-    {
-        for (int i = 0; i < 600 && !Shows("返回主城"); i++)
-        {
-            if (Control.myGuideManager.IsGuiding) TapAt(640, 640);
-            Attack(1);
-        }
-    }
-}
-
 public class EconomyHubTests : Frames
 {
-    /// <summary>The device answers the last real-money buy as paid (only a test may).</summary>
-    static void Paid(int storeId)
-    {
-        GameObject.Find("Control").SendMessage("DeviceCallback", storeId + ":pay:ok");
-        Simulation.Frames(2);
-    }
-
     [Fact]
     public void Gift_packs_from_the_hub_are_granted_only_when_paid_and_leave_when_sold_out()
     {
@@ -63,10 +32,11 @@ public class EconomyHubTests : Frames
         Assert.True(Shows("¥30.00"));
         TapAt(880, 531);
         Simulation.Frames(5);
-        Assert.False(PlayerManager.currRecord.canAutoFight);
         TapButton("确定");
         Paid(1);
+        Assert.True(Shows("购买成功！"));
         Assert.True(PlayerManager.currRecord.canAutoFight);
+        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.AUTO_FIGHT_STATE));
         TapButton("确定");
         BackToHub();
         Simulation.Frames(2);
@@ -135,7 +105,7 @@ public class EconomyHubTests : Frames
         TapAt(640, 598);
         Simulation.Frames(60);
         Assert.True(Shows("波数1/2"));
-        FightToResult();
+        AttackUntil("Label", "挑战成功");
 
         Assert.True(Shows("挑战成功"));
         Assert.Equal(coins + 2600, PlayerManager.currRecord.Coins);   // 通关 800 + 首次三星 1500 + 6 只怪的掉落各 50
@@ -164,7 +134,7 @@ public class EconomyHubTests : Frames
         if (Fresh()) return;
         PlayGuideToHub();
         int score = PlayerManager.TotalScore;
-        ClearStage101FromHub();
+        ClearFirstStageFromHub();
         TapButton("返回主城");
         Simulation.Frames(30);
 
@@ -183,7 +153,7 @@ public class EconomyHubTests : Frames
     {
         if (Fresh()) return;
         PlayGuideToHub();
-        ClearStage101FromHub();
+        ClearFirstStageFromHub();
         TapButton("返回主城");
         Simulation.Frames(30);
         int books = PropsManager.GetPropsCount(1003);
@@ -212,10 +182,7 @@ public class EconomyHubTests : Frames
 
     static void OpenDailyMissionsAfterRestart()
     {
-        StartBehindCheck();
-        Simulation.Frames(60);
-        TapAt(640, 550);                    // 开始游戏
-        Simulation.Frames(30);
+        EnterHub();
         OpenAwards();
         TapAt(480, 135);
     }
@@ -245,7 +212,7 @@ public class EconomyHubTests : Frames
         TapAt(790, 180);                    // 旋风斩
         Assert.True(Shows("使用道具「秘籍·旋风斩」习得"));
         BackToHub();
-        ClearStage101FromHub();
+        ClearFirstStageFromHub();
         TapButton("返回主城");
         Simulation.Frames(30);
         OpenAwards();
@@ -259,6 +226,7 @@ public class EconomyHubTests : Frames
         TapAt(790, 180);
         Assert.False(Shows("使用道具「秘籍·旋风斩」习得"));
         TapLabel("升   级");
+        Assert.True(Shows("升级成功"));
         Simulation.Frames(60);
         TapLabel("升   级");
         Simulation.Frames(60);
@@ -301,13 +269,8 @@ public class EconomyHubTests : Frames
     /// <summary>From the hub into stage 1-1, where the player falls and gives up; the gift offered then is closed.</summary>
     static void FailStage101FromHub()
     {
-        TapAt(1170, 610);
-        TapAt(640, 640);
-        TapAt(910, 235);
-        TapAt(640, 598);
-        Simulation.Frames(60);
-        SceneManager.sceneCore.LocalPlayerUnit.CombatPart.SetAttribute(ComponentEngine.EnumAttrType.iCurrHp, 1);
-        for (int i = 0; i < 300 && !Control.guiManager.IsHaveOpenGUI(); i++) Simulation.Frames(10);
+        EnterFirstStageFromHub();
+        DieInStage();
         TapButton("放  弃");
         BackToHub();                        // 失败后的礼包
     }

@@ -5,12 +5,6 @@ using Xunit;
 
 public class EconomyRuleTests : Frames
 {
-    static void Paid(int storeId)
-    {
-        GameObject.Find("Control").SendMessage("DeviceCallback", storeId + ":pay:ok");
-        Simulation.Frames(2);
-    }
-
     [Fact]
     public void Extra_goods_come_with_the_first_purchase_only_and_a_sold_out_pack_cannot_be_bought_again()
     {
@@ -63,7 +57,7 @@ public class EconomyRuleTests : Frames
         Simulation.Frames(70);
         BackToHub();
 
-        ClearStage101FromHub();             // 角色升到 3 级
+        ClearFirstStageFromHub();           // 角色升到 3 级
         TapButton("返回主城");
         Simulation.Frames(30);
         stones = PropsManager.GetPropsCount(1001);

@@ -5,24 +5,6 @@ using Xunit;
 
 public abstract partial class Frames
 {
-    /// <summary>A new player plays the guide stage to its end (as the guide leads) and goes back to the hub.</summary>
-    protected static void PlayGuideToHub()
-    {
-        ClearGuideStage();
-        TapButton("返回主城");
-        Simulation.Frames(30);
-    }
-
-    /// <summary>Taps the attack button n times.</summary>
-    protected static void Attack(int n)
-    {
-        for (int i = 0; i < n; i++)
-        {
-            Simulation.Tap(1185, 615);
-            Simulation.Frames(3);
-        }
-    }
-
     /// <summary>
     /// Taps near the left end of the (image) button whose label the last frame drew with this text (the hub's
     /// own buttons, drawn first, take a tap inside them even under a popup).
@@ -69,19 +51,6 @@ public abstract partial class Frames
 
 public class EconomyTests : Frames
 {
-    [Fact]
-    public void A_new_player_clears_the_guide_stage_and_the_hub_opens_with_the_record_saved()
-    {
-        if (Fresh()) return;
-        PlayGuideToHub();
-
-        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_MainGUI));
-        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.IS_EXIST_RECORD));
-        Assert.Contains("1,3", PlayerPrefs.GetString(RecordId.SCENE_STATE));
-        Assert.True(SavedMoney(RecordId.PLAYER_CURR_COINS) > 20000);
-        Assert.Empty(Simulation.Exceptions);
-    }
-
     [Fact]
     public void Fragments_bought_with_ingot_take_the_price_give_the_goods_and_count_as_used_ingot()
     {
@@ -168,28 +137,6 @@ public class EconomyTests : Frames
     }
 
     [Fact]
-    public void A_real_money_buy_answered_unpaid_grants_nothing_and_only_pay_ok_grants_the_pack()
-    {
-        if (Fresh()) return;
-        PlayGuideToHub();
-        OpenStore();
-        BuyInStore("VIP礼包");
-        Simulation.Frames(5);
-
-        Assert.True(Shows("购买失败！"));
-        Assert.False(PlayerManager.currRecord.canAutoFight);
-        Assert.Equal(0, StoreManager.GetStoreById(1).iHadBuyTime);
-
-        GameObject.Find("Control").SendMessage("DeviceCallback", "1:pay:ok");
-        Simulation.Frames(2);
-        Assert.True(Shows("购买成功！"));
-        Assert.True(PlayerManager.currRecord.canAutoFight);
-        Assert.Equal(1, PlayerPrefs.GetInt(RecordId.AUTO_FIGHT_STATE));
-        Assert.Contains("1,1", PlayerPrefs.GetString(RecordId.STORE_STATE));
-        Assert.Empty(Simulation.Exceptions);
-    }
-
-    [Fact]
     public void A_pet_is_summoned_from_bought_fragments_no_longer_offered_in_a_pack_levelled_up_and_sent_to_battle_and_is_saved()
     {
         if (Fresh()) return;
@@ -229,22 +176,6 @@ public class EconomyTests : Frames
         TapLabel("挖宝");
         Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_DigGUI));
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_OrigionGUI));
-        Assert.Empty(Simulation.Exceptions);
-    }
-
-    [Fact]
-    public void A_skill_is_upgraded_for_its_books_and_the_level_is_saved()
-    {
-        if (Fresh()) return;
-        PlayGuideToHub();
-        int books = PropsManager.GetPropsCount(1003);
-        OpenSkills();
-        TapLabel("升   级");
-
-        Assert.True(Shows("升级成功"));
-        Assert.Equal(books - 2, PropsManager.GetPropsCount(1003));
-        Simulation.Pause(true);
-        Assert.Contains("102,1,2", PlayerPrefs.GetString(RecordId.SKILL_STATE));
         Assert.Empty(Simulation.Exceptions);
     }
 

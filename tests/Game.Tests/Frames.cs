@@ -96,9 +96,7 @@ public abstract partial class Frames
     /// <summary>Taps the middle of the button the last frame drew with this text (the top one), and runs the frames the tap takes.</summary>
     protected static void TapButton(string text)
     {
-        Rect r = Simulation.Drawn.Last(d => d.Kind == "Button" && d.Text == text).Rect;
-        Simulation.Tap(r.x + r.width / 2, r.y + r.height / 2);
-        Simulation.Frames(2);
+        TapDrawn("Button", text);
     }
 
     /// <summary>
@@ -111,5 +109,12 @@ public abstract partial class Frames
         Simulation.Frame();
         Control.gameStatus = Control.STATUS_INIT2;
         Simulation.Frames(5);
+    }
+
+    /// <summary>The device answers the last real-money buy as paid (only a test may).</summary>
+    protected static void Paid(int storeId)
+    {
+        GameObject.Find("Control").SendMessage("DeviceCallback", storeId + ":pay:ok");
+        Simulation.Frames(2);
     }
 }

@@ -17,27 +17,11 @@ public abstract partial class Frames
     /// <summary>Plays the guide stage's guide: talk, attack, talk, skill.</summary>
     protected static void PlayGuideStageGuide()
     {
-        TapAt(640, 640);
-        TapAt(1185, 615);
-        TapAt(640, 640);
-        TapAt(1040, 530);
-    }
-
-    /// <summary>Clears the guide stage, returns to the main screen and enters stage 101 from the stage list's guide.</summary>
-    protected static void ClearGuideStageAndEnter101()
-    {
-        EnterGuideStageAsNewPlayer();
-        PlayGuideStageGuide();
-        AttackUntilGuide();
-        TapAt(640, 640);
-        Simulation.Frames(30);
-        TapButton("返回主城");
         Simulation.Frames(60);
-        TapAt(1170, 610);
-        TapAt(640, 640);
-        TapAt(910, 235);
-        TapAt(640, 598);
-        Simulation.Frames(60);
+        TapDrawn("Label", "欢迎来到江湖！少侠，先来熟悉一下战斗吧。", 30);
+        TapDrawn("Texture", "[UI/ui_zd_gongji]", 30);
+        TapDrawn("Label", "你领悟了新技能，点击技能按钮就能施放！", 30);
+        TapDrawn("Texture", "[icon_jn_chongfengzhan]", 90);
     }
 
     /// <summary>Taps attack until a guide begins (or the tries run out).</summary>

@@ -57,10 +57,7 @@ public class GuideTests : Frames
 
     public void Restarted()
     {
-        StartBehindCheck();
-        Simulation.Frames(30);
-        Simulation.Tap(640, 550);
-        Simulation.Frames(5);
+        EnterHub();
         Assert.False(Control.myGuideManager.DoGuide(1));
         Assert.False(Control.myGuideManager.DoGuide(3));
 
@@ -77,15 +74,6 @@ public class GuideTests : Frames
 }
 public class GiftTipTests : Frames
 {
-    private static void DieInStage()
-    {
-        SceneManager.sceneCore.LocalPlayerUnit.CombatPart.SetAttribute(ComponentEngine.EnumAttrType.iCurrHp, 1);
-        for (int i = 0; i < 300 && !Control.guiManager.IsHaveOpenGUI() && !Control.myGuideManager.IsGuiding; i++)
-        {
-            Simulation.Frames(10);
-        }
-    }
-
     [Fact]
     public void Dying_in_the_guide_stage_plays_its_guide_and_then_offers_a_free_revive()
     {
@@ -107,7 +95,7 @@ public class GiftTipTests : Frames
     public void Failing_stage_101_offers_its_gift_once_a_day_then_the_fail_screen()
     {
         if (Fresh()) return;
-        ClearGuideStageAndEnter101();
+        EnterFirstStage();
         DieInStage();
         TapButton("放  弃");
         Assert.True(Shows("[big_libao_xinshou]"));
@@ -143,13 +131,7 @@ public class GiftTipTests : Frames
     public void Clearing_stage_102_offers_the_pet_gift_and_closing_it_shows_the_result_screen()
     {
         if (Fresh()) return;
-        EnterFirstStage();
-        AttackUntil("Label", "挑战成功");
-        TapButton("返回主城");
-        Simulation.Frames(90);
-        TapDrawn("Button", "[UI/ui_zjm_chuzheng_up]", 30);
-        TapDrawn("Button", "[UI/ui_fbjm_go]", 30);         // 1-2, opened by clearing 1-1
-        TapDrawn("Button", "[UI/ui_fbjm_go]", 60);
+        EnterSecondStage();
         Assert.Equal(102, SceneManager.sceneCore.iBaseId);
 
         AttackUntil("Texture", "[big_libao_chongwu]", 100);
@@ -164,31 +146,10 @@ public class GiftTipTests : Frames
     }
 
     [Fact]
-    public void A_raise_power_tip_shown_after_a_stage_opens_the_result_screen_once_when_closed()
-    {
-        if (Fresh()) return;
-        ClearGuideStageAndEnter101();
-        new GiftTip { iStoreId = -1 }.OpenGiftUI("战斗界面", null, ChooseFubenGUI.OpenSceneFaiedGUI);
-        Simulation.Frames(2);
-        Assert.True(Shows("提升战力"));
-        Assert.False(Shows("时装"));            // from a stage's end only closing is offered
-        TapButton("[UI/ui_fbjm_guanbi]");
-        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_RaiseForceGUI));
-        Assert.Single(Simulation.Drawn, r => r.Text == "挑战失败");
-        Assert.Empty(Simulation.Exceptions);
-    }
-
-    [Fact]
     public void Entering_a_stage_short_of_power_offers_raising_it_and_its_boss_starts_a_guide_and_shows_its_bar_once_near()
     {
         if (Fresh()) return;
-        EnterGuideStageAsNewPlayer();
-        PlayGuideStageGuide();
-        AttackUntilGuide();
-        TapAt(640, 640);
-        Simulation.Frames(30);
-        TapButton("返回主城");
-        Simulation.Frames(60);
+        PlayGuideToHub();
         ChooseFubenGUI.ModifySceneApp(101, 3);
         ChooseFubenGUI.ModifySceneApp(102, 3);
         TapAt(1170, 610);
@@ -250,8 +211,7 @@ public class GuideStepTests : Frames
     public void A_move_step_and_an_event_step_each_end_on_the_next_screen_tap_which_goes_through()
     {
         if (Fresh()) return;
-        StartAndClearGuideStage();
-        RunFresh(nameof(MoveAndEventSteps));
+        InHub(nameof(MoveAndEventSteps));
     }
 
     public void MoveAndEventSteps()

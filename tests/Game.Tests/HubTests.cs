@@ -5,13 +5,6 @@ using Xunit;
 
 public class HubTests : Frames
 {
-    /// <summary>Runs a method of this class in the hub of a returning player (a restart after the guide stage was cleared).</summary>
-    private void InHub(string method)
-    {
-        StartAndClearGuideStage();
-        RunFresh(method);
-    }
-
     [Fact]
     public void Each_hub_button_opens_its_screen()
     {
@@ -65,7 +58,7 @@ public class HubTests : Frames
     public void AMarkStaysOnItsButtonWhenTheLeftColumnMovesUp()
     {
         EnterHub();
-        GameObject.Find("Control").SendMessage("DeviceCallback", StoreManager.VIP_GIFT + ":pay:ok");
+        Paid(StoreManager.VIP_GIFT);
         Control.guiManager.CloseGUI(GUIDef.GUI_ShowInfoGUI);
         MainGUI.ModifySystemState(GUIDef.GUI_DigGUI, true);
         Simulation.Frames(2);
@@ -116,12 +109,6 @@ public class HubTests : Frames
 
 public class SettingsTests : Frames
 {
-    private void InSettings(string method)
-    {
-        StartAndClearGuideStage();
-        RunFresh(method);
-    }
-
     private static void OpenSettings()
     {
         EnterHub();
@@ -142,7 +129,7 @@ public class SettingsTests : Frames
     public void Settings_show_the_notice_and_the_disclaimer()
     {
         if (Fresh()) return;
-        InSettings(nameof(SettingsShowTheNoticeAndTheDisclaimer));
+        InHub(nameof(SettingsShowTheNoticeAndTheDisclaimer));
     }
 
     public void SettingsShowTheNoticeAndTheDisclaimer()
@@ -162,7 +149,7 @@ public class SettingsTests : Frames
     public void A_gift_code_reaches_the_game_server_which_answers_invalid_and_an_empty_one_is_not_sent()
     {
         if (Fresh()) return;
-        InSettings(nameof(AGiftCodeReachesTheGameServer));
+        InHub(nameof(AGiftCodeReachesTheGameServer));
     }
 
     public void AGiftCodeReachesTheGameServer()
@@ -195,7 +182,7 @@ public class SettingsTests : Frames
     public void A_gift_code_without_a_server_tells_of_the_server_error()
     {
         if (Fresh()) return;
-        InSettings(nameof(AGiftCodeWithoutAServer));
+        InHub(nameof(AGiftCodeWithoutAServer));
     }
 
     public void AGiftCodeWithoutAServer()
@@ -210,7 +197,7 @@ public class SettingsTests : Frames
     public void Exit_asks_first_and_quits_on_OK()
     {
         if (Fresh()) return;
-        InSettings(nameof(ExitAsksFirstAndQuitsOnOK));
+        InHub(nameof(ExitAsksFirstAndQuitsOnOK));
     }
 
     public void ExitAsksFirstAndQuitsOnOK()

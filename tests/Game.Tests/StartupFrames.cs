@@ -15,14 +15,14 @@ public abstract partial class Frames
         return Simulation.Drawn.Any(r => r.Kind == kind && r.Text == text);
     }
 
-    /// <summary>Runs frames (with real time for the network threads) until the condition holds or 5 s pass.</summary>
-    protected static void FramesUntil(Func<bool> done)
+    /// <summary>Runs frames until the condition holds or 5 s pass, each followed by this much real time (ms) for the network threads.</summary>
+    protected static void FramesUntil(Func<bool> done, int sleep = 5)
     {
         Stopwatch watch = Stopwatch.StartNew();
         while (!done() && watch.ElapsedMilliseconds < 5000)
         {
             Simulation.Frame();
-            System.Threading.Thread.Sleep(5);
+            System.Threading.Thread.Sleep(sleep);
         }
     }
 
@@ -32,6 +32,13 @@ public abstract partial class Frames
         StartBehindCheck();
         ChooseFubenGUI.ModifySceneApp(ChooseFubenGUI.iGuideScene, 3);
         Control.playerManager.SaveAllPlayerData();
+    }
+
+    /// <summary>Runs a method of this class for a returning player (a restart after the guide stage was cleared).</summary>
+    protected void InHub(string method)
+    {
+        StartAndClearGuideStage();
+        RunFresh(method);
     }
 
     /// <summary>A copy of the game's Resources folder in the saved data folder, its config with these key=value lines instead.</summary>

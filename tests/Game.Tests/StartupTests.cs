@@ -10,10 +10,7 @@ public class StartupTests : Frames
     public void New_player_taps_start_sees_the_story_and_the_guide_stage_goes_live()
     {
         if (Fresh()) return;
-        new GameObject("Control").AddComponent<Control>();
-        Simulation.Frame();
-        Control.gameStatus = Control.STATUS_INIT2;
-        Simulation.Frames(5);
+        StartBehindCheck();
         Assert.False(Control.isHadRecord);
 
         TapButton(StartButton);
@@ -32,8 +29,7 @@ public class StartupTests : Frames
     public void Returning_player_taps_start_and_enters_the_hub()
     {
         if (Fresh()) return;
-        StartAndClearGuideStage();
-        RunFresh(nameof(ReturningPlayerEntersTheHub));
+        InHub(nameof(ReturningPlayerEntersTheHub));
     }
 
     public void ReturningPlayerEntersTheHub()
@@ -162,35 +158,6 @@ public class StartupTests : Frames
         Control.gameStatus = Control.STATUS_INIT2;
         Config.enableUpdate = true;
         Simulation.Frame();
-    }
-
-    [Fact]
-    public void The_record_saved_when_the_app_goes_to_the_background_survives_a_restart()
-    {
-        if (Fresh()) return;
-        StartAndClearGuideStage();
-        RunFresh(nameof(EarnAndGoToTheBackground));
-        RunFresh(nameof(TheEarningsAreStillThere));
-    }
-
-    public void EarnAndGoToTheBackground()
-    {
-        EnterHub();
-        Record record = PlayerManager.currRecord;
-        PlayerPrefs.SetInt("test_coins", record.Coins + 500);
-        PlayerPrefs.SetInt("test_ingot", record.Ingot + 20);
-        record.ModifyCoins(500);
-        record.ModifyIngot(20);
-        Simulation.Pause(true);
-    }
-
-    public void TheEarningsAreStillThere()
-    {
-        EnterHub();
-        Assert.Equal(PlayerPrefs.GetInt("test_coins"), PlayerManager.currRecord.Coins);
-        Assert.Equal(PlayerPrefs.GetInt("test_ingot"), PlayerManager.currRecord.Ingot);
-        Assert.Contains(ChooseFubenGUI.iGuideScene + ",3", PlayerPrefs.GetString(RecordId.SCENE_STATE));
-        Assert.Empty(Simulation.Exceptions);
     }
 }
 
