@@ -60,7 +60,6 @@ public class HubTests : Frames
         EnterHub();
         Paid(StoreManager.VIP_GIFT);
         Control.guiManager.CloseGUI(GUIDef.GUI_ShowInfoGUI);
-        MainGUI.ModifySystemState(GUIDef.GUI_DigGUI, true);
         Simulation.Frames(2);
 
         Assert.False(Shows("Texture", "[UI/ui_zjm_vip]"));
