@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -291,8 +290,7 @@ public class GuideTriggerTests : Frames
         TapAt(640, 350);
         Assert.True(Shows("[big_libao_xinshou]"));
         TapButton("[UI/ui_anniulvda_up]");
-        GameObject.Find("Control").SendMessage("DeviceCallback", "2:pay:ok");
-        Simulation.Frames(2);
+        Paid(2);
         CloseGrantPopups();
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_PlayerAttrGUI));
         TapAt(640, 350);
