@@ -277,7 +277,8 @@ public static class Utils
     /// </summary>
     public static int CalcFinaDamage(int damage, CombatPartComponent attacker, float hitAddRate, int defense)
     {
-        float defend = Math.Min(0.8f, (float)Math.Max(defense - attacker.iPoFang, 0) / (attacker.iDefenseNeed + defense));
+        int need = attacker.iDefenseNeed + defense;
+        float defend = need <= 0 ? 0f : Math.Min(0.8f, (float)Math.Max(defense - attacker.iPoFang, 0) / need);
         return Math.Max(1, (int)(damage * (hitAddRate - defend)));
     }
 

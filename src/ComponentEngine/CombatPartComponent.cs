@@ -791,7 +791,8 @@ namespace ComponentEngine
                 // Defence reduction follows the dodge formula with pofang against defence, capped
                 // at 0.8, and is subtracted from the multiplier rather than multiplied. Example:
                 // multiplier 1.1 and defence 0.3 give damage × 0.8, with a minimum result of 1.
-                float fDefend = System.Math.Min(0.8f, (float)System.Math.Max((this.iDefense - attacker.iPoFang), 0) / (attacker.iDefenseNeed + this.iDefense));
+                int need = attacker.iDefenseNeed + this.iDefense;
+                float fDefend = need <= 0 ? 0f : System.Math.Min(0.8f, (float)System.Math.Max((this.iDefense - attacker.iPoFang), 0) / need);
                 return System.Math.Max(1, (int)(damage_point * (HitAddRate - fDefend)));
             }
         }

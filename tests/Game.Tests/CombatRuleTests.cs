@@ -55,6 +55,12 @@ public class CombatRuleTests
         target.fHarmRedRate = 500;
         Assert.InRange(target.CalcFinalDamage(attacker, 1000), 199, 200);
         Assert.Equal(1, target.CalcFinalDamage(attacker, 4));
+
+        // 无防御、无防御系数：没有减免
+        CombatPartComponent bare = Unit(c => { }).CombatPart;
+        Assert.Equal(1000, bare.CalcFinalDamage(Unit(c => { }).CombatPart, 1000));
+        DomeSceneCore.fightManager.CalcFinalDamage = null;
+        Assert.Equal(1000, bare.CalcFinalDamage(Unit(c => { }).CombatPart, 1000));
     }
 
     private static T Condition<T>(EConditionType type, string calc) where T : BaseCondition, new()
