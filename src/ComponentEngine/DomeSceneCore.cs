@@ -774,7 +774,7 @@ namespace ComponentEngine
                 {
                     if (!hadUnits.ContainsKey(refid))
                     {
-                        return;
+                        continue;
                     }
                     RemoveUnit(hadUnits[refid]);
                 }

@@ -144,4 +144,19 @@ public class CombatStageRuleTests : Frames
         Assert.Equal(new[] { 1001, 1001, 1002 }, Monsters().OrderBy(m => m.iRealId).Select(m => m.iBaseId));
         Drawn("Label", "波数1/2");
     }
+
+    [Fact]
+    public void A_removal_left_queued_by_a_freed_scene_holds_up_no_later_removal()
+    {
+        if (Fresh()) return;
+        DomeSceneCore core = new DomeSceneCore(true);
+        core.AddUnit(new DomeUnitCore(new GameObject("first")) { iRealId = 1 });
+        core.RemoveUnit(1);
+        core.FreeData();
+        core.AddUnit(new DomeUnitCore(new GameObject("second")) { iRealId = 2 });
+        core.RemoveUnit(2);
+
+        core.FixedUpdate();
+        Assert.Null(core.GetUnitByRefid(2));
+    }
 }
