@@ -450,9 +450,9 @@ namespace ComponentEngine
                     break;
                 case EnumAttrType.iMaxHp:
                     // In local dungeons, current HP scales with the maximum, so the percentage is
-                    // kept. If iMaxHp was 0, the ratio is NaN or infinite, and the cast result is
-                    // undefined. Elsewhere only the maximum changes.
-                    if (DomeSceneCore.IsLocalFuben)
+                    // kept. If iMaxHp was 0 there is no percentage, and as elsewhere only the
+                    // maximum changes.
+                    if (DomeSceneCore.IsLocalFuben && this.iMaxHp > 0)
                     {
                         float ratio = (float)this.iCurrHp / (float)this.iMaxHp;
                         this.iMaxHp += value;

@@ -159,4 +159,17 @@ public class CombatStageRuleTests : Frames
         core.FixedUpdate();
         Assert.Null(core.GetUnitByRefid(2));
     }
+
+    [Fact]
+    public void Max_hp_raised_from_0_in_a_local_stage_leaves_current_hp_as_it_was()
+    {
+        if (Fresh()) return;
+        new DomeSceneCore(true);
+        CombatPartComponent part = new DomeUnitCore(new GameObject("unit")).AddComponent<CombatPartComponent>();
+        part.iCurrHp = 100;
+
+        part.ChangeAttribute(EnumAttrType.iMaxHp, 500);
+        Assert.Equal(500, part.iMaxHp);
+        Assert.Equal(100, part.iCurrHp);
+    }
 }
