@@ -1875,8 +1875,8 @@ namespace ComponentEngine
         }
         public void UpdateSpecifiedAnimation()
         {
-            // 如果没有动画或者动画播放完毕
-            if (animation && !animation.isPlaying)
+            // 如果没有动画或者动画播放完毕，或者循环播放到了指定时长
+            if ((animation && !animation.isPlaying) || (fSpecifiedAnimationTime > 0 && Time.time - fStartTime >= fSpecifiedAnimationTime))
             {
                 // The end callback is cleared before ResetStatus, so it fires only once.
                 if (OnPlaySpecifiedAnimationEnd != null)

@@ -146,6 +146,22 @@ public class CombatStageRuleTests : Frames
     }
 
     [Fact]
+    public void A_specified_animation_played_for_a_time_loops_until_that_time_then_ends_and_frees_the_unit()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        ActionComponent action = DomeSceneCore.Instance.LocalPlayerUnit.Action;
+        bool ended = false;
+
+        Assert.True(action.PlaySpecifiedAnimation("jineng1", 1f, false, 1f, () => ended = true));
+        Simulation.Frames(20);
+        Assert.Equal(ActorStatus.PlaySpecifiedAnimation, action.current_status);
+        Simulation.Frames(20);
+        Assert.True(ended);
+        Assert.Equal(ActorStatus.Free, action.current_status);
+    }
+
+    [Fact]
     public void A_removal_left_queued_by_a_freed_scene_holds_up_no_later_removal()
     {
         if (Fresh()) return;
