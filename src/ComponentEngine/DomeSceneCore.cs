@@ -1363,10 +1363,11 @@ namespace ComponentEngine
             input.iCurrFrameNumber = iCurrSelfFrameNumber;
             input.goalPos = new Vector3(goal.x, 0, goal.z);
             input.iMoveType = type;
-            if (localPlayerUnit != null)
+            if (localPlayerUnit == null)
             {
-                localPlayerUnit.AttackQueue.Clear();
+                return;
             }
+            localPlayerUnit.AttackQueue.Clear();
             // Waypoint moves go through a travel sync flagged as the local player; other types use
             // a direct move sync. Both clear the pending attack queue first.
             if (type != EMoveType.EWaypoint)

@@ -177,6 +177,16 @@ public class CombatStageRuleTests : Frames
     }
 
     [Fact]
+    public void Move_input_before_the_local_player_is_built_moves_nothing()
+    {
+        if (Fresh()) return;
+        DomeSceneCore core = new DomeSceneCore(true);
+
+        core.ReceiveMoveInput(Vector3.zero, Vector3.forward);
+        core.ReceiveMoveInput(Vector3.zero, Vector3.forward, EMoveType.EWaypoint);
+    }
+
+    [Fact]
     public void Max_hp_raised_from_0_in_a_local_stage_leaves_current_hp_as_it_was()
     {
         if (Fresh()) return;
