@@ -258,8 +258,8 @@ namespace ComponentEngine
 			this.time_line = Time.time - attacker.Action.current_action.start_time - attacker.Action.current_action.action.offset_s;
 			this.move_distance = attacker.Transform.TransformDirection(attacker.Action.current_action.action.offset);
 			// Only the part of the offset still left in the window is applied; halfway through,
-			// the unit is moved half of it.
-			this.target_pos = unit.Transform.position + move_distance * (1f - time_line / total_time);
+			// the unit is moved half of it, and before the window opens all of it.
+			this.target_pos = unit.Transform.position + move_distance * (1f - Mathf.Max(0f, time_line) / total_time);
 		}
 
 		public ShoveShiftImplement(ShoveShift shift_data, DomeUnitCore unit, DomeUnitCore attacker, Vector3 target_pos)
@@ -273,7 +273,7 @@ namespace ComponentEngine
 			this.shift_data = shift_data;
 			this.unit = unit;
 			this.attacker = attacker;
-			this.total_time = attacker.Action.current_action.action.offset_e - attacker.Action.current_action.action.offset_s - (Time.time - attacker.Action.current_action.start_time);
+			this.total_time = attacker.Action.current_action.action.offset_e - (Time.time - attacker.Action.current_action.start_time);
 			this.target_pos = target_pos;
 			this.move_distance = target_pos - unit.Transform.position;
 		}

@@ -69,6 +69,23 @@ public class CombatJobTests : Frames
     }
 
     [Fact]
+    public void A_shove_made_as_the_charge_begins_moves_over_its_offset_window_and_no_farther_than_its_offset()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
+        DomeUnitCore monster = Monsters()[0];
+        TapDrawn("Texture", "[icon_jn_chongfengzhan]", 1);
+        Vector3 from = monster.Transform.position;
+
+        // 冲锋斩：位移 5 米，时段 0.05–0.35 秒。时段开始前推满 5 米；推向指定点的，用完剩下的 0.35 秒
+        Assert.InRange(Vector3.Distance(new ShoveShiftImplement(new ShoveShift(), monster, player).target, from), 4.99f, 5.01f);
+        ShiftImplement toSpot = new ShoveShiftImplement(new ShoveShift(), monster, player, from + Vector3.forward * 5);
+        toSpot.start();
+        Assert.False(toSpot.doUpdate(0.32f));
+    }
+
+    [Fact]
     public void A_fallen_player_relives_for_the_stages_ingots_or_gives_up_to_the_fail_screen_and_the_hub()
     {
         if (Fresh()) return;
