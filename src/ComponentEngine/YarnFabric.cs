@@ -200,9 +200,9 @@ namespace ComponentEngine
 					{
 						YarnMeta other = collidee.Value.meta;
 
-						// An action is trimmed by squeezing affairs as well as by squeezing
-						// actions, but at now it only removes actions.
-						if ( collidee.Value.active && ( meta.base_type & other.squeeze_affairs ) != 0 )
+						// An action is trimmed by affairs as well as by actions that squeeze its
+						// kind, but at now it only removes actions.
+						if ( collidee.Value.active && ( meta.base_type & other.squeeze_actions ) != 0 )
 						{
 							performed_squeeze = true;
 							new_e = Math.Max( spec.Start, Math.Min( collidee.Key.Start, new_e ) );
@@ -414,7 +414,7 @@ namespace ComponentEngine
 							affairs_.Delete( affair.Key );
 
 							// Shrink the interval
-							affairs_.Add( low, Math.Min( affair.Key.End, now ),
+							affairs_.Add( low, Math.Max( low, Math.Min( affair.Key.End, now ) ),
 								new YarnData( affair.Value.meta, AffairBase, false ) );
 
 							return true;
@@ -454,7 +454,7 @@ namespace ComponentEngine
 							actions_.Delete( action.Key );
 
 							// Shrink the interval
-							actions_.Add( low, Math.Min( action.Key.End, now ),
+							actions_.Add( low, Math.Max( low, Math.Min( action.Key.End, now ) ),
 								new YarnData( action.Value.meta, ActionBase, false ) );
 
 							return true;

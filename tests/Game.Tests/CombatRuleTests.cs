@@ -63,6 +63,30 @@ public class CombatRuleTests
         Assert.Equal(1000, bare.CalcFinalDamage(Unit(c => { }).CombatPart, 1000));
     }
 
+    [Fact]
+    public void A_shock_cuts_an_earlier_jump_at_its_start_and_a_squeeze_before_an_entry_begins_keeps_its_start_first()
+    {
+        YarnFabric yarn = new YarnFabric();
+        List<KeyValuePair<Interval<uint>, YarnData>> affairs = new List<KeyValuePair<Interval<uint>, YarnData>>();
+        List<KeyValuePair<Interval<uint>, YarnData>> actions = new List<KeyValuePair<Interval<uint>, YarnData>>();
+        ShockAffair shock = new ShockAffair();
+        yarn.AttachAffair(ref affairs, ref actions, 18, new Interval<uint>(18, 30), shock.metainfo, shock);
+
+        // 第 15 帧开始的跳跃（不让路给任何事务）在第 20 帧才加入，被第 18 帧起的眩晕截断
+        yarn.AttachAction(ref actions, 20, new Interval<uint>(15, 40), new YarnMeta { base_type = ActionEnum.kActionMove }, null);
+        Assert.Equal(0u, yarn.GetActionStateBits(25));
+
+        ShockAffair later = new ShockAffair();
+        CombatStandbyAction standby = new CombatStandbyAction();
+        yarn.AttachAffair(ref affairs, ref actions, 20, new Interval<uint>(50, 60), later.metainfo, later);
+        yarn.AttachAction(ref actions, 20, new Interval<uint>(50, 60), standby.metainfo, standby);
+        Assert.True(yarn.SqueezeAffair(50, 20, later));
+        Assert.True(yarn.SqueezeAction(50, 20, standby));
+        Interval<uint> all = new Interval<uint>(0, uint.MaxValue);
+        Assert.All(yarn.affairs_.GetIntervalsOverlappingWith(all).Concat(yarn.actions_.GetIntervalsOverlappingWith(all)),
+            e => Assert.True(e.Key.Start <= e.Key.End));
+    }
+
     private static T Condition<T>(EConditionType type, string calc) where T : BaseCondition, new()
     {
         BaseCondition.ConditionCof = new Dictionary<EConditionType, string>();
