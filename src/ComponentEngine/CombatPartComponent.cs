@@ -335,6 +335,9 @@ namespace ComponentEngine
                 case EnumAttrType.fReduceSkillCold:
                     this.fReduceSkillCold = value;
                     break;
+                case EnumAttrType.fZeroSkillCold:
+                    this.fZeroSkillCold = value;
+                    break;
                 #endregion
                 #region 基础属性
                 case EnumAttrType.iBaseHp:
@@ -617,6 +620,7 @@ namespace ComponentEngine
         {
             combatPart.iMaxArmor = combat.iMaxArmor;
             combatPart.iCurrArmor = combat.iCurrArmor;
+            combatPart.fArmorRecovery = combat.fArmorRecovery;
             combatPart.iCurrHp = combat.iCurrHp;
             combatPart.iMaxHp = combat.iMaxHp;
             combatPart.iCurrEnergy = combat.iCurrEnergy;
@@ -637,6 +641,7 @@ namespace ComponentEngine
             combatPart.fHarmAddRate = combat.fHarmAddRate;
             combatPart.fHarmRedRate = combat.fHarmRedRate;
             combatPart.fReduceSkillCold = combat.fReduceSkillCold;
+            combatPart.fZeroSkillCold = combat.fZeroSkillCold;
             combatPart.fAttackInterval = combat.fAttackInterval;
             combatPart.iDefenseNeed = combat.iDefenseNeed;
             combatPart.iCritNeed = combat.iCritNeed;
