@@ -402,7 +402,7 @@ namespace ComponentEngine
 
         public bool ModifyMountStatus(int keyId, float speed, GameObject model, string skinTex)
         {
-            DomeUnitCore core = GetUnitByRefid(keyId);
+            DomeUnitCore core = GetUnitByKeyid(keyId);
             if (core != null)
             {
                 core.SetMountStatus(model, speed, skinTex);
