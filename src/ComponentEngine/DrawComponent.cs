@@ -328,11 +328,17 @@ namespace ComponentEngine
 				if (guildTex != null)
 				{
 					Resource.FreeIcon(strGuildTex);
+					guildTex = null;
 				}
 			}
 
+			// Without a guild neither the name nor its row is kept.
 			if (name == null || name == string.Empty)
+			{
+				strGuildName = string.Empty;
+				myGuildNameRect = new Rect(0, 0, 0, 0);
 				return;
+			}
 
 			strGuildName = string.Format("{0} {1}", name, duty);
 
