@@ -84,8 +84,14 @@ namespace ComponentEngine
         public override void Deactivated()
         {
             Resources.UnloadAsset(bgTex);
+            Resources.UnloadAsset(flagTex);
             GameObject.Destroy(bg_material);
             GameObject.Destroy(flag_material);
+            // Activated makes both marker planes again.
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject.Destroy(planeTrans[i].gameObject);
+            }
             DomeComponentMeta.UnRegistryObject(this);
         }
 
