@@ -1521,7 +1521,7 @@ namespace ComponentEngine
                 {
                     prev_hithelper = current_hithelper;
                 }
-                Vector3 dir = Vector3.one;
+                Vector3 dir = Vector3.zero;
                 if (attacker)
                 {
                     dir = new Vector3(attacker.Transform.position.x - transform.position.x, 0, attacker.Transform.position.z - transform.position.z);
