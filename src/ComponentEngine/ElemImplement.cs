@@ -158,7 +158,7 @@ namespace ComponentEngine
 				// heals 30.
 				iRecHp = Mathf.Max(1,(int)(最终伤害*attacker.CombatPart.fAttackRecHp*0.001f));
 				attacker.CombatPart.ChangeAttribute(EnumAttrType.iCurrHp, iRecHp);
-				unit.Draw.AddPromptMsg(new CombatPromptMsg(attacker, iRecHp, false,false,false,false));
+				attacker.Draw.AddPromptMsg(new CombatPromptMsg(attacker, iRecHp, false,false,false,false));
 			}
 		}
 
