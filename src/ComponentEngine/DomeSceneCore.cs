@@ -749,12 +749,15 @@ namespace ComponentEngine
                         this.toRemoveFrameEvent.Add(role_id);
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    // A role whose frames fail is reported and dropped like an unknown role.
+                    Debug.LogError(e);
+                    this.toRemoveFrameEvent.Add(role_id);
                 }
             }
-            // Empty or unknown roles are removed after the loop over allFramEvents.Keys, since
-            // removing keys during enumeration would throw.
+            // Empty, unknown or failing roles are removed after the loop over allFramEvents.Keys,
+            // since removing keys during enumeration would throw.
             foreach (int role_id in toRemoveFrameEvent)
             {
                 allFramEvents.Remove(role_id);
