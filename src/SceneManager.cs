@@ -362,13 +362,14 @@ public class SceneManager : MonoBehaviour
 
     /// <summary>
     /// isReset keeps skills, the joystick and loaded assets for a restart of the same stage. The
-    /// born queue, timers, audio, drops and player references are always cleared.
+    /// born queue, monsters still loading, timers, audio, drops and player references are always cleared.
     /// </summary>
     public void FreeScene(bool isReset)
     {
         iCurrReliveTime = 0;
         fBornMonsterDuration = -1f;
         allMonster.Clear();
+        loadingMonster.Clear();
         ClickBoxGUI.Instance.FreeData();
         hadBornPartitionMonster.Clear();
         // The pause state and the finished flag are cleared, so a fresh FixedUpdate loop can run

@@ -110,6 +110,7 @@ public class CombatJobTests : Frames
         if (Fresh()) return;
         EnterFirstStage();
         AttackUntil("Label", "波数2/2");
+        Control.sceneManager.RegisterMonster(999, 0);                  // 一只怪的模型还在载入时重新开始
 
         TapDrawn("Button", "[UI/ui_zhanting_up]", 10);
         TapButton("重新开始");
@@ -120,6 +121,8 @@ public class CombatJobTests : Frames
         Drawn("Label", "波数1/2");
         Assert.Equal(new[] { 800, 800 }, Monsters().Select(m => m.CombatPart.iCurrHp));
         Assert.Equal(DomeSceneCore.Instance.LocalPlayerUnit.CombatPart.iMaxHp, DomeSceneCore.Instance.LocalPlayerUnit.CombatPart.iCurrHp);
+        AttackUntil("Label", "波数2/2");
+        Drawn("Label", "波数2/2");
         Assert.Empty(Simulation.Exceptions);
     }
 
