@@ -31,6 +31,11 @@ public class CameraFollow : MonoBehaviour
         fDist = dist;
     }
 
+    public float GetDist()
+    {
+        return fDist;
+    }
+
     public void SetAngle(float angle)
     {
         fAngle = angle;

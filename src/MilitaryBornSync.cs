@@ -147,6 +147,7 @@ public class MilitaryBornSync : BornSync
                     unitCore.strAiScript = string.Format("{0}.ai", strModelName);
                     Control.inputManager.SetJoystickObject(true);
                     Control.sceneManager.SetCameraTarget(character.transform);
+                    PlayerManager.CurrControlPlayerTrans = character.transform;
                     PlayerManager.playerGameObject = character;
                     PlayerManager.playerPos = unitCore.GetComponent<PositionComponent>();
                     PlayerManager.playerState = unitCore;

@@ -273,7 +273,7 @@ public class SceneManager : MonoBehaviour
 
     public float GetCameraDist()
     {
-        return 1f;
+        return mainCameraScript.GetDist();
     }
 
     public void SetCamera(Vector3 pos, Vector3 dir)

@@ -211,11 +211,10 @@ public class CameraLookTimer : EventTimer
     public CameraLookTimer(int endTime, bool isRemove, Transform lookAt, float dis)
         : base(endTime, isRemove)
     {
+        // The current distance is saved so the camera can return to it, with or without a target.
+        lastDis = Control.sceneManager.GetCameraDist();
         if (lookAt != null)
         {
-            // The current distance is saved so the camera can return to it. With no target it
-            // stays unset at 0, yet OnTimeUp still refocuses on the player at that distance.
-            lastDis = Control.sceneManager.GetCameraDist();
             Control.sceneManager.SetCamera(lookAt, dis, lookAt.position);
 
             Control.sceneManager.SetTargetFlag(true);

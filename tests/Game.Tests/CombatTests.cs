@@ -39,6 +39,14 @@ public class CombatTests : Frames
         Assert.Equal(new[] { 800, 800 }, Monsters().Select(m => m.CombatPart.iCurrHp));
         Drawn("Label", "波数1/2");
         Drawn("Label", "受到攻击不超过20次 (0/20)");
+
+        // 没有查看目标的镜头计时到时，镜头回到玩家身后原来的距离
+        Transform camera = Control.sceneManager.mainCameraScript.transform, player = PlayerManager.CurrControlPlayerTrans;
+        System.Func<float> behind = () => new Vector2(camera.position.x - player.position.x, camera.position.z - player.position.z).magnitude;
+        float dist = behind();
+        Control.eventTimerManager.Add(new CameraLookTimer(1, true, null, 0f));
+        Simulation.Frames(60);
+        Assert.InRange(behind(), dist - 0.5f, dist + 0.5f);
         Assert.Empty(Simulation.Exceptions);
     }
 
