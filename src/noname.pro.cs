@@ -98,7 +98,7 @@ public class Skill : ScriptableObject {
 									if (emiter.emit_count > 1) {
 										// With a single emit the spread has no extent, so the end
 										// point is the same as the start.
-										end_offset = quat * new Vector3(emiter.width, emiter.length) + emiter.emiter_offset;
+										end_offset = quat * new Vector3(emiter.width, 0, emiter.length) + emiter.emiter_offset;
 									} else {
 										end_offset = start_offset;
 									}

@@ -57,6 +57,24 @@ public class CombatRuleTests
         Assert.Equal(1, target.CalcFinalDamage(attacker, 4));
     }
 
+    [Fact]
+    public void A_square_random_emitter_reaches_its_length_ahead_plus_the_bullets_flight_and_range()
+    {
+        Bullet bullet = new Bullet { valid_time = 0.5f };
+        bullet.path.type = PathType.Line;
+        bullet.path.speed = 10;
+        bullet.collision.end_radius = 1;
+        BulletSuit suit = new BulletSuit { bullet = bullet };
+        suit.emiters.Add(new Emiter { shape = EmitShape.Square, mode = EmitMode.Random, emit_count = 3, length = 3 });
+        Skill skill = new Skill();
+        skill.actions.Add(new Action());
+        skill.actions[0].bullet_suits.Add(suit);
+
+        // 发射区长 3 + 飞行 10 × 0.5 + 碰撞半径 1
+        Skill.CheckSkill(skill);
+        Assert.Equal(9f, skill.max_attack_dis, 3);
+    }
+
     private static T Condition<T>(EConditionType type, string calc) where T : BaseCondition, new()
     {
         BaseCondition.ConditionCof = new Dictionary<EConditionType, string>();
