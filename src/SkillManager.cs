@@ -366,15 +366,14 @@ public class SkillManager
         }
     }
     /// <summary>
-    /// Loads both the visual and the sound asset of an effect row; the sound goes through the
-    /// effect loader, not LoadSound.
+    /// Loads both the visual and the sound asset of an effect row; the sound goes through LoadSound.
     /// </summary>
     public void LoadVisual(int visual)
     {
         if (visual != -1 && allVisuals.ContainsKey(visual))
         {
             LoadVisual(allVisuals[visual].visual.asset);
-            LoadVisual(allVisuals[visual].sound.asset);
+            LoadSound(allVisuals[visual].sound.asset);
         }
     }
     protected void LoadVisual(string visual)
