@@ -203,7 +203,7 @@ public class MilitaryBornSync : BornSync
                     Texture2D skinTex = Resource.GetIcon(strSkinTex, 60, 60);
                     Utils.ChangeSkinTexture(character, skinTex);
                 }
-                if (smallType == (int)EMonsterType.EElite)
+                if (smallType == (int)EMonsterType.EElite || smallType == (int)EMonsterType.EWorldBOSS)
                 {
                     unitCore.AddComponent<PosSignComponent>().Init(CommonTexture2.militaryHpTexture[(int)MilitaryHpTextureIndex.HICON_WORLD_BOSS], CommonTexture2.militaryHpTexture[(int)MilitaryHpTextureIndex.HICON_WORLD_BOSS_YELLOW]);
                 }
