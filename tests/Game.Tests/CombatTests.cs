@@ -51,6 +51,23 @@ public class CombatTests : Frames
     }
 
     [Fact]
+    public void A_fallen_monsters_drop_arcs_up_from_where_it_fell()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        Simulation.Frames(60);
+        Monsters().ForEach(m => m.CombatPart.SetAttribute(EnumAttrType.iCurrHp, 1));
+        TapDrawn("Texture", "[UI/ui_zd_gongji]", 0);
+        for (int f = 0; f < 300 && Object.FindObjectOfType<DropState>() == null; f++) Simulation.Frame();
+
+        Transform drop = Object.FindObjectOfType<DropState>().transform;
+        float fell = drop.position.y;
+        Simulation.Frames(7);
+        Assert.True(drop.position.y > fell + 1f);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
     public void Clearing_the_first_partition_brings_the_second_and_its_monsters()
     {
         if (Fresh()) return;
