@@ -39,6 +39,31 @@ public class CombatTests : Frames
         Assert.Equal(new[] { 800, 800 }, Monsters().Select(m => m.CombatPart.iCurrHp));
         Drawn("Label", "波数1/2");
         Drawn("Label", "受到攻击不超过20次 (0/20)");
+
+        // 没有查看目标的镜头计时到时，镜头回到玩家身后原来的距离
+        Transform camera = Control.sceneManager.mainCameraScript.transform, player = PlayerManager.CurrControlPlayerTrans;
+        System.Func<float> behind = () => new Vector2(camera.position.x - player.position.x, camera.position.z - player.position.z).magnitude;
+        float dist = behind();
+        Control.eventTimerManager.Add(new CameraLookTimer(1, true, null, 0f));
+        Simulation.Frames(60);
+        Assert.InRange(behind(), dist - 0.5f, dist + 0.5f);
+        Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_fallen_monsters_drop_arcs_up_from_where_it_fell()
+    {
+        if (Fresh()) return;
+        EnterFirstStage();
+        Simulation.Frames(60);
+        Monsters().ForEach(m => m.CombatPart.SetAttribute(EnumAttrType.iCurrHp, 1));
+        TapDrawn("Texture", "[UI/ui_zd_gongji]", 0);
+        for (int f = 0; f < 300 && Object.FindObjectOfType<DropState>() == null; f++) Simulation.Frame();
+
+        Transform drop = Object.FindObjectOfType<DropState>().transform;
+        float fell = drop.position.y;
+        Simulation.Frames(7);
+        Assert.True(drop.position.y > fell + 1f);
         Assert.Empty(Simulation.Exceptions);
     }
 
