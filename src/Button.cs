@@ -190,9 +190,8 @@ public class Button
             }
 
             // Reached when no touch inside the circle is in Began, Moved or Stationary, which
-            // counts as the press ending; a choice button also toggles here, even when it was
-            // never pressed.
-            if (bCheckTouchEnd)
+            // counts as the press ending; a choice button toggles here only when it was pressed.
+            if (bCheckTouchEnd && isClick)
             {
                 isClick = false;
                 if (type == TYPE_CHOICE)

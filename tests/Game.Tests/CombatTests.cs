@@ -126,4 +126,26 @@ public class CombatTests : Frames
         Assert.True(Vector3.Distance(player.Position.CurrPosition, start + walked) < 0.5f);
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void A_choice_button_keeps_its_state_while_a_finger_is_held_elsewhere_and_flips_on_a_press()
+    {
+        if (Fresh()) return;
+        StartBehindCheck();
+        Button choice = new Button(Button.TYPE_CHOICE, (Texture2D)Resources.Load("UI/open", typeof(Texture2D)), (Texture2D)Resources.Load("UI/closed", typeof(Texture2D)));
+        Rect rect = new Rect(600, 300, 80, 80);
+
+        Simulation.Drag(150, 550, 350, 550, 6);         // 摇杆上的手指
+        for (int f = 0; f < 8; f++)
+        {
+            Simulation.Frame();
+            choice.Update(rect);
+            choice.Draw(rect, null);
+            Assert.Equal("[UI/open]", Simulation.Drawn.Last().Text);
+        }
+        Simulation.Tap(640, 340);
+        for (int f = 0; f < 3; f++) { Simulation.Frame(); choice.Update(rect); }
+        choice.Draw(rect, null);
+        Assert.Equal("[UI/closed]", Simulation.Drawn.Last().Text);
+    }
 }
