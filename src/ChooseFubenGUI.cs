@@ -134,9 +134,8 @@ public class ChooseFubenGUI:IGUI
                             // iCurrChapter counts chapters as the loop goes, so it stays aligned
                             // with allChapters indices.
                             int iNextChapter = iCurrChapter + 1;
-                            // Indexes checkpoints[0] after a null check only; a following chapter
-                            // with an empty level list would throw here.
-                            if (allChapters.Count > iNextChapter && allChapters[iNextChapter].checkpoints != null && allChapters[iNextChapter].checkpoints[0].iApp < 0)
+                            // A following chapter without levels has nothing to unlock.
+                            if (allChapters.Count > iNextChapter && allChapters[iNextChapter].checkpoints != null && allChapters[iNextChapter].checkpoints.Count > 0 && allChapters[iNextChapter].checkpoints[0].iApp < 0)
                             {
                                 allChapters[iNextChapter].checkpoints[0].iApp = 0;
                                 RewardManager.CheckDayMiisionCondition(DayMissionType.EOpenCheckpoint, 1);

@@ -141,6 +141,16 @@ public class CombatJobTests : Frames
     }
 
     [Fact]
+    public void Clearing_the_last_level_before_a_chapter_without_levels_keeps_its_stars()
+    {
+        if (Fresh()) return;
+        StartBehindCheck();
+        ChooseFubenGUI.allChapters.Add(new Chapter { checkpoints = new List<Scene>() });
+        ChooseFubenGUI.ModifySceneApp(201, 2);
+        Assert.Equal(2, ChooseFubenGUI.GetSceneApp(201));
+    }
+
+    [Fact]
     public void The_hub_shows_the_players_model_loaded_through_its_model_view()
     {
         if (Fresh()) return;
