@@ -738,20 +738,10 @@ public class ChooseFubenGUI:IGUI
         slide = new Slide(guiRes.rects[54],Control.inputManager,-1,SlideType.UpDown,1000);//关卡滑动窗口
         fStarWidth = guiRes.rects[30].x-guiRes.rects[29].x;//星星间的间隔
 
-        // A requested chapter wins. Otherwise, on the first open only, it picks the last chapter
-        // whose first level is unlocked. An unknown chapter ID keeps the previous index.
-        if (iChapterId != -1)
-        {
-            for (int i = 0; i < allChapters.Count; i++)
-            {
-                if (allChapters[i].iChapterID == iChapterId)
-                {
-                    iCurrChapterIndex = i;
-                    break;
-                }
-            }
-        }
-        else if (iCurrChapterIndex == -1)
+        // On the first open (or while no chapter is known unlocked) it picks the last chapter
+        // whose first level is unlocked, which is also the furthest one the next button reaches.
+        // A requested chapter wins over that; an unknown chapter ID keeps the previous index.
+        if (iCurrChapterIndex == -1 || iMaxChapterIndex == -1)
         {
             iCurrChapterIndex = 0;
 
@@ -775,6 +765,17 @@ public class ChooseFubenGUI:IGUI
                 }
             }
         } 
+        if (iChapterId != -1)
+        {
+            for (int i = 0; i < allChapters.Count; i++)
+            {
+                if (allChapters[i].iChapterID == iChapterId)
+                {
+                    iCurrChapterIndex = i;
+                    break;
+                }
+            }
+        }
 
         SetCurrChapter();
     }

@@ -151,6 +151,26 @@ public class CombatJobTests : Frames
     }
 
     [Fact]
+    public void The_stage_list_first_opened_on_a_chapter_pages_on_to_the_unlocked_next_one()
+    {
+        if (Fresh()) return;
+        StartAndClearGuideStage();
+        PlayerPrefs.SetString(RecordId.GUIDE_STATE, "1,1|3,1|4,1");    // 选关引导已做过
+        PlayerPrefs.Save();
+        RunFresh(nameof(StageListOpenedOnTheGuideChapter));
+    }
+
+    public void StageListOpenedOnTheGuideChapter()
+    {
+        EnterHub();
+        Control.guiManager.OpenGUIById(GUIDef.GUI_ChooseFubenGUI, new[] { "0" }, null);
+        Simulation.Frames(2);
+        Assert.True(Shows("序章 初入江湖"));
+        TapButton("[UI/ui_youbiaofang_up]");
+        Assert.True(Shows("第一章 山林匪患"));
+    }
+
+    [Fact]
     public void The_hub_shows_the_players_model_loaded_through_its_model_view()
     {
         if (Fresh()) return;
