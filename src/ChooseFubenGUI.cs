@@ -372,9 +372,12 @@ public class ChooseFubenGUI:IGUI
                         {
                             state.Add(sceneId, app);
                         }
-                        // Every saved level is reported as finished, including ones unlocked with
-                        // 0 stars.
-                        RewardManager.CheckAchieveMiisionCondition(AchievementType.EFinishCheckpoint, sceneId);
+                        // Only cleared levels (1 star or more) are reported as finished; the record
+                        // also keeps levels unlocked with 0 stars.
+                        if (app > 0)
+                        {
+                            RewardManager.CheckAchieveMiisionCondition(AchievementType.EFinishCheckpoint, sceneId);
+                        }
                     }
                     catch (Exception)
                     {
