@@ -403,8 +403,8 @@ public class SkillGUI : IGUI, IPropModify
     }
 
     /// <summary>
-    /// Material changes rerun Check but discard its result, so canLevelUp is refreshed only by
-    /// CheckAllNeed.
+    /// Material changes rerun Check and refresh canLevelUp, so the level-up button and markers
+    /// follow the materials held.
     /// </summary>
     public void PropModifyEvent()
     {
@@ -413,7 +413,7 @@ public class SkillGUI : IGUI, IPropModify
             // init need
             if (null != skillItem.levelUpNeed)
             {
-                skillItem.levelUpNeed.Check();
+                skillItem.canLevelUp = skillItem.levelUpNeed.Check();
             }
         }
     }

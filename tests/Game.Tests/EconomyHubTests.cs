@@ -288,6 +288,14 @@ public class EconomyHubTests : Frames
         Assert.True(Shows("铁刀"));
         TapAt(30, 475);                     // 技能页
         Assert.True(Shows("剑气斩"));
+        Assert.True(Shows("升   级"));
+        PropsManager.HandleUseProps(1003, PropsManager.GetPropsCount(1003));
+        Simulation.Frames(2);
+        Assert.True(Shows("获   取"));        // 秘籍用完，升级换成获取；再得两本又能升级
+        Props[] extra = null;
+        PropsManager.HandleGetProps(ref extra, 1003, 2);
+        Simulation.Frames(2);
+        Assert.True(Shows("升   级"));
         TapAt(1250, 78);                    // 关闭
         Simulation.Frames(5);
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_ActivityMainGUI));
