@@ -61,7 +61,7 @@ public class CollisionGizmo : MonoBehaviour {
 		Vector3 pos = Camera.main.WorldToScreenPoint(transform.position);
 
 		// GUI space has y pointing down, so the screen y is flipped against Screen.height.
-		GUI.Label(new Rect(pos.x - 200f, Screen.height - (pos.y - 15), 400, 30), transform.position.ToString(), text_style);
+		GUI.Label(new Rect(pos.x - 200f, Screen.height - (pos.y + 15), 400, 30), transform.position.ToString(), text_style);
 	}
 	
 	// Update is called once per frame

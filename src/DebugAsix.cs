@@ -35,6 +35,6 @@ public class DebugAsix : MonoBehaviour {
 		}
 		Vector3 pos = Camera.main.WorldToScreenPoint(transform.position);
 		
-		GUI.Label(new Rect(pos.x - 200f, Screen.height - (pos.y - 15), 400, 30), transform.position.ToString(), text_style);
+		GUI.Label(new Rect(pos.x - 200f, Screen.height - (pos.y + 15), 400, 30), transform.position.ToString(), text_style);
 	}
 }
