@@ -18,7 +18,7 @@ public class FadeInOut : MonoBehaviour
 
     void OnGUI()
     {
-        if (alpha != target)
+        if (alpha != target && Event.current.type == EventType.Repaint)   // 每帧只在重绘时推进一次
         {
             alpha += fadeDir * fadeSpeed * Time.deltaTime;
             alpha = Mathf.Clamp01(alpha);
