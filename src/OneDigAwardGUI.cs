@@ -66,9 +66,9 @@ public class OneDigAwardGUI : IGUI
         if (gdata != null && gdata.isFocus && !finishShow)
         {
             fShowInter += Time.deltaTime * DIG_SPEED;
-            // Before finishShow is set, the index stays in 0..4, so it always indexes DigShowTexs
-            // within range.
-            iShowIndex = (int)fShowInter % DIG_TEX_COUNT;
+            // The index stops at the last frame (4), so it always indexes DigShowTexs within
+            // range.
+            iShowIndex = Mathf.Min((int)fShowInter, DIG_TEX_COUNT - 1);
             // Once finished, the index freezes on the last frame drawn. Later frames skip this
             // block.
             if ((int)fShowInter >= DIG_TEX_COUNT) finishShow = true;
