@@ -42,7 +42,7 @@ public class CollisionGizmo : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The mesh was created in code, so it is destroyed here by hand.
+	/// The mesh and the material were created in code, so they are destroyed here by hand.
 	/// </summary>
 	void OnDestroy () {
 		if (gizmo_mesh) {
@@ -50,6 +50,7 @@ public class CollisionGizmo : MonoBehaviour {
 		}
 
 		if (renderer) {
+			DestroyImmediate(renderer.material);
 			renderer.enabled = false;
 		}
 	}
