@@ -119,6 +119,10 @@ public class GetPropsTipsGUI
         gdata.isShow = false;
         iCurShowIndex = -1;
         listShowProps = null;
+        if (curShowProps != null)
+        {
+            Resource.FreeIcon(curShowProps.strIcon);
+        }
         curShowProps = null;
     }
     /// <summary>
