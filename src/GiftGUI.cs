@@ -372,6 +372,7 @@ public class GiftGUI : IGUI, IPropModify
                 }
                 if (index != -1)
                 {
+                    timeLimitGift[index].FreeIcon();
                     timeLimitGift.RemoveAt(index);
                 }
                 if (timeLimitGift.Count > 0)
