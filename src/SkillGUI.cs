@@ -42,9 +42,8 @@ public class SkillGUI : IGUI, IPropModify
         this.skillSlide = new Slide(guiRes.rects[89], Control.inputManager);
         this.modelView = new ModelView(guiRes.rects[91], null, 0.5f, 1.5f);
 
-        // The scroll length counts every quick-skill slot, slot 0 included, even though drawing
-        // starts at slot 1.
-        this.skillSlide.MaxLength = guiRes.rects[2].width * PlayerManager.CurrQuickSkillItems.Length;
+        // The scroll length counts the listed slots, from slot 1 on, as drawing does.
+        this.skillSlide.MaxLength = guiRes.rects[2].width * (PlayerManager.CurrQuickSkillItems.Length - 1);
 
         // Slot 0 is never listed or selected; with one slot or fewer nothing is selected and
         // selectSkill stays null.
