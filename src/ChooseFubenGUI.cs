@@ -134,9 +134,8 @@ public class ChooseFubenGUI:IGUI
                             // iCurrChapter counts chapters as the loop goes, so it stays aligned
                             // with allChapters indices.
                             int iNextChapter = iCurrChapter + 1;
-                            // Indexes checkpoints[0] after a null check only; a following chapter
-                            // with an empty level list would throw here.
-                            if (allChapters.Count > iNextChapter && allChapters[iNextChapter].checkpoints != null && allChapters[iNextChapter].checkpoints[0].iApp < 0)
+                            // A following chapter without levels has nothing to unlock.
+                            if (allChapters.Count > iNextChapter && allChapters[iNextChapter].checkpoints != null && allChapters[iNextChapter].checkpoints.Count > 0 && allChapters[iNextChapter].checkpoints[0].iApp < 0)
                             {
                                 allChapters[iNextChapter].checkpoints[0].iApp = 0;
                                 RewardManager.CheckDayMiisionCondition(DayMissionType.EOpenCheckpoint, 1);
@@ -373,9 +372,12 @@ public class ChooseFubenGUI:IGUI
                         {
                             state.Add(sceneId, app);
                         }
-                        // Every saved level is reported as finished, including ones unlocked with
-                        // 0 stars.
-                        RewardManager.CheckAchieveMiisionCondition(AchievementType.EFinishCheckpoint, sceneId);
+                        // Only cleared levels (1 star or more) are reported as finished; the record
+                        // also keeps levels unlocked with 0 stars.
+                        if (app > 0)
+                        {
+                            RewardManager.CheckAchieveMiisionCondition(AchievementType.EFinishCheckpoint, sceneId);
+                        }
                     }
                     catch (Exception)
                     {
@@ -739,20 +741,10 @@ public class ChooseFubenGUI:IGUI
         slide = new Slide(guiRes.rects[54],Control.inputManager,-1,SlideType.UpDown,1000);//关卡滑动窗口
         fStarWidth = guiRes.rects[30].x-guiRes.rects[29].x;//星星间的间隔
 
-        // A requested chapter wins. Otherwise, on the first open only, it picks the last chapter
-        // whose first level is unlocked. An unknown chapter ID keeps the previous index.
-        if (iChapterId != -1)
-        {
-            for (int i = 0; i < allChapters.Count; i++)
-            {
-                if (allChapters[i].iChapterID == iChapterId)
-                {
-                    iCurrChapterIndex = i;
-                    break;
-                }
-            }
-        }
-        else if (iCurrChapterIndex == -1)
+        // On the first open (or while no chapter is known unlocked) it picks the last chapter
+        // whose first level is unlocked, which is also the furthest one the next button reaches.
+        // A requested chapter wins over that; an unknown chapter ID keeps the previous index.
+        if (iCurrChapterIndex == -1 || iMaxChapterIndex == -1)
         {
             iCurrChapterIndex = 0;
 
@@ -776,6 +768,17 @@ public class ChooseFubenGUI:IGUI
                 }
             }
         } 
+        if (iChapterId != -1)
+        {
+            for (int i = 0; i < allChapters.Count; i++)
+            {
+                if (allChapters[i].iChapterID == iChapterId)
+                {
+                    iCurrChapterIndex = i;
+                    break;
+                }
+            }
+        }
 
         SetCurrChapter();
     }

@@ -42,7 +42,7 @@ public class CollisionGizmo : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// The mesh was created in code, so it is destroyed here by hand.
+	/// The mesh and the material were created in code, so they are destroyed here by hand.
 	/// </summary>
 	void OnDestroy () {
 		if (gizmo_mesh) {
@@ -50,6 +50,7 @@ public class CollisionGizmo : MonoBehaviour {
 		}
 
 		if (renderer) {
+			DestroyImmediate(renderer.material);
 			renderer.enabled = false;
 		}
 	}
@@ -61,7 +62,7 @@ public class CollisionGizmo : MonoBehaviour {
 		Vector3 pos = Camera.main.WorldToScreenPoint(transform.position);
 
 		// GUI space has y pointing down, so the screen y is flipped against Screen.height.
-		GUI.Label(new Rect(pos.x - 200f, Screen.height - (pos.y - 15), 400, 30), transform.position.ToString(), text_style);
+		GUI.Label(new Rect(pos.x - 200f, Screen.height - (pos.y + 15), 400, 30), transform.position.ToString(), text_style);
 	}
 	
 	// Update is called once per frame

@@ -42,9 +42,8 @@ public class SkillGUI : IGUI, IPropModify
         this.skillSlide = new Slide(guiRes.rects[89], Control.inputManager);
         this.modelView = new ModelView(guiRes.rects[91], null, 0.5f, 1.5f);
 
-        // The scroll length counts every quick-skill slot, slot 0 included, even though drawing
-        // starts at slot 1.
-        this.skillSlide.MaxLength = guiRes.rects[2].width * PlayerManager.CurrQuickSkillItems.Length;
+        // The scroll length counts the listed slots, from slot 1 on, as drawing does.
+        this.skillSlide.MaxLength = guiRes.rects[2].width * (PlayerManager.CurrQuickSkillItems.Length - 1);
 
         // Slot 0 is never listed or selected; with one slot or fewer nothing is selected and
         // selectSkill stays null.
@@ -403,8 +402,8 @@ public class SkillGUI : IGUI, IPropModify
     }
 
     /// <summary>
-    /// Material changes rerun Check but discard its result, so canLevelUp is refreshed only by
-    /// CheckAllNeed.
+    /// Material changes rerun Check and refresh canLevelUp, so the level-up button and markers
+    /// follow the materials held.
     /// </summary>
     public void PropModifyEvent()
     {
@@ -413,7 +412,7 @@ public class SkillGUI : IGUI, IPropModify
             // init need
             if (null != skillItem.levelUpNeed)
             {
-                skillItem.levelUpNeed.Check();
+                skillItem.canLevelUp = skillItem.levelUpNeed.Check();
             }
         }
     }
