@@ -214,18 +214,18 @@ public class Fashion
                         }
                         findSameAttr = true;
                         findedAttrIndex.Add(j);
+                        // The current entry takes the first unclaimed next entry of its type.
+                        break;
                     }
-                    // The inner loop stops after its first unclaimed index whether or not the
-                    // types matched, so the current entry is only compared against that one slot.
-                    break;
                 }
 
                 if (!findSameAttr)
                 {
                     // A current stat that found no match counts as removed and gives a negative
-                    // gain. Add throws if this type already has a key, and the catch-all callers
-                    // do not cover this path.
-                    additionalAttr.Add(currAttr[i].eAttrType, -currAttr[i].AffectValue);
+                    // gain, added to what its type already has.
+                    int removed;
+                    additionalAttr.TryGetValue(currAttr[i].eAttrType, out removed);
+                    additionalAttr[currAttr[i].eAttrType] = removed - currAttr[i].AffectValue;
                 }
             }
             // Next entries that were never matched are new stats, and their full value is the

@@ -477,8 +477,8 @@ public class FashionManagr
                         }
                         isReplced = true;
                         indexs.Add(j);
+                        break;
                     }
-                    break;
                 }
                 if (!isReplced)
                 {
