@@ -156,9 +156,10 @@ public class PetManager
     /// </summary>
     static public void LoadAllPetDataFromDat()
     {
-        // Slots are cleared before loading, but iBattlePetCount is not reset here. Each pet placed
-        // from the record adds to the existing count.
+        // Slots and their count are cleared before loading; each pet placed from the record adds
+        // one.
         battlePets = new PetData[MAX_BATTLE_PET]; //先重置出战宠物数据
+        iBattlePetCount = 0;
 
         //读取已获得宠物信息
         List<HadPet> allHadPets = new List<HadPet>();

@@ -161,6 +161,8 @@ public class EconomyTests : Frames
         Assert.True(Shows("休  息"));
         Simulation.Pause(true);
         Assert.Equal("11,2,0", PlayerPrefs.GetString(RecordId.PET_STATE));
+        PetManager.LoadAllPetDataFromDat();                 // 再次读入宠物数据
+        Assert.Equal(1, PetManager.BattlePetCount);
         Assert.Empty(Simulation.Exceptions);
     }
 
