@@ -214,7 +214,13 @@ public class NetManager
 
 	public void GetRobotIds(string content)
 	{
+		if(isReq)
+		{
+			return;
+		}
+		isReq = true;
 		curContent = content;
+		Control.guiManager.OpenGUI(new WaitForReqGUI(2, null));
 		processThread = new Thread(GetRobotIdsA);
 		processThread.Start();
 	}
@@ -224,8 +230,11 @@ public class NetManager
 		// comma-separated "key":value pairs to keep the object valid.
 		string JSONData = "kwargs={\"player_ids\":{\"0\":" + Config.DEVICE_ID + "," + curContent + "}}";
 		Debuger.LogError(JSONData + curContent);
-		Control.guiManager.OpenGUI(new WaitForReqGUI(2, null));
 		string result = GetResponseData(JSONData, GET_ROBOT);
+		// The reply (null when there was none) goes to the handler, which closes the wait dialog.
+		NetReq robotReq = new NetReq(NetReq.ATHLETICS_INTO);
+		robotReq.strRobotIds = result;
+		netReqs.Enqueue(robotReq);
 	}
 
 	public void GetAthAward()
@@ -269,6 +278,11 @@ public class NetManager
 
 	public void UpdateAthRank(int rank)
 	{
+		if(isReq)
+		{
+			return;
+		}
+		isReq = true;
 		curRank = rank;
 		processThread = new Thread(UpdateAthRankA);
 		processThread.Start();

@@ -193,6 +193,18 @@ public class SettingsTests : Frames
     }
 
     [Fact]
+    public void A_robot_request_without_a_server_closes_its_wait_dialog()
+    {
+        if (Fresh()) return;
+        StartBehindCheck();
+        FramesUntil(() => !Control.netManager.isReq);
+        Control.netManager.GetRobotIds("\"1\":2");
+        System.Threading.Thread.Sleep(300);             // 应答在下一帧之前到达
+        Simulation.Frames(2);
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_WaitForReqGUI));
+    }
+
+    [Fact]
     public void Exit_asks_first_and_quits_on_OK()
     {
         if (Fresh()) return;
