@@ -186,14 +186,15 @@ public class CommonIcon
     #endregion
 
     /// <summary>
-    /// The isLoad argument is ignored; every call loads all groups and adds one user to each.
+    /// true loads all groups and adds one user to each; false takes that user away again, freeing a
+    /// group when its last user leaves.
     /// </summary>
     public static void Load(bool isLoad)
     {
-        LoadProfessorIcon(true);
-        LoadProfessorBigPic(true);
-        LoadEconomicIcon(true);
+        LoadProfessorIcon(isLoad);
+        LoadProfessorBigPic(isLoad);
+        LoadEconomicIcon(isLoad);
 
-        LoadFullScreenBGTexture(true);
+        LoadFullScreenBGTexture(isLoad);
     }
 }

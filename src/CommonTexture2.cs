@@ -62,12 +62,17 @@ public class CommonTexture2
     public static Texture2D TipsInfoBG;
     public static int tipsInfoBGCount = 0;
 	
+    public static int loadCount = 0;
     /// <summary>
     /// This is called with true to load every shared UI image and with false to release them. Calls
-    /// must be paired, because the counted loaders only release on their last matching unload.
+    /// must be paired: only the first load and the last unload reach the loaders, as several of
+    /// them are not reference counted.
     /// </summary>
     public static void Load(bool load)
     {
+        if (load ? ++loadCount > 1 : --loadCount > 0)
+            return;
+
         LoadPropsColorBGSquare(load);
 
         LoadSelectFrameSquare(load);

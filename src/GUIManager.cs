@@ -13,7 +13,7 @@ public class GUIManager : MonoBehaviour
     public static Vector3 gui_scale = Vector3.one;
     public static Matrix4x4 gui_matrix = Matrix4x4.identity;
 
-    private static bool hadLoadFont = false;                        //字号按屏幕放大，只能载入一次
+    private static bool hadLoadFont = false;                        //字号按屏幕放大，载入一次即可
 
     public List<GUIResource> guiResources = new List<GUIResource>(); //打开的界面所用的资源
     public int currentGUIEventType;                                 //最近的界面事件

@@ -17,4 +17,19 @@ public class StartTests : Frames
         Assert.True(Simulation.QuitRequested);
         Assert.Empty(Simulation.Exceptions);
     }
+
+    [Fact]
+    public void Shared_images_stay_loaded_until_their_last_user_frees_them()
+    {
+        if (Fresh()) return;
+        StartBehindCheck();                 // 开始时载入一次公共图片
+        CommonTexture2.Load(true);
+        CommonIcon.Load(true);
+        CommonTexture2.Load(false);
+        CommonIcon.Load(false);
+        Assert.NotNull(CommonTexture2.PropsColorBGSquare);
+        Assert.Null(CommonIcon.EconomicIcon);
+        CommonTexture2.Load(false);
+        Assert.Null(CommonTexture2.PropsColorBGSquare);
+    }
 }
