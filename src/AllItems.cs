@@ -97,7 +97,7 @@ public class SkillMark
         if (tex != null)
         {
             coldMaterial.SetTexture("_MainTex", tex);
-            highLightMaterial.SetTexture(0, tex);
+            highLightMaterial.SetTexture("_MainTex", tex);
         }
 
         SetColdTime(duration);

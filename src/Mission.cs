@@ -197,7 +197,7 @@ public class AchievementMission : Mission
             return;
         iNeed = NeedParm[iCurrNeedIndex];
         // Reward must be at least as long as NeedParm. InitCondition fills both from the same
-        // loop, but a pair whose reward lookup fails still keeps its need entry.
+        // loop and drops a pair whose need or reward fails to parse as a whole.
         currReward = Reward[iCurrNeedIndex];
         iValue = 0;
         string needValue = iNeed.ToString();
@@ -249,8 +249,9 @@ public class AchievementMission : Mission
                 continue;
             try
             {
-                needList.Add(int.Parse(c[0]));
+                int need = int.Parse(c[0]);
                 rewardInfoList.Add(RewardManager.GetRewardInfo(int.Parse(c[1])));
+                needList.Add(need);
             }
             catch (Exception)
             {

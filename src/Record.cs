@@ -218,14 +218,13 @@ public class Record
 
         // The sum can overflow int for very large inputs before the clamp below runs.
         Coins = Coins + coins;
+        Coins = Mathf.Clamp(Coins, 0, Coins + 0);
 
-        // Large coin changes save right away, before the clamp. The saved value can therefore
-        // still be negative until the next save.
+        // Large coin changes save right away, after the clamp, so no negative balance is saved.
         if (System.Math.Abs(coins) > 200000)
         {
             Control.playerManager.SaveAllPlayerData();
         }
-        Coins = Mathf.Clamp(Coins, 0, Coins + 0);
 
     }
 
@@ -271,13 +270,12 @@ public class Record
         }
 
         BossMoney = BossMoney + bossMoney;
+        BossMoney = Mathf.Clamp(BossMoney, 0, BossMoney + 0);
 
         if (System.Math.Abs(bossMoney) > 200000)
         {
             Control.playerManager.SaveAllPlayerData();
         }
-
-        BossMoney = Mathf.Clamp(BossMoney, 0, BossMoney + 0);
 
     }
 
@@ -323,13 +321,12 @@ public class Record
         }
 
         AthleticsMoney = AthleticsMoney + athleticsMoney;
+        AthleticsMoney = Mathf.Clamp(AthleticsMoney, 0, AthleticsMoney + 0);
 
         if (System.Math.Abs(athleticsMoney) > 200000)
         {
             Control.playerManager.SaveAllPlayerData();
         }
-
-        AthleticsMoney = Mathf.Clamp(AthleticsMoney, 0, AthleticsMoney + 0);
 
     }
 
