@@ -33,7 +33,7 @@ public class MyGiftTipManager
 					{
 						if (ChooseFubenGUI.GetSceneNeedFight(int.Parse(parm)) < PlayerManager.player.EuqipTotalScore)
 						{
-							return false;
+							continue;
 						}
 					}
 					if (MyGiftTipManager.DoStroy(gui_name, current, clickScene, closeEvent))

@@ -270,6 +270,7 @@ public class MyGuideManager
 				{
 					this.currStep.isEndDelay = false;
 					this.currStep.isFinish = true;
+					this.iStroyIndex++;
 					this.DisplayStroy();
 				}
 			}
@@ -386,7 +387,7 @@ public class MyGuideManager
 			return;
 		}
 		// With an end delay the index is not advanced here; Update marks the step finished once
-		// the delay runs out and then redisplays.
+		// the delay runs out, then advances the index and redisplays.
 		if (this.currStep.fEndDelay > 0f)
 		{
 			this.currStep.isEndDelay = true;

@@ -127,6 +127,20 @@ public class GiftTipTests : Frames
     }
 
     [Fact]
+    public void A_raise_power_offer_the_player_has_outgrown_gives_way_to_the_next_offer_for_that_stage()
+    {
+        if (Fresh()) return;
+        Simulation.ResourcesPath = CopyResources("client");
+        string table = System.IO.Path.Combine(Simulation.ResourcesPath, "Data", "ti_libao_tankuang.dat");
+        System.IO.File.WriteAllText(table, "5" + System.IO.File.ReadAllText(table).Substring(1) + "5\t2,201\t\t2\t1\n");
+        StartBehindCheck();
+        PlayerManager.player.EuqipTotalScore = 3000;    // 2-1 推荐战力 2500
+        Assert.True(MyGiftTipManager.TriggerGift("关卡信息", GiftTip.ETrigger.EEnterScene, "201"));
+        Assert.NotNull(Control.guiManager.FindGUI(GUIDef.GUI_GiftGUI));
+        Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_RaiseForceGUI));
+    }
+
+    [Fact]
     public void Clearing_stage_102_offers_the_pet_gift_and_closing_it_shows_the_result_screen()
     {
         if (Fresh()) return;
@@ -236,6 +250,22 @@ public class GuideStepTests : Frames
         Assert.False(Control.myGuideManager.IsGuiding);
         Assert.False(Control.IsPause);
         Assert.Empty(Simulation.Exceptions);
+    }
+
+    [Fact]
+    public void A_step_with_an_end_delay_goes_on_to_the_next_step_once_the_delay_is_over()
+    {
+        if (Fresh()) return;
+        StartBehindCheck();
+        MyGuide guide = new MyGuide { iMaxTime = 1 };
+        guide.ComputeSteps("1@第一步#290,580,900,120#1190,650,40,40|1@第二步#290,580,900,120#1190,650,40,40");
+        guide.AllSteps[0].fEndDelay = 0.5f;
+        Assert.True(Control.myGuideManager.DoGuide(guide));
+        TapAt(640, 640);
+        Simulation.Frames(30);
+        Assert.True(Shows("第二步"));
+        TapAt(640, 640);
+        Assert.False(Control.myGuideManager.IsGuiding);
     }
 }
 
