@@ -114,7 +114,7 @@ public class ClickUIGuideStep : BaseGuideStep
 
         GUI.matrix = tempMatrix;
 
-        if (strTag != String.Empty)
+        if (!String.IsNullOrEmpty(strTag))
         {
             GUI.DrawTexture(tagBgRect, guiRes.images[(int)ETempImage.common_text_bg]);
             GUI.Label(tagRect, strTag, CommonText.str26middleStyles[(int)ETempForegroundColor.yellow]);

@@ -163,10 +163,11 @@ public class GiftTip
 
             try
             {
-                Trigger = new GiftTrigger();
+                GiftTrigger giftTrigger = new GiftTrigger();
 
-                Trigger.Type = (ETrigger)int.Parse(gift_trigger[0]);
-                Trigger.Fir_parm = gift_trigger[1];
+                giftTrigger.Type = (ETrigger)int.Parse(gift_trigger[0]);
+                giftTrigger.Fir_parm = gift_trigger[1];
+                Trigger = giftTrigger;
             }
             catch (Exception)
             {
@@ -308,6 +309,7 @@ public class GiftTip
             }
             catch (Exception)
             {
+                return false;
             }
         }
         return true;

@@ -158,6 +158,9 @@ public class MoveUIGuideStep : BaseGuideStep
                 currRect.y = start_move.y;
                 autoMove = true;
             }
+            // The next drag must again begin with a press inside startRect.
+            isClickStartPos = false;
+            isTouchMove = false;
             // leave move guide
             if (fCurStepDuration <= 0.0f && exitRect.Contains(pos))
             {

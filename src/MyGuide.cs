@@ -79,11 +79,11 @@ public class MyGuide
             }
             try
             {
-                // The object is replaced before the parse, so a bad type leaves a fresh trigger
-                // with the default Type instead of the previous one.
-                Trigger = new MyGuideTrigger();
-                Trigger.Type = (ETrigger)(int.Parse(singleTrigger[0]));
-                Trigger.Fir_parm = singleTrigger[1];
+                // The trigger is replaced only after the parse, so a bad type keeps the previous one.
+                MyGuideTrigger guideTrigger = new MyGuideTrigger();
+                guideTrigger.Type = (ETrigger)(int.Parse(singleTrigger[0]));
+                guideTrigger.Fir_parm = singleTrigger[1];
+                Trigger = guideTrigger;
             }
             catch (Exception)
             {
@@ -185,7 +185,7 @@ public class MyGuide
 
     /// <summary>
     /// All conditions must hold, checked in order. Any exception in one condition, such as a
-    /// missing or malformed parameter, makes that condition pass instead of fail.
+    /// missing or malformed parameter, makes that condition fail.
     /// </summary>
     public bool MeetTheConditions()
     {
@@ -459,6 +459,7 @@ public class MyGuide
             }
             catch (Exception)
             {
+                return false;
             }
 
         }

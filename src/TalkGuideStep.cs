@@ -40,8 +40,8 @@ public class TalkGuideStep : BaseGuideStep
     public override GuideEvent Start(GUIResource guiRes)
     {
         InitRects();
-        // The flag is centred on the click area. The exit rect keeps the same offset from the flag
-        // that rects[87] has from rects[2].
+        // The flag's top-left corner sits at the centre of the click area, as the click step places
+        // its hand. The exit rect keeps the same offset from the flag that rects[87] has from rects[2].
         clickFlagRect = guiRes.rects[2];
         clickFlagRect.x = clickRect.x + clickRect.width * 0.5f;
         clickFlagRect.y = clickRect.y + clickRect.height * 0.5f;
