@@ -315,7 +315,11 @@ namespace ComponentEngine {
 
 		public bool CheckTargetArmor(double min, double max)
 		{
-			return Entity.CombatPart.iCurrArmor >= min && Entity.CombatPart.iCurrArmor <= max;
+			if(currTargetUnit == null)
+			{
+				return false;
+			}
+			return currTargetUnit.CombatPart.iCurrArmor >= min && currTargetUnit.CombatPart.iCurrArmor <= max;
 		}
 		// 检测目标距离范围
 		public bool CheckDistance (double min_dist, double max_dist)
@@ -380,7 +384,9 @@ namespace ComponentEngine {
 					continue;
 				if(!(kv is DomeUnitCore))
 					continue;
-				if(((DomeUnitCore)kv).bCamp != bCamp)
+				var dis = ((DomeUnitCore)kv).Position.CurrPosition - currUnitCore.Position.CurrPosition;
+				dis.y = 0;
+				if(((DomeUnitCore)kv).bCamp != bCamp && dis.sqrMagnitude <= radius * radius)
 					num++;
 			}
 			if(num >= count)

@@ -38,8 +38,8 @@ namespace ComponentEngine
 					b = obj.FarFormBorn();
 					break;
 				case 3: // (id,radius)
-					// An empty parmV passes -1 in place of a radius.
-					if(node.parmV.Length > 0)
+					// A null or empty parmV passes -1 in place of a radius.
+					if(node.parmV != null && node.parmV.Length > 0)
 					{
                         b = obj.WithinAttackRadius((float)node.parmV[0]);
 					}
@@ -183,8 +183,8 @@ namespace ComponentEngine
 				case 57: // (id)  聊天
 					// This needs at least one quoted string parameter. The delay defaults to 3
 					// when there is no numeric value.
-					if (node.parmV != null && node.parmStr.Length > 0) {
-						if (node.parmV.Length > 0) {
+					if (node.parmStr != null && node.parmStr.Length > 0) {
+						if (node.parmV != null && node.parmV.Length > 0) {
 							b = obj.Chat (node.parmStr[0], (float)node.parmV [0]);
 						} else {
 							b = obj.Chat (node.parmStr[0], 3f);

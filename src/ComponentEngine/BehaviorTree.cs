@@ -84,15 +84,15 @@ namespace ComponentEngine
             else if (node.type == EBehaviorNodeType.SelectWeight)
             {
                 // node.weight is the sum of the child weights, set by ReadXmlNode. Example:
-                // weights 3 and 7 give a sum of 10. The first draw is Range(1,10), which yields
-                // 1..9; a result of 3 or less picks child one. Otherwise value drops to 7 and the
-                // second draw (1..6) always picks child two. If no child is picked, the node falls
+                // weights 3 and 7 give a sum of 10. The first draw is Range(1,11), which yields
+                // 1..10; a result of 3 or less picks child one. Otherwise value drops to 7 and the
+                // second draw (1..7) always picks child two. If no child is picked, the node falls
                 // through to false.
                 int value = node.weight;
 
                 for (int i = 0; i < nodes.Count; i++)
                 {
-                    int v = UnityEngine.Random.Range(1, value);
+                    int v = UnityEngine.Random.Range(1, value + 1);
                     if (v <= nodes[i].weight)
                     {
                         return ProcessChild(obj, nodes[i], ref toDoNodes);
@@ -245,7 +245,7 @@ namespace ComponentEngine
             BTNode temp = null;
             for (int i = 0; i < 5; i++)
             {
-                int v1 = UnityEngine.Random.Range(0, nodes.Count - 2);
+                int v1 = UnityEngine.Random.Range(0, nodes.Count - 1);
                 int v2 = v1 + 1;
                 temp = nodes[v1];
                 nodes[v1] = nodes[v2];

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -170,7 +171,7 @@ namespace ComponentEngine
                 if (type == EBehaviorNodeType.Cooldown)
                 {
                     btNode.id = temp_id;
-                    btNode.cdTime = float.Parse(xmlElement.GetAttribute("cd"));
+                    btNode.cdTime = float.Parse(xmlElement.GetAttribute("cd"), CultureInfo.InvariantCulture);
 
                     temp_id++;
                 }
@@ -362,7 +363,7 @@ namespace ComponentEngine
                             }
                             else
                             {
-                                node.parmV[convertCount++] = Convert.ToDouble(march[1]);
+                                node.parmV[convertCount++] = Convert.ToDouble(march[1], CultureInfo.InvariantCulture);
                             }
                             march = null;
                         }
@@ -372,7 +373,7 @@ namespace ComponentEngine
                         }
                         else
                         {
-                            node.parmV[convertCount++] = Convert.ToDouble(scriptArrays[i]);
+                            node.parmV[convertCount++] = Convert.ToDouble(scriptArrays[i], CultureInfo.InvariantCulture);
                         }
                     }
                 }

@@ -57,6 +57,29 @@ public class CombatRuleTests
         Assert.Equal(1, target.CalcFinalDamage(attacker, 4));
     }
 
+    /// <summary>How often each child of a selector of this type comes first over many runs of its tree.</summary>
+    private static int[] FirstPicks(EBehaviorNodeType type, int[] weights, int runs)
+    {
+        BTNode select = new BTNode { type = type, weight = weights.Sum(), nodes = weights.Select((w, i) => new BTNode { id = i, type = EBehaviorNodeType.Action, weight = w }).ToList() };
+        BehaviorTree tree = new BehaviorTree();
+        tree.SetRoot(new BTNode { nodes = new List<BTNode> { select } });
+        Queue<BTNode> queue = new Queue<BTNode>();
+        int[] picks = new int[weights.Length];
+        for (int i = 0; i < runs; i++)
+        {
+            tree.Run(null, ref queue);
+            picks[queue.Peek().id]++;
+        }
+        return picks;
+    }
+
+    [Fact]
+    public void A_random_selector_puts_every_child_first_and_a_weighted_one_picks_by_the_weights()
+    {
+        Assert.All(FirstPicks(EBehaviorNodeType.SelectRandom, new[] { 0, 0, 0 }, 300), n => Assert.InRange(n, 30, 300));
+        Assert.All(FirstPicks(EBehaviorNodeType.SelectWeight, new[] { 1, 1 }, 400), n => Assert.InRange(n, 120, 280));
+    }
+
     private static T Condition<T>(EConditionType type, string calc) where T : BaseCondition, new()
     {
         BaseCondition.ConditionCof = new Dictionary<EConditionType, string>();
@@ -124,6 +147,21 @@ public class CombatStageRuleTests : Frames
         TapDrawn("Texture", "[icon_jn_jianqizhan]", 2);
         Assert.Equal(ActorStatus.PlayAction, player.Action.current_status);
         Assert.True(player.CombatPart.iCurrEnergy < 10);
+    }
+
+    [Fact]
+    public void A_behaviour_tree_reads_a_decimal_with_a_point_on_a_machine_whose_locale_writes_a_comma()
+    {
+        if (Fresh()) return;
+        Simulation.ResourcesPath = CopyResources("client");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(Simulation.ResourcesPath, "AI", "pursue.ai"),
+            "<Node><n id=\"1\" type=\"action\" compile_script=\"Pursue(1,2.5)\"/></Node>");
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        Queue<BTNode> queue = new Queue<BTNode>();
+        try { new BehaviorTreeManager(false).GetBT("pursue.ai").Run(null, ref queue); }
+        finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+        Assert.Equal(2.5, queue.Single().parmV[0]);
     }
 
     [Fact]

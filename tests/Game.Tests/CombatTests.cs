@@ -65,11 +65,17 @@ public class CombatTests : Frames
         DomeUnitCore player = DomeSceneCore.Instance.LocalPlayerUnit;
         int max = player.CombatPart.iMaxHp;
         DomeUnitCore[] firstWave = Monsters().ToArray();
+        float far = Vector3.Distance(firstWave[0].Position.CurrPosition, player.Position.CurrPosition);
+        Assert.False(firstWave[0].AI.CheckEnemyNear(far / 2, 1));           // the player, the one enemy, is farther
+        Assert.True(firstWave[0].AI.CheckEnemyNear(far + 1, 1));
 
         Simulation.Frames(150);
 
         Assert.True(player.CombatPart.iCurrHp < max);
         Assert.All(firstWave, m => Assert.True(Vector3.Distance(m.Position.CurrPosition, player.Position.CurrPosition) < 3f));
+        player.CombatPart.iCurrArmor = 40;
+        firstWave[0].CombatPart.iCurrArmor = 0;
+        Assert.True(firstWave[0].AI.CheckTargetArmor(30, 50));              // its target's, the player's
     }
 
     [Fact]
