@@ -468,7 +468,7 @@ namespace ComponentEngine {
 				if (dis.sqrMagnitude < radius * radius) {
 					return true;
 				}
-				dis = masterScript.Position.CurrPosition - dis.normalized * (float)radius;
+				dis = masterScript.Position.CurrPosition + dis.normalized * (float)radius;
 				TravelMove (dis, speed, scale, (byte)action_flag);
 				
 				currNode.loop = true;

@@ -62,8 +62,9 @@ namespace ComponentEngine
                         {
                             continue;
                         }
+                        int paramCount = int.Parse(arrays[1]);
                         interfaceTable.Add(arrays[0], int.Parse(arrays[2]));
-                        paramTable.Add(arrays[0], int.Parse(arrays[1]));
+                        paramTable.Add(arrays[0], paramCount);
 
 						arrays = null;
                     }
@@ -147,7 +148,11 @@ namespace ComponentEngine
             parent.nodes = new List<BTNode>();
             foreach (XmlNode node in nodeList)
             {
-                XmlElement xmlElement = (XmlElement)node;
+                XmlElement xmlElement = node as XmlElement;
+                if (xmlElement == null)
+                {
+                    continue;
+                }
 
                 // Every element must carry a numeric id; otherwise Build fails.
                 int id = int.Parse(xmlElement.GetAttribute("id"));
