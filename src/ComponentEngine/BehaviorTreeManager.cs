@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 
@@ -61,8 +62,9 @@ namespace ComponentEngine
                         {
                             continue;
                         }
+                        int paramCount = int.Parse(arrays[1]);
                         interfaceTable.Add(arrays[0], int.Parse(arrays[2]));
-                        paramTable.Add(arrays[0], int.Parse(arrays[1]));
+                        paramTable.Add(arrays[0], paramCount);
 
 						arrays = null;
                     }
@@ -146,7 +148,11 @@ namespace ComponentEngine
             parent.nodes = new List<BTNode>();
             foreach (XmlNode node in nodeList)
             {
-                XmlElement xmlElement = (XmlElement)node;
+                XmlElement xmlElement = node as XmlElement;
+                if (xmlElement == null)
+                {
+                    continue;
+                }
 
                 // Every element must carry a numeric id; otherwise Build fails.
                 int id = int.Parse(xmlElement.GetAttribute("id"));
@@ -170,7 +176,7 @@ namespace ComponentEngine
                 if (type == EBehaviorNodeType.Cooldown)
                 {
                     btNode.id = temp_id;
-                    btNode.cdTime = float.Parse(xmlElement.GetAttribute("cd"));
+                    btNode.cdTime = float.Parse(xmlElement.GetAttribute("cd"), CultureInfo.InvariantCulture);
 
                     temp_id++;
                 }
@@ -362,7 +368,7 @@ namespace ComponentEngine
                             }
                             else
                             {
-                                node.parmV[convertCount++] = Convert.ToDouble(march[1]);
+                                node.parmV[convertCount++] = Convert.ToDouble(march[1], CultureInfo.InvariantCulture);
                             }
                             march = null;
                         }
@@ -372,7 +378,7 @@ namespace ComponentEngine
                         }
                         else
                         {
-                            node.parmV[convertCount++] = Convert.ToDouble(scriptArrays[i]);
+                            node.parmV[convertCount++] = Convert.ToDouble(scriptArrays[i], CultureInfo.InvariantCulture);
                         }
                     }
                 }
