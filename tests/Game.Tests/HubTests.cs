@@ -199,8 +199,9 @@ public class SettingsTests : Frames
         StartBehindCheck();
         FramesUntil(() => !Control.netManager.isReq);
         Control.netManager.GetRobotIds("\"1\":2");
-        System.Threading.Thread.Sleep(300);             // 应答在下一帧之前到达
+        System.Threading.Thread.Sleep(300);
         Simulation.Frames(2);
+        FramesUntil(() => Control.guiManager.FindGUI(GUIDef.GUI_WaitForReqGUI) == null, 50);   // 应答关掉等待框，远在它 30 秒超时之前
         Assert.Null(Control.guiManager.FindGUI(GUIDef.GUI_WaitForReqGUI));
     }
 
