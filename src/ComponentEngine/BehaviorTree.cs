@@ -233,8 +233,8 @@ namespace ComponentEngine
         }
 
         /// <summary>
-        /// Makes five swaps of randomly chosen neighbouring pairs. Lists with fewer than two
-        /// entries are left as they are.
+        /// Makes five swaps of randomly chosen neighbouring pairs, each swap made or skipped at
+        /// random. Lists with fewer than two entries are left as they are.
         /// </summary>
         private void InterruptNode(List<BTNode> nodes)
         {
@@ -246,7 +246,7 @@ namespace ComponentEngine
             for (int i = 0; i < 5; i++)
             {
                 int v1 = UnityEngine.Random.Range(0, nodes.Count - 1);
-                int v2 = v1 + 1;
+                int v2 = v1 + UnityEngine.Random.Range(0, 2);
                 temp = nodes[v1];
                 nodes[v1] = nodes[v2];
                 nodes[v2] = temp;

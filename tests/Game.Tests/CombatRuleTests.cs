@@ -105,18 +105,18 @@ public class CombatRuleTests
         Assert.Equal(9f, skill.max_attack_dis, 3);
     }
 
-    /// <summary>How often each child of a selector of this type comes first over many runs of its tree.</summary>
+    /// <summary>The child of a selector of this type that comes first in each of many runs of its tree.</summary>
     private static int[] FirstPicks(EBehaviorNodeType type, int[] weights, int runs)
     {
         BTNode select = new BTNode { type = type, weight = weights.Sum(), nodes = weights.Select((w, i) => new BTNode { id = i, type = EBehaviorNodeType.Action, weight = w }).ToList() };
         BehaviorTree tree = new BehaviorTree();
         tree.SetRoot(new BTNode { nodes = new List<BTNode> { select } });
         Queue<BTNode> queue = new Queue<BTNode>();
-        int[] picks = new int[weights.Length];
+        int[] picks = new int[runs];
         for (int i = 0; i < runs; i++)
         {
             tree.Run(null, ref queue);
-            picks[queue.Peek().id]++;
+            picks[i] = queue.Peek().id;
         }
         return picks;
     }
@@ -124,8 +124,12 @@ public class CombatRuleTests
     [Fact]
     public void A_random_selector_puts_every_child_first_and_a_weighted_one_picks_by_the_weights()
     {
-        Assert.All(FirstPicks(EBehaviorNodeType.SelectRandom, new[] { 0, 0, 0 }, 300), n => Assert.InRange(n, 30, 300));
-        Assert.All(FirstPicks(EBehaviorNodeType.SelectWeight, new[] { 1, 1 }, 400), n => Assert.InRange(n, 120, 280));
+        int[] random = FirstPicks(EBehaviorNodeType.SelectRandom, new[] { 0, 0, 0 }, 300);
+        Assert.All(Enumerable.Range(0, 3), id => Assert.InRange(random.Count(p => p == id), 30, 300));
+        int[] two = FirstPicks(EBehaviorNodeType.SelectRandom, new[] { 0, 0 }, 300);
+        Assert.InRange(Enumerable.Range(1, 299).Count(i => two[i] == two[i - 1]), 60, 240);    // 两个子节点：不是每次都对调
+        int[] weighted = FirstPicks(EBehaviorNodeType.SelectWeight, new[] { 1, 1 }, 400);
+        Assert.InRange(weighted.Count(p => p == 0), 120, 280);
     }
 
     private static T Condition<T>(EConditionType type, string calc) where T : BaseCondition, new()
