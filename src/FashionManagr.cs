@@ -482,7 +482,9 @@ public class FashionManagr
                 }
                 if (!isReplced)
                 {
-                    attr.Add(currAttr[i].eAttrType, -currAttr[i].AffectValue);
+                    int removed;
+                    attr.TryGetValue(currAttr[i].eAttrType, out removed);
+                    attr[currAttr[i].eAttrType] = removed - currAttr[i].AffectValue;
                 }
             }
 
