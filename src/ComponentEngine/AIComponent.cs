@@ -376,7 +376,7 @@ namespace ComponentEngine {
 		// 附近敌人数量
 		public bool CheckEnemyNear(float radius, int count)
 		{
-			int num = 0;
+			int enemy_count = 0;
 			var units = scene.GetAllUnits();
 			foreach (var kv in units) 
 			{
@@ -387,9 +387,9 @@ namespace ComponentEngine {
 				var dis = ((DomeUnitCore)kv).Position.CurrPosition - currUnitCore.Position.CurrPosition;
 				dis.y = 0;
 				if(((DomeUnitCore)kv).bCamp != bCamp && dis.sqrMagnitude <= radius * radius)
-					num++;
+					enemy_count++;
 			}
-			if(num >= count)
+			if(enemy_count >= count)
 			{
 				return true;
 			}
@@ -850,8 +850,7 @@ namespace ComponentEngine {
 				{
 					return;
 				}
-				Hatreder h2 = new Hatreder(unit, 0);
-				hatreds.Add(h2);
+				hatreds.Add(new Hatreder(unit, 0));
 			}
 		}
 
