@@ -486,7 +486,7 @@ namespace ComponentEngine {
 			// Wanders around the target if there is one, otherwise around the entry position, up
 			// to radius away in a random ground direction.
 			Vector3 pos = enterBattlePos;
-			if((DomeComponentManager)currTargetUnit)
+			if(currTargetUnit)
 			{
 				pos = currTargetUnit.Position.CurrPosition;
 			}
@@ -671,7 +671,7 @@ namespace ComponentEngine {
 			{
 				return true;
 			}
-			TravelMove(target_pos, 0, 1, (byte)1);
+			TravelMove(target_pos, 0, 1, 1);
 			return true;
 		}
 
