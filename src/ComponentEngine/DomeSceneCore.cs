@@ -1046,9 +1046,9 @@ namespace ComponentEngine
                             // Compresses a late attack: with begin 100, end 110 and current frame
                             // 105, fSpeed becomes 5 / 10 = 0.5, computed from frames left over
                             // total frames.
-                            float dis = last_attack.iEndFameno - iCurrSelfFrameNumber;
-                            float speed = (float)(last_attack.iEndFameno - last_attack.iBeginFrameo);
-                            last_attack.fSpeed = dis / speed;
+                            float left_frames = last_attack.iEndFameno - iCurrSelfFrameNumber;
+                            float total_frames = last_attack.iEndFameno - last_attack.iBeginFrameo;
+                            last_attack.fSpeed = left_frames / total_frames;
                         }
 
                         last_attack.iBeginFrameo = (uint)iCurrSelfFrameNumber;
