@@ -361,7 +361,7 @@ namespace ComponentEngine
             }
             else
             {
-                if (unit.iSmallType < 3)
+                if (unit.iSmallType < (int)EMonsterType.EBOSS)
                 {
                     return;
                 }
@@ -1479,7 +1479,7 @@ namespace ComponentEngine
                 return;
             }
 
-            if (action_helper.action_index == 0 || action_helper.action.triger_mode != 0)
+            if (action_helper.action_index == 0 || action_helper.action.triger_mode != TrigerMode.None)
             {
                 this.localPlayerAttack = action_helper;
                 this.current_target = current_target;
@@ -1539,7 +1539,7 @@ namespace ComponentEngine
                 return unit.CombatPart.IsBrokenArmor;
             }
 
-            if (bullet.target != BulletTarget.Enemy || (unit.uType == EUnitType.EMonster && unit.iSmallType == 1))
+            if (bullet.target != BulletTarget.Enemy || (unit.uType == EUnitType.EMonster && unit.iSmallType == (int)EMonsterType.ECommon))
             {
                 return true;
             }
