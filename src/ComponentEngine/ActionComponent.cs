@@ -971,7 +971,7 @@ namespace ComponentEngine
             {
                 // Layer 25 is used while collisions are ignored. ResetLayer restores the layer
                 // saved in Activated.
-                unit.BaseGameObject.layer = 25;
+                unit.BaseGameObject.layer = Layers.LAYER_IGNORE_COLLISION;
             }
 
             current_status = ActorStatus.PlayAction;
@@ -1419,7 +1419,7 @@ namespace ComponentEngine
                     time_max = Mathf.Max(time_max, hit.shifts[i].time);
                     if (hit.shifts[i].ignore_collision)
                     {
-                        unit.BaseGameObject.layer=25;
+                        unit.BaseGameObject.layer=Layers.LAYER_IGNORE_COLLISION;
                     }
                     ShiftImplement impl = hit.shifts[i].CreateImplemention(unit, attacker, dst_pos);
                     impl.start();
@@ -1567,7 +1567,7 @@ namespace ComponentEngine
                     time_max = Mathf.Max(time_max, hit.shifts[i].time);
                     if (hit.shifts[i].ignore_collision)
                     {
-                        unit.BaseGameObject.layer = 25;
+                        unit.BaseGameObject.layer = Layers.LAYER_IGNORE_COLLISION;
                     }
                     ShiftImplement impl = hit.shifts[i].CreateImplemention(unit, hithelper.attacker);
                     impl.start();
