@@ -883,8 +883,8 @@ namespace ComponentEngine
                 // landing one controller radius short of any wall hit.
                 if (action.offset.y > 0)
                 {
-                    Vector3 pos_top = new Vector3(dest_pos.x, (transform as Transform).transform.position.y + action.offset.y, dest_pos.z);
-                    Vector3 pos_start = new Vector3((transform as Transform).transform.position.x, pos_top.y, (transform as Transform).transform.position.z);
+                    Vector3 pos_top = new Vector3(dest_pos.x, transform.position.y + action.offset.y, dest_pos.z);
+                    Vector3 pos_start = new Vector3(transform.position.x, pos_top.y, transform.position.z);
                     Vector3 forward_dir = (pos_top - pos_start).normalized;
                     if (Physics.Raycast(pos_start, forward_dir, out raycast_hit, new Vector3(action.offset.x, 0.0f, action.offset.z).magnitude, ~Layers.LAYER_MASK_DYNAMIC))
                     {
@@ -1560,7 +1560,7 @@ namespace ComponentEngine
 
                 //计算位移实施
                 hithelper.triger_shift = true;
-                hithelper.shift_start = (transform as Transform).transform.position;
+                hithelper.shift_start = transform.position;
                 float time_max = 0;
                 for (int i = 0; i < hit.shifts.Count; i++)
                 {
