@@ -473,8 +473,7 @@ namespace ComponentEngine
             forword.y = 0;
             target_Dir.y = 0;
             //与水平面许平行,在计算时我们消去y轴的影响
-            float angle = Vector3.Angle(forword, target_Dir.normalized);
-            return angle;
+            return Vector3.Angle(forword, target_Dir.normalized);
         }
 
         public bool PreCheckSkillAction(ref AttackData attack_data)
