@@ -473,8 +473,7 @@ namespace ComponentEngine
             forword.y = 0;
             target_Dir.y = 0;
             //与水平面许平行,在计算时我们消去y轴的影响
-            float angle = Vector3.Angle(forword, target_Dir.normalized);
-            return angle;
+            return Vector3.Angle(forword, target_Dir.normalized);
         }
 
         public bool PreCheckSkillAction(ref AttackData attack_data)
@@ -883,8 +882,8 @@ namespace ComponentEngine
                 // landing one controller radius short of any wall hit.
                 if (action.offset.y > 0)
                 {
-                    Vector3 pos_top = new Vector3(dest_pos.x, (transform as Transform).transform.position.y + action.offset.y, dest_pos.z);
-                    Vector3 pos_start = new Vector3((transform as Transform).transform.position.x, pos_top.y, (transform as Transform).transform.position.z);
+                    Vector3 pos_top = new Vector3(dest_pos.x, transform.position.y + action.offset.y, dest_pos.z);
+                    Vector3 pos_start = new Vector3(transform.position.x, pos_top.y, transform.position.z);
                     Vector3 forward_dir = (pos_top - pos_start).normalized;
                     if (Physics.Raycast(pos_start, forward_dir, out raycast_hit, new Vector3(action.offset.x, 0.0f, action.offset.z).magnitude, ~Layers.LAYER_MASK_DYNAMIC))
                     {
@@ -971,7 +970,7 @@ namespace ComponentEngine
             {
                 // Layer 25 is used while collisions are ignored. ResetLayer restores the layer
                 // saved in Activated.
-                unit.BaseGameObject.layer = 25;
+                unit.BaseGameObject.layer = Layers.LAYER_IGNORE_COLLISION;
             }
 
             current_status = ActorStatus.PlayAction;
@@ -1419,7 +1418,7 @@ namespace ComponentEngine
                     time_max = Mathf.Max(time_max, hit.shifts[i].time);
                     if (hit.shifts[i].ignore_collision)
                     {
-                        unit.BaseGameObject.layer=25;
+                        unit.BaseGameObject.layer=Layers.LAYER_IGNORE_COLLISION;
                     }
                     ShiftImplement impl = hit.shifts[i].CreateImplemention(unit, attacker, dst_pos);
                     impl.start();
@@ -1560,14 +1559,14 @@ namespace ComponentEngine
 
                 //计算位移实施
                 hithelper.triger_shift = true;
-                hithelper.shift_start = (transform as Transform).transform.position;
+                hithelper.shift_start = transform.position;
                 float time_max = 0;
                 for (int i = 0; i < hit.shifts.Count; i++)
                 {
                     time_max = Mathf.Max(time_max, hit.shifts[i].time);
                     if (hit.shifts[i].ignore_collision)
                     {
-                        unit.BaseGameObject.layer = 25;
+                        unit.BaseGameObject.layer = Layers.LAYER_IGNORE_COLLISION;
                     }
                     ShiftImplement impl = hit.shifts[i].CreateImplemention(unit, hithelper.attacker);
                     impl.start();
