@@ -12,7 +12,7 @@ namespace ComponentEngine
 		{
 			this.metainfo.base_type = AffairEnum.kAffairShock;
 			this.metainfo.respect_affairs = 0u;
-			this.metainfo.respect_actions = 1u;
+			this.metainfo.respect_actions = ActionEnum.kActionChat;
 			this.metainfo.squeeze_actions = (ActionEnum.kActionTravel | ActionEnum.kActionCombat | ActionEnum.kActionMove | ActionEnum.kActionAgileCombat);
 		}
 	}
