@@ -18,7 +18,6 @@ namespace ComponentEngine
 			this.metainfo.respect_actions = 0u;
 			this.metainfo.squeeze_actions = 0u;
 			this.actor = actor;
-			this.actor = actor;
 			this.goalPos = data.goalPos;
 			this.dir = data.dir;
 		}
