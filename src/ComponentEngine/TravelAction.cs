@@ -48,15 +48,14 @@ namespace ComponentEngine
 
 		public override void Start(DomeSceneCore scene, uint now)
 		{
-			float num = this.actor.Position.HandleMove(this);
+			float fMoveTime = this.actor.Position.HandleMove(this);
 			// Only local-player or AI travel gets an expected end frame. A result of -1 from
 			// HandleMove means there is no estimate, and the expected frame is left untouched.
-			if ((this.isLocalPlayer || this.isAiControl) && num != -1f)
+			if ((this.isLocalPlayer || this.isAiControl) && fMoveTime != -1f)
 			{
 				// Ten frames per unit of returned time, rounded up. For example, 2.35 gives 24, so
-				// begin frame 100 yields expected frame 124. The sum is done in ulong and then
-				// truncated to uint.
-				this.iExpectedFrameno = (uint)((ulong)this.iBeginFrameno + (ulong)((long)Mathf.CeilToInt(num * 10f)));
+				// begin frame 100 yields expected frame 124. The sum wraps around as a uint.
+				this.iExpectedFrameno = this.iBeginFrameno + (uint)Mathf.CeilToInt(fMoveTime * 10f);
 			}
 			scene.moveManager.AddUnit(this.actor, this);
 		}
