@@ -331,7 +331,7 @@ namespace ComponentEngine
             {
                 if (Mount != null)
                 {
-                    return (Mount as MountComponent).Controller;
+                    return Mount.Controller;
                 }
                 else
                 {
@@ -377,7 +377,7 @@ namespace ComponentEngine
                 }
                 else
                 {
-                    return (Position as PositionComponent).SqrDisWithLocalPlayer;
+                    return Position.SqrDisWithLocalPlayer;
                 }
             }
         }
