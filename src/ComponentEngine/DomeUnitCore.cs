@@ -898,16 +898,16 @@ namespace ComponentEngine
                                 }
                             }
                         }
-                        bool bo = AttackQueue.PlaySkill(attack, scene); 
-                        if (bo)
+                        bool played = AttackQueue.PlaySkill(attack, scene); 
+                        if (played)
                         {
                             // Only a successfully played skill puts the unit into battle.
                             IsInBattle = true;
-                            return bo;
+                            return played;
                         }
                         else
                         {
-                            return bo;
+                            return played;
                         }
                     }
                     else
@@ -921,22 +921,22 @@ namespace ComponentEngine
                     if (Mount != null)
                     {
                         SetMountStatus(null, 5f, null);
-                        Vector3 res = Position.CurrPosition;
-                        Utils.GetTerrainPos(ref res, 2f, 10f); //解决坐骑掉落摔死后，动作穿插导致防止玩家卡入地表
-                        Position.CurrPosition = res;
+                        Vector3 pos = Position.CurrPosition;
+                        Utils.GetTerrainPos(ref pos, 2f, 10f); //解决坐骑掉落摔死后，动作穿插导致防止玩家卡入地表
+                        Position.CurrPosition = pos;
                     }
 
-                    FrameDeathSync deathm = (FrameDeathSync)action;
+                    FrameDeathSync death = (FrameDeathSync)action;
                     // Safe-zone and collection units, and deaths with big type 5, are removed from
                     // the scene instead of playing a death.
-                    if (this.uType == EUnitType.ESafeZone || this.uType == EUnitType.ECollection || deathm.iBigType == 5)
+                    if (this.uType == EUnitType.ESafeZone || this.uType == EUnitType.ECollection || death.iBigType == 5)
                     {
                         //副本去删除人
                         scene.RemoveUnit(iRealId);
                     }
                     else
                     {
-                        this.Action.PlayDie(deathm);
+                        this.Action.PlayDie(death);
                         // Health and energy are both forced to zero so the bars match the death
                         // whatever the last damage reported.
                         CombatPart.SetAttribute(EnumAttrType.iCurrHp, 0);
@@ -1002,8 +1002,8 @@ namespace ComponentEngine
                     IsInBattle = true;
                     break;
                 case EFrameSyncType.EShift: //角色被击动作 （强制移动动作）
-                    FrameShiftSync sifter = (FrameShiftSync)action;
-                    this.Action.PlayShift(sifter.hit, sifter.hit_pos, sifter.dst_pos, sifter.attacker);
+                    FrameShiftSync shift = (FrameShiftSync)action;
+                    this.Action.PlayShift(shift.hit, shift.hit_pos, shift.dst_pos, shift.attacker);
                     IsInBattle = true;
                     if (iRealId == scene.LocalPlayerId)
                     {
@@ -1087,13 +1087,13 @@ namespace ComponentEngine
                     }
                     break;
                 case EFrameSyncType.ERevive:
-                    FrameReviveSync rv = (FrameReviveSync)action;
-                    switch (rv.type)
+                    FrameReviveSync revive = (FrameReviveSync)action;
+                    switch (revive.type)
                     {
                         case 0: //气血增加
                             VisualManager.Instance.PlaySpecialEffectBundle(this.Transform, "ztx_jiaxue");
-                            CombatPart.SetAttribute(EnumAttrType.iCurrHp, rv.iCurrHp);
-                            this.Draw.AddPromptMsg(new CombatPromptMsg(this, Mathf.Abs(rv.iCurrHp), false, false, false, false));
+                            CombatPart.SetAttribute(EnumAttrType.iCurrHp, revive.iCurrHp);
+                            this.Draw.AddPromptMsg(new CombatPromptMsg(this, Mathf.Abs(revive.iCurrHp), false, false, false, false));
                             break;
                         case 1: //复活
                             // The local player is not revived here, only its health and death
@@ -1102,7 +1102,7 @@ namespace ComponentEngine
                             {
                                 Relive();
                             }
-                            CombatPart.SetAttribute(EnumAttrType.iCurrHp, rv.iCurrHp);
+                            CombatPart.SetAttribute(EnumAttrType.iCurrHp, revive.iCurrHp);
                             
                             Draw.IsDeath = false;
                             if (PosSign != null)
