@@ -234,7 +234,7 @@ namespace ComponentEngine
 
 			unitType = unit.uType;
 			// 非玩家和BOSS怪物头顶不出现血条
-			if (unitType == EUnitType.EMonster && unit.iSmallType >= 3)
+			if (unitType == EUnitType.EMonster && unit.iSmallType >= (int)EMonsterType.EBOSS)
 			{
 				// Monsters with iSmallType of 3 or more never show an HP bar, whatever the unit
 				// asked for.
