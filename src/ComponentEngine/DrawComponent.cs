@@ -95,7 +95,7 @@ namespace ComponentEngine
 		private string strCampDuty;
 
 		//玩家阵容
-		private byte bProfessorCamp = 0;
+		private byte bProfessionCamp = 0;
 		//是否是自己的盟友
 		private bool isFriendToLocalPlayer = false;
 
@@ -204,7 +204,7 @@ namespace ComponentEngine
 			guildNameColor = unit.guildNameColor;
 			titleNameColor = unit.titleNameColor;
 			campNameColor = unit.campNameColor;
-			bProfessorCamp = unit.bProfessionCamp;
+			bProfessionCamp = unit.bProfessionCamp;
 			strCampDuty = unit.strCampDuty;
 			isShowName = unit.isShowName;
 			isShowHp = unit.isShowHp;
@@ -360,7 +360,7 @@ namespace ComponentEngine
 
 		public void ModifyProfessionCamp(byte camp, string duty)
 		{
-			bProfessorCamp = camp;
+			bProfessionCamp = camp;
 			strCampDuty = duty;
 		}
 
@@ -652,7 +652,7 @@ namespace ComponentEngine
 				}
 
 				//职业阵营图片
-				if (bProfessorCamp != 0)
+				if (bProfessionCamp != 0)
 				{
 					// The camp icon sits right of the name, vertically centred on it.
 					rectCampIcon.y = myNameRect.y + (myNameRect.height - rectCampIcon.height) * 0.5f;
@@ -787,10 +787,10 @@ namespace ComponentEngine
 
 
 			//显示阵营信息
-			if (bProfessorCamp != 0)
+			if (bProfessionCamp != 0)
 			{
-				// bProfessorCamp indexes CampIcon directly, and 0 means no camp.
-				GUI.DrawTexture(rectCampIcon, CommonTexture2.CampIcon[bProfessorCamp]);
+				// bProfessionCamp indexes CampIcon directly, and 0 means no camp.
+				GUI.DrawTexture(rectCampIcon, CommonTexture2.CampIcon[bProfessionCamp]);
 			}
 
 			//显示其它的头衔
