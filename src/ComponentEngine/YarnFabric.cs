@@ -44,7 +44,7 @@ namespace ComponentEngine
 			uint now,
 			Interval<uint> spec,
 			YarnMeta meta,
-			AffairBase AffairBase )
+			AffairBase affair )
 		{
 			// Test whether we are respected and if we do not respect others, abort
 			if ( TestAffairRespects( spec, meta ) )
@@ -158,11 +158,11 @@ namespace ComponentEngine
 			// so it never counts toward state bits or blocks later entries.
 			if ( ( !performed_squeeze && ( spec.End >= now ) ) )
 			{
-				affairs_.Add( spec.Start, spec.End, new YarnData( meta, AffairBase ) );
+				affairs_.Add( spec.Start, spec.End, new YarnData( meta, affair ) );
 			}
 			else
 			{
-				affairs_.Add( spec.Start, spec.End, new YarnData( meta, AffairBase, false ) );
+				affairs_.Add( spec.Start, spec.End, new YarnData( meta, affair, false ) );
 			}
 
 			return ( uint )status;
@@ -173,7 +173,7 @@ namespace ComponentEngine
 			uint now,
 			Interval<uint> spec,
 			YarnMeta meta,
-			ActionBase ActionBase )
+			ActionBase action )
 		{
 			// Test whether we are respected and if we do not respect others, abort
 			if ( TestActionRespects( spec, meta ) )
@@ -270,11 +270,11 @@ namespace ComponentEngine
 
 			if ( ( !performed_squeeze && ( spec.End >= now ) ) )
 			{
-				actions_.Add( spec.Start, spec.End, new YarnData( meta, ActionBase ) );
+				actions_.Add( spec.Start, spec.End, new YarnData( meta, action ) );
 			}
 			else
 			{
-				actions_.Add( spec.Start, spec.End, new YarnData( meta, ActionBase, false ) );
+				actions_.Add( spec.Start, spec.End, new YarnData( meta, action, false ) );
 			}
 
 			return ( uint )status;
@@ -389,7 +389,7 @@ namespace ComponentEngine
 
 		// When there's some sort of sudden squeezing event we have to narrow down the interval,
 		// so we find the interval described by our AffairBase, and just yank it.
-		public bool SqueezeAffair( uint low, uint now, AffairBase AffairBase )
+		public bool SqueezeAffair( uint low, uint now, AffairBase owner )
 		{
 			// Searches everything overlapping low onward; the matching entry is found by reference
 			// to its owner object, not by its interval.
@@ -404,7 +404,7 @@ namespace ComponentEngine
 				foreach ( KeyValuePair<Interval<uint>, YarnData> affair in affairs )
 				{
 					// Found the one we want
-					if ( affair.Value.userdata == AffairBase )
+					if ( affair.Value.userdata == owner )
 					{
 						// Not already squeezed
 						if ( affair.Value.active )
@@ -415,7 +415,7 @@ namespace ComponentEngine
 
 							// Shrink the interval
 							affairs_.Add( low, Math.Max( low, Math.Min( affair.Key.End, now ) ),
-								new YarnData( affair.Value.meta, AffairBase, false ) );
+								new YarnData( affair.Value.meta, owner, false ) );
 
 							return true;
 						}
@@ -433,7 +433,7 @@ namespace ComponentEngine
 		}
 
 		// Same as above but operating on actions.
-		public bool SqueezeAction( uint low, uint now, ActionBase ActionBase )
+		public bool SqueezeAction( uint low, uint now, ActionBase owner )
 		{
 			Interval<uint> interval = new Interval<uint>( low, uint.MaxValue );
 
@@ -446,7 +446,7 @@ namespace ComponentEngine
 				foreach ( KeyValuePair<Interval<uint>, YarnData> action in actions )
 				{
 					// Found the one we want
-					if ( action.Value.userdata == ActionBase )
+					if ( action.Value.userdata == owner )
 					{
 						// Not already squeezed
 						if ( action.Value.active )
@@ -455,7 +455,7 @@ namespace ComponentEngine
 
 							// Shrink the interval
 							actions_.Add( low, Math.Max( low, Math.Min( action.Key.End, now ) ),
-								new YarnData( action.Value.meta, ActionBase, false ) );
+								new YarnData( action.Value.meta, owner, false ) );
 
 							return true;
 						}
@@ -471,7 +471,7 @@ namespace ComponentEngine
 		}
 
 		// When an affair or action is ended, we set it to inactive.
-		public bool FinishAffair( uint low, AffairBase AffairBase )
+		public bool FinishAffair( uint low, AffairBase owner )
 		{
 			Interval<uint> interval = new Interval<uint>( low, uint.MaxValue );
 
@@ -484,7 +484,7 @@ namespace ComponentEngine
 				foreach ( KeyValuePair<Interval<uint>, YarnData> affair in affairs )
 				{
 					// Found the one we want
-					if ( affair.Value.userdata == AffairBase )
+					if ( affair.Value.userdata == owner )
 					{
 						// Not already squeezed
 						if ( affair.Value.active )
@@ -506,7 +506,7 @@ namespace ComponentEngine
 		}
 
 		// Same as above but with actions.
-		public bool FinishAction( uint low, ActionBase ActionBase )
+		public bool FinishAction( uint low, ActionBase owner )
 		{
 			Interval<uint> interval = new Interval<uint>( low, uint.MaxValue );
 
@@ -519,7 +519,7 @@ namespace ComponentEngine
 				foreach ( KeyValuePair<Interval<uint>, YarnData> action in actions )
 				{
 					// Found the one we want
-					if ( action.Value.userdata == ActionBase )
+					if ( action.Value.userdata == owner )
 					{
 						// Not already squeezed
 						if ( action.Value.active )
@@ -539,13 +539,13 @@ namespace ComponentEngine
 			return false;
 		}
 
-		private uint GetYarnStateBits( IntervalTree<uint, YarnData> affairs, uint when )
+		private uint GetYarnStateBits( IntervalTree<uint, YarnData> tree, uint when )
 		{
 			uint ret = 0;
 			Interval<uint> interval = new Interval<uint>( when, when );
 
 			IEnumerable<KeyValuePair<Interval<uint>, YarnData>> us =
-				affairs.GetIntervalsOverlappingWith( interval );
+				tree.GetIntervalsOverlappingWith( interval );
 
 			if ( us != null )
 			{
@@ -563,12 +563,12 @@ namespace ComponentEngine
 			return ret;
 		}
 
-		private bool DetachYarn( IntervalTree<uint, YarnData> affairs, uint low )
+		private bool DetachYarn( IntervalTree<uint, YarnData> tree, uint low )
 		{
 			// Deletes by a zero-width interval at low, so the entry is named by its start time.
 			Interval<uint> interval = new Interval<uint>( low, low );
 
-			return affairs.Delete( interval );
+			return tree.Delete( interval );
 		}
 	}
 }
