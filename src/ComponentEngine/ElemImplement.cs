@@ -9,7 +9,7 @@ namespace ComponentEngine
 	public abstract class ElemImplement
 	{
 		protected BaseElem elem_data;
-		protected DomeUnitCore av;
+		protected DomeUnitCore target;
 
 		public abstract BaseElem elem { get ; }
 		public abstract void start();
@@ -247,7 +247,7 @@ namespace ComponentEngine
 		{
 			this.elem_data = elem_data;
 			this.time = elem_data.time;
-			this.av = unit;
+			this.target = unit;
 			// rate_value is in thousandths: a slow of 300 gives 0.7 and a speed-up of 300 gives
 			// 1.3.
 			this.rate_value = 1f - elem_data.rate_value / 1000f;
@@ -257,7 +257,7 @@ namespace ComponentEngine
 		{
 			this.elem_data = elem_data;
 			this.time = elem_data.time;
-			this.av = unit;
+			this.target = unit;
 			this.rate_value = 1f + elem_data.rate_value / 1000f;
 		}
 		
@@ -274,14 +274,14 @@ namespace ComponentEngine
 		
 		public override void start ()
 		{
-			if(!all_speed_elems.ContainsKey(av.iRealId))
+			if(!all_speed_elems.ContainsKey(target.iRealId))
 			{
 				speed_elems = new List<float>();
-				all_speed_elems.Add(av.iRealId, speed_elems);
+				all_speed_elems.Add(target.iRealId, speed_elems);
 			}
 			else
 			{
-				speed_elems = all_speed_elems[av.iRealId];
+				speed_elems = all_speed_elems[target.iRealId];
 			}
 
 			speed_elems.Add(rate_value);
@@ -292,11 +292,11 @@ namespace ComponentEngine
 				rate *= speed_elems[i];
 			}
 			
-			if(av.CombatPart)
-				av.CombatPart.fMoveSpeed = Mathf.Max((int)(av.CombatPart.fBaseMoveSpeed * rate), 1000);
+			if(target.CombatPart)
+				target.CombatPart.fMoveSpeed = Mathf.Max((int)(target.CombatPart.fBaseMoveSpeed * rate), 1000);
 			
-			if(av.Position)
-				av.Position.SetMoveSpeed(av.CombatPart.fMoveSpeed);
+			if(target.Position)
+				target.Position.SetMoveSpeed(target.CombatPart.fMoveSpeed);
 			
 			start_time = Time.time;
 		}
@@ -313,11 +313,11 @@ namespace ComponentEngine
 				rate *= speed_elems[i];
 			}
 			
-			if(av.CombatPart)
-				av.CombatPart.fMoveSpeed = Mathf.Max((int)(av.CombatPart.fBaseMoveSpeed * rate), 1000);
+			if(target.CombatPart)
+				target.CombatPart.fMoveSpeed = Mathf.Max((int)(target.CombatPart.fBaseMoveSpeed * rate), 1000);
 			
-			if(av.Position)
-				av.Position.SetMoveSpeed(av.CombatPart.fMoveSpeed);
+			if(target.Position)
+				target.Position.SetMoveSpeed(target.CombatPart.fMoveSpeed);
 		}
 
 		public override bool update (float delta)
