@@ -44,8 +44,7 @@ namespace ComponentEngine
                         if (!(u is DomeUnitCore)) continue;
                         if (((DomeUnitCore)u).uType == EUnitType.EMonster)
                         {
-                            Hatreder h = new Hatreder((DomeUnitCore)u, 0);
-                            hatreds.Add(h);
+                            hatreds.Add(new Hatreder((DomeUnitCore)u, 0));
                         }
                     }
                 }
@@ -125,8 +124,7 @@ namespace ComponentEngine
                         return;
                     }
                 }
-                Hatreder h1 = new Hatreder(unit, 0);
-                hatreds.Add(h1);
+                hatreds.Add(new Hatreder(unit, 0));
             }
         }
         #endregion
