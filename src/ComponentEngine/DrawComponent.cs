@@ -506,7 +506,7 @@ namespace ComponentEngine
 					int iRst = promptToShow[i].Action();
 					// Result 2 frees the slot and clears it as last placed. Result 3 asks for a
 					// fresh placement.
-					if (iRst == 2)
+					if (iRst == PromptMsg.MSG_DIE)
 					{
 						promptToShow[i] = null;
 						if (iLastPromptIndex == i)
@@ -514,7 +514,7 @@ namespace ComponentEngine
 							iLastPromptIndex = -1;
 						}
 					}
-					else if (iRst == 3)
+					else if (iRst == PromptMsg.MSG_MODIFY)
 					{
 						CalculateMsgInitPos(promptToShow[i], i);
 					}
@@ -544,7 +544,7 @@ namespace ComponentEngine
 					promptToShow[i] = msg;
 
 					//如果模式不是消息队列就立即显示
-					if (promptToShow[i].state != 0)
+					if (promptToShow[i].state != PromptMsg.MSG_WAIT_TO_BEGIN)
 					{
 						// State 0 waits in its slot. Any other state is placed now.
 						CalculateMsgInitPos(promptToShow[i], i);
@@ -831,7 +831,7 @@ namespace ComponentEngine
 		{
 			// CalculatePos may set state 2, which drops the message at once.
 			Rect r = msg.CalculatePos(myNameRect, myHpRectBg.height);
-			if (msg.state == 2)
+			if (msg.state == PromptMsg.MSG_INACTIVE)
 			{
 				promptToShow[i] = null;
 				return;
