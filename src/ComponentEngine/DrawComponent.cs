@@ -608,8 +608,8 @@ namespace ComponentEngine
 				isHeadVisibleToCamera = headCube != null && IsVisibleFromCamera(headCube.transform.position, Camera.main);
 				if (isHeadVisibleToCamera)
 				{
-					// Both limits apply, so the smaller of 15 and HIDE_ROLE_DIS decides.
-					isHeadVisibleToCamera = fDistWithLocalPlayer <= 15 * 15 && fDistWithLocalPlayer <= DomeSceneCore.HIDE_ROLE_DIS * DomeSceneCore.HIDE_ROLE_DIS;
+					// Both limits apply, so the smaller of UI_HIDE_DIS and HIDE_ROLE_DIS decides.
+					isHeadVisibleToCamera = fDistWithLocalPlayer <= DomeSceneCore.UI_HIDE_DIS * DomeSceneCore.UI_HIDE_DIS && fDistWithLocalPlayer <= DomeSceneCore.HIDE_ROLE_DIS * DomeSceneCore.HIDE_ROLE_DIS;
 				}
 			}
 		}
