@@ -95,7 +95,7 @@ namespace ComponentEngine
 		private string strCampDuty;
 
 		//玩家阵容
-		private byte bProfessorCamp = 0;
+		private byte bProfessionCamp = 0;
 		//是否是自己的盟友
 		private bool isFriendToLocalPlayer = false;
 
@@ -204,7 +204,7 @@ namespace ComponentEngine
 			guildNameColor = unit.guildNameColor;
 			titleNameColor = unit.titleNameColor;
 			campNameColor = unit.campNameColor;
-			bProfessorCamp = unit.bProfessionCamp;
+			bProfessionCamp = unit.bProfessionCamp;
 			strCampDuty = unit.strCampDuty;
 			isShowName = unit.isShowName;
 			isShowHp = unit.isShowHp;
@@ -234,7 +234,7 @@ namespace ComponentEngine
 
 			unitType = unit.uType;
 			// 非玩家和BOSS怪物头顶不出现血条
-			if (unitType == EUnitType.EMonster && unit.iSmallType >= 3)
+			if (unitType == EUnitType.EMonster && unit.iSmallType >= (int)EMonsterType.EBOSS)
 			{
 				// Monsters with iSmallType of 3 or more never show an HP bar, whatever the unit
 				// asked for.
@@ -360,7 +360,7 @@ namespace ComponentEngine
 
 		public void ModifyProfessionCamp(byte camp, string duty)
 		{
-			bProfessorCamp = camp;
+			bProfessionCamp = camp;
 			strCampDuty = duty;
 		}
 
@@ -506,7 +506,7 @@ namespace ComponentEngine
 					int iRst = promptToShow[i].Action();
 					// Result 2 frees the slot and clears it as last placed. Result 3 asks for a
 					// fresh placement.
-					if (iRst == 2)
+					if (iRst == PromptMsg.MSG_DIE)
 					{
 						promptToShow[i] = null;
 						if (iLastPromptIndex == i)
@@ -514,7 +514,7 @@ namespace ComponentEngine
 							iLastPromptIndex = -1;
 						}
 					}
-					else if (iRst == 3)
+					else if (iRst == PromptMsg.MSG_MODIFY)
 					{
 						CalculateMsgInitPos(promptToShow[i], i);
 					}
@@ -544,7 +544,7 @@ namespace ComponentEngine
 					promptToShow[i] = msg;
 
 					//如果模式不是消息队列就立即显示
-					if (promptToShow[i].state != 0)
+					if (promptToShow[i].state != PromptMsg.MSG_WAIT_TO_BEGIN)
 					{
 						// State 0 waits in its slot. Any other state is placed now.
 						CalculateMsgInitPos(promptToShow[i], i);
@@ -608,8 +608,8 @@ namespace ComponentEngine
 				isHeadVisibleToCamera = headCube != null && IsVisibleFromCamera(headCube.transform.position, Camera.main);
 				if (isHeadVisibleToCamera)
 				{
-					// Both limits apply, so the smaller of 15 and HIDE_ROLE_DIS decides.
-					isHeadVisibleToCamera = fDistWithLocalPlayer <= 15 * 15 && fDistWithLocalPlayer <= DomeSceneCore.HIDE_ROLE_DIS * DomeSceneCore.HIDE_ROLE_DIS;
+					// Both limits apply, so the smaller of UI_HIDE_DIS and HIDE_ROLE_DIS decides.
+					isHeadVisibleToCamera = fDistWithLocalPlayer <= DomeSceneCore.UI_HIDE_DIS * DomeSceneCore.UI_HIDE_DIS && fDistWithLocalPlayer <= DomeSceneCore.HIDE_ROLE_DIS * DomeSceneCore.HIDE_ROLE_DIS;
 				}
 			}
 		}
@@ -652,7 +652,7 @@ namespace ComponentEngine
 				}
 
 				//职业阵营图片
-				if (bProfessorCamp != 0)
+				if (bProfessionCamp != 0)
 				{
 					// The camp icon sits right of the name, vertically centred on it.
 					rectCampIcon.y = myNameRect.y + (myNameRect.height - rectCampIcon.height) * 0.5f;
@@ -787,10 +787,10 @@ namespace ComponentEngine
 
 
 			//显示阵营信息
-			if (bProfessorCamp != 0)
+			if (bProfessionCamp != 0)
 			{
-				// bProfessorCamp indexes CampIcon directly, and 0 means no camp.
-				GUI.DrawTexture(rectCampIcon, CommonTexture2.CampIcon[bProfessorCamp]);
+				// bProfessionCamp indexes CampIcon directly, and 0 means no camp.
+				GUI.DrawTexture(rectCampIcon, CommonTexture2.CampIcon[bProfessionCamp]);
 			}
 
 			//显示其它的头衔
@@ -831,7 +831,7 @@ namespace ComponentEngine
 		{
 			// CalculatePos may set state 2, which drops the message at once.
 			Rect r = msg.CalculatePos(myNameRect, myHpRectBg.height);
-			if (msg.state == 2)
+			if (msg.state == PromptMsg.MSG_INACTIVE)
 			{
 				promptToShow[i] = null;
 				return;
