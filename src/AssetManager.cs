@@ -1,7 +1,7 @@
 /*
  * 技能资源的文本格式
  * 技能资源是 Resources 下的 UTF-8 文本文件，名为技能 id（玩家技能在 Resource.SKILL_DIR，怪物技能在 Resource.S_DIR + "sk/"，
- * 如 Resources/Skill/1001.txt）。读出的对象树就是 Skill（noname.pro.cs）和它的 Action、BulletSuit、Bullet、Emiter、Hit 等：
+ * 如 Resources/Skill/1001.txt）。读出的对象树就是 Skill（Skill.cs）和它的 Action、BulletSuit、Bullet、Emiter、Hit 等：
  * - 每行 "字段名 值"，字段名就是类的公开字段名；空行和以 # 开头的行不算。
  * - 层次用缩进表示（空格，Tab 算 4 格）：缩进比上一层多的行属于上一层的字段。
  * - 第一行是 "skill"，其下是 Skill 的字段。
