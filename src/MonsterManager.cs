@@ -32,16 +32,15 @@ public class MonsterManager
 			{
 				// The record count is a 16-bit value at the head of the file, so at most 65535
 				// monster templates can be listed.
-				int @short = (int)fileIO.GetShort();
-				Debuger.Log("ti_guaiwu count= " + @short);
-				for (int i = 0; i < @short; i++)
+				int count = (int)fileIO.GetShort();
+				Debuger.Log("ti_guaiwu count= " + count);
+				for (int i = 0; i < count; i++)
 				{
 					BaseMonster baseMonster = new BaseMonster();
 					baseMonster.iMonster = fileIO.GetInt();
 					baseMonster.strName = fileIO.GetString();
 					baseMonster.strIcon = Resource.GetResName(fileIO.GetInt());
-					int @int = fileIO.GetInt();
-					baseMonster.strModel = Resource.GetResName(@int);
+					baseMonster.strModel = Resource.GetResName(fileIO.GetInt());
 					baseMonster.iLevel = (int)fileIO.GetShort();
 					baseMonster.Type = (EMonsterType)fileIO.GetByte();
 					baseMonster.isHaveSlowMotion = (fileIO.GetByte() == 1);
@@ -78,17 +77,16 @@ public class MonsterManager
 					// The event list is a comma-separated string; entries that fail to parse are
 					// skipped silently, so an empty string yields an empty array rather than an
 					// error.
-					string[] array = fileIO.GetString().Split(new char[]
+					string[] events = fileIO.GetString().Split(new char[]
 					{
 						','
 					});
-					if (array != null)
+					if (events != null)
 					{
 						List<int> list = new List<int>();
-						string[] array2 = array;
-						for (int j = 0; j < array2.Length; j++)
+						for (int j = 0; j < events.Length; j++)
 						{
-							string s = array2[j];
+							string s = events[j];
 							try
 							{
 								list.Add(int.Parse(s));
@@ -136,7 +134,7 @@ public class MonsterManager
 	/// </summary>
 	public int LoadMonsterInPartition(int partition, ref float fBornMonsterDuration)
 	{
-		int num = 0;
+		int count = 0;
 		if (this.sceneMonster.Count > 0)
 		{
 			foreach (SceneMonster current in this.sceneMonster)
@@ -147,7 +145,7 @@ public class MonsterManager
 					{
 						this.LoadMonster(this.allMonster[current.iTemplateId], current, current.bornPos, false, -1);
 					}
-					num++;
+					count++;
 				}
 				else if (current.iPartition == partition + 1)
 				{
@@ -155,7 +153,7 @@ public class MonsterManager
 				}
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -175,13 +173,13 @@ public class MonsterManager
 		{
 			try
 			{
-				int @short = (int)fileIO.GetShort();
-				Debuger.LogWarning("ti_scene_guaiwu = " + @short);
-				for (int i = 0; i < @short; i++)
+				int count = (int)fileIO.GetShort();
+				Debuger.LogWarning("ti_scene_guaiwu = " + count);
+				for (int i = 0; i < count; i++)
 				{
 					// The scene id is read before the rest of the record so the full record is
 					// always consumed even when it belongs to another scene.
-					int @int = fileIO.GetInt();
+					int sceneId = fileIO.GetInt();
 					SceneMonster sceneMonster = new SceneMonster();
 					sceneMonster.iMonster = fileIO.GetInt();
 					sceneMonster.iPartition = fileIO.GetInt();
@@ -196,7 +194,7 @@ public class MonsterManager
 					sceneMonster.strAiScript = fileIO.GetString();
 					sceneMonster.strPatrol = fileIO.GetString();
 					sceneMonster.isPartitionBoss = (fileIO.GetByte() == 1);
-					if (@int == scene)
+					if (sceneId == scene)
 					{
 						if (this.allMonster.ContainsKey(sceneMonster.iTemplateId))
 						{
@@ -386,7 +384,7 @@ public class MonsterManager
 				int[] iEvent = baseMonster.iEvent;
 				for (int i = 0; i < iEvent.Length; i++)
 				{
-					int num = iEvent[i];
+					int eventId = iEvent[i];
 				}
 			}
 		}
