@@ -37,7 +37,7 @@ public class ModifyElementsSync : BornSync
             else if (CharacterElement.notSkinElement.Contains(strCategory))
             {
                 // The category must be present in elements, or the indexer throws.
-                CharacterDownloader.GenerateModel(unit, root, (CharacterElement)elements[strCategory]);
+                CharacterDownloader.GenerateModel(unit, root, elements[strCategory]);
             }
         }
 

@@ -32,7 +32,7 @@ public class MonsterManager
 			{
 				// The record count is a 16-bit value at the head of the file, so at most 65535
 				// monster templates can be listed.
-				int count = (int)fileIO.GetShort();
+				int count = fileIO.GetShort();
 				Debuger.Log("ti_guaiwu count= " + count);
 				for (int i = 0; i < count; i++)
 				{
@@ -41,10 +41,10 @@ public class MonsterManager
 					baseMonster.strName = fileIO.GetString();
 					baseMonster.strIcon = Resource.GetResName(fileIO.GetInt());
 					baseMonster.strModel = Resource.GetResName(fileIO.GetInt());
-					baseMonster.iLevel = (int)fileIO.GetShort();
+					baseMonster.iLevel = fileIO.GetShort();
 					baseMonster.Type = (EMonsterType)fileIO.GetByte();
 					baseMonster.isHaveSlowMotion = (fileIO.GetByte() == 1);
-					baseMonster.iCamp = (int)fileIO.GetByte();
+					baseMonster.iCamp = fileIO.GetByte();
 					baseMonster.iMaxHp = fileIO.GetInt();
 					baseMonster.iMaxEnergy = fileIO.GetInt();
 					baseMonster.iAttack = fileIO.GetInt();
@@ -110,7 +110,7 @@ public class MonsterManager
 					baseMonster.iCritDeathVisual = fileIO.GetInt();
 					// Each colour channel is a 16-bit value in the 0..255 range scaled to 0..1,
 					// e.g. 128 becomes about 0.502.
-					baseMonster.skilColor = new Color((float)fileIO.GetShort() / 255f, (float)fileIO.GetShort() / 255f, (float)fileIO.GetShort() / 255f, (float)fileIO.GetShort() / 255f);
+					baseMonster.skilColor = new Color(fileIO.GetShort() / 255f, fileIO.GetShort() / 255f, fileIO.GetShort() / 255f, fileIO.GetShort() / 255f);
 					// When a template id repeats, the first record wins and later duplicates are
 					// dropped.
 					if (!this.allMonster.ContainsKey(baseMonster.iMonster))
@@ -173,7 +173,7 @@ public class MonsterManager
 		{
 			try
 			{
-				int count = (int)fileIO.GetShort();
+				int count = fileIO.GetShort();
 				Debuger.LogWarning("ti_scene_guaiwu = " + count);
 				for (int i = 0; i < count; i++)
 				{
@@ -184,11 +184,11 @@ public class MonsterManager
 					sceneMonster.iMonster = fileIO.GetInt();
 					sceneMonster.iPartition = fileIO.GetInt();
 					sceneMonster.iTemplateId = fileIO.GetInt();
-					sceneMonster.iSerialNumber = (int)fileIO.GetByte();
+					sceneMonster.iSerialNumber = fileIO.GetByte();
 					sceneMonster.strName = fileIO.GetString();
 					sceneMonster.bornPos = new Vector3(fileIO.GetFloat(), fileIO.GetFloat(), fileIO.GetFloat());
 					sceneMonster.dir = new Vector3(fileIO.GetFloat(), fileIO.GetFloat(), fileIO.GetFloat());
-					sceneMonster.iRefreshTime = (int)fileIO.GetShort();
+					sceneMonster.iRefreshTime = fileIO.GetShort();
 					sceneMonster.iRefreshInter = fileIO.GetFloat();
 					sceneMonster.strEvent = fileIO.GetString();
 					sceneMonster.strAiScript = fileIO.GetString();

@@ -65,7 +65,7 @@ public class SkillManager
             {
                 // The row count is read as a short, and every field after it must be read in
                 // exactly the file's order or the rest of the table is misread.
-                int ulCount = (int)fileIO.GetShort();
+                int ulCount = fileIO.GetShort();
                 Debuger.Log("ti_jineng_shengji count =  " + ulCount);
                 for (int i = 0; i < ulCount; i++)
                 {
@@ -122,7 +122,7 @@ public class SkillManager
 
             try
             {
-                int ulCount = (int)fileIO.GetShort();
+                int ulCount = fileIO.GetShort();
                 Debuger.Log("ti_jineng = " + ulCount);
                 for (int i = 0; i < ulCount; i++)
                 {
@@ -159,7 +159,7 @@ public class SkillManager
             
             try
             {
-                int ulCount = (int)fileIO.GetShort();
+                int ulCount = fileIO.GetShort();
                 Debuger.Log("ti_visual = " + ulCount);
                 for (int i = 0; i < ulCount; i++)
                 {
