@@ -37,7 +37,7 @@ public class DropState : MonoBehaviour
     {
         trans = transform;
         quaternion = trans.rotation;
-        gameObject.layer = 13;
+        gameObject.layer = Layers.LAYER_DROP;
         //禁止Collider
         Collider[] colliders = gameObject.GetComponentsInChildren<Collider>();
         if (colliders != null && colliders.Length > 0)

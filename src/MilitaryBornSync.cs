@@ -120,7 +120,7 @@ public class MilitaryBornSync : BornSync
         {
             case EUnitType.EPlayer:
             case EUnitType.EVirtualPlayer:
-                character.layer = 8;
+                character.layer = Layers.LAYER_PLAYER;
                 character.tag = "Player";
 
                 unitCore = DomeUnitBuilder.BuildUnit(iRealId, iBaseId, bigType, iCamp, character, 0);
@@ -175,7 +175,7 @@ public class MilitaryBornSync : BornSync
                 }
                 else
                 {
-                    character.layer = 10;
+                    character.layer = Layers.LAYER_MONSTER;
                 }
                 Animation anim = character.GetComponent<Animation>();
                 if (!anim)
@@ -226,7 +226,7 @@ public class MilitaryBornSync : BornSync
                 break;
             case EUnitType.EPet:
                 character.tag = "Daemon";
-                character.layer = 16;
+                character.layer = Layers.LAYER_DAEMON;
                 Animation panim = character.GetComponent<Animation>();
                 if (!panim)
                 {
