@@ -310,7 +310,7 @@ public class MonsterManager
 			militaryBornSync.bornDir = sceneMonster.dir;
 		}
 		// Monster small type 3 raises the boss warning for 3 seconds.
-		if (militaryBornSync.smallType == 3)
+		if (militaryBornSync.smallType == (int)EMonsterType.EBOSS)
 		{
 			Control.fightGUI.BossWarning = 3f;
 		}
@@ -325,7 +325,7 @@ public class MonsterManager
 			Control.assetManager.SetActorBornAsset(militaryBornSync);
 		}
 		// Small type 2 monsters are not registered with the scene manager.
-		if (militaryBornSync.smallType != 2)
+		if (militaryBornSync.smallType != (int)EMonsterType.EElite)
 		{
 			Control.sceneManager.RegisterMonster(militaryBornSync.iRealId, 0);
 		}

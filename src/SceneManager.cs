@@ -764,7 +764,7 @@ public class SceneManager : MonoBehaviour
 
             // A unit of small type 3 finishes the stage at once, whatever monsters or partitions
             // remain.
-            if (unit.iSmallType == 3)
+            if (unit.iSmallType == (int)EMonsterType.EBOSS)
             {
                 hadFinishFuben = true;
 
