@@ -1,5 +1,5 @@
 /// <summary>
-/// 怪物登记状态（SceneManager.RegisterMonster 的类型字节，调用处直接传 0/1）
+/// 怪物登记状态（SceneManager.RegisterMonster 的类型字节）
 /// </summary>
 public enum EMonsterState
 {

@@ -214,7 +214,7 @@ public class MilitaryBornSync : BornSync
                 Utils.ChangeActorSkinShader(character);
                 Utils.ChangeSkinColor(character, skinColor);
                 DomeSceneCore.fightManager.Actors.AddLast(unitCore);
-                Control.sceneManager.RegisterMonster(unitCore.iRealId, 1);
+                Control.sceneManager.RegisterMonster(unitCore.iRealId, (byte)EMonsterState.ELoaded);
                 // The AI starts once the "chusheng" animation ends. If that animation cannot play,
                 // the AI starts at once so the monster never stays idle.
                 if (!unitCore.Action.PlaySpecifiedAnimation("chusheng", 0f, false, 1f, unitCore.CheckStartAi))

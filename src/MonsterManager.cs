@@ -327,7 +327,7 @@ public class MonsterManager
 		// Small type 2 monsters are not registered with the scene manager.
 		if (militaryBornSync.smallType != (int)EMonsterType.EElite)
 		{
-			Control.sceneManager.RegisterMonster(militaryBornSync.iRealId, 0);
+			Control.sceneManager.RegisterMonster(militaryBornSync.iRealId, (byte)EMonsterState.ELoading);
 		}
 		return true;
 	}
