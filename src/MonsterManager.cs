@@ -110,7 +110,7 @@ public class MonsterManager
 					baseMonster.iCritDeathVisual = fileIO.GetInt();
 					// Each colour channel is a 16-bit value in the 0..255 range scaled to 0..1,
 					// e.g. 128 becomes about 0.502.
-					baseMonster.skilColor = new Color(fileIO.GetShort() / 255f, fileIO.GetShort() / 255f, fileIO.GetShort() / 255f, fileIO.GetShort() / 255f);
+					baseMonster.skinColor = new Color(fileIO.GetShort() / 255f, fileIO.GetShort() / 255f, fileIO.GetShort() / 255f, fileIO.GetShort() / 255f);
 					// When a template id repeats, the first record wins and later duplicates are
 					// dropped.
 					if (!this.allMonster.ContainsKey(baseMonster.iMonster))
@@ -275,7 +275,7 @@ public class MonsterManager
 		militaryBornSync.iNormalDeathVisual = baseMonster.iNormalDeathVisual;
 		militaryBornSync.iCritDeathVisual = baseMonster.iCritDeathVisual;
 		militaryBornSync.fSize = baseMonster.fScale;
-		militaryBornSync.skinColor = baseMonster.skilColor;
+		militaryBornSync.skinColor = baseMonster.skinColor;
 		militaryBornSync.strSkinTex = baseMonster.strSkinTex;
 		militaryBornSync.skills = baseMonster.skills;
 		militaryBornSync.iMaxHp = baseMonster.iMaxHp;

@@ -352,7 +352,7 @@ public class BaseMonster
     public string strDes;
     public float fScale;
     public float fVisualScale;
-    public Color skilColor;
+    public Color skinColor;
 
     public string strSkinTex;
     public int[] skills;
