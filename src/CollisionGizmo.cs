@@ -74,7 +74,7 @@ public class CollisionGizmo : MonoBehaviour {
 
 		Vector3[] vertices = null;
 		int[] indices = null;
-		Vector2[] De = null;
+		Vector2[] uvs = null;
 
 		switch (collision.collide_shape) {
 		case CollisionShape.Sphere:
@@ -113,17 +113,17 @@ public class CollisionGizmo : MonoBehaviour {
 		// A flat width by length rectangle centred on the unit, made of two triangles.
 		case CollisionShape.Square:
 			vertices = new Vector3[4];
-			De = new Vector2[4];
+			uvs = new Vector2[4];
 			indices = new int[6];
 
 			vertices[0] = new Vector3(-collision.width * 0.5f, 0, -collision.length * 0.5f);
 			vertices[1] = new Vector3(-collision.width * 0.5f, 0, collision.length * 0.5f);
 			vertices[2] = new Vector3(collision.width * 0.5f, 0, -collision.length * 0.5f);
 			vertices[3] = new Vector3(collision.width * 0.5f, 0, collision.length * 0.5f);
-			De[0] = new Vector2(0, 0);
-			De[1] = new Vector2(0, 1);
-			De[2] = new Vector2(1, 0);
-			De[3] = new Vector2(1, 1);
+			uvs[0] = new Vector2(0, 0);
+			uvs[1] = new Vector2(0, 1);
+			uvs[2] = new Vector2(1, 0);
+			uvs[3] = new Vector2(1, 1);
 			indices[0] = 0;
 			indices[1] = 1;
 			indices[2] = 2;
@@ -132,7 +132,7 @@ public class CollisionGizmo : MonoBehaviour {
 			indices[5] = 3;
 			gizmo_mesh.Clear();
 			gizmo_mesh.vertices = vertices;
-			gizmo_mesh.uv = De;
+			gizmo_mesh.uv = uvs;
 			gizmo_mesh.SetIndices(indices, MeshTopology.Triangles, 0);
 			break;
 		case CollisionShape.Circular:
@@ -150,26 +150,26 @@ public class CollisionGizmo : MonoBehaviour {
 			// end_radius, joined into a strip of quads.
 			vertices = new Vector3[(edges+1) * 2];
 			indices = new int[edges * 6];
-			De = new Vector2[(edges+1) * 2];
+			uvs = new Vector2[(edges+1) * 2];
 			
 			index = 0;
-			int De_idx = 0;
+			int uv_idx = 0;
 			for (int i=0; i<edges+1; ++i) {
 				float x = Mathf.Sin(i * angle_delta + angle_offset);
 				float y = Mathf.Cos(i * angle_delta + angle_offset);
 				vertices[index++] = new Vector3(x * collision.start_radius, 0, y * collision.start_radius);
 				if (i % 2 == 0) {
-					De[De_idx++] = new Vector2(((float)i) / edges, 0);
+					uvs[uv_idx++] = new Vector2(((float)i) / edges, 0);
 				} else {
 					float _s = (i-1f) / edges;
 					float _e = ((float)i) / edges;
 					// On odd steps the inner u is moved toward the previous step by the ratio of
 					// the radii; end_radius must not be zero.
 					float _v = _s + (_e - _s) * (1f - collision.start_radius / collision.end_radius);
-					De[De_idx++] = new Vector2(_v, 0);
+					uvs[uv_idx++] = new Vector2(_v, 0);
 				}
 				vertices[index++] = new Vector3(x * collision.end_radius, 0, y * collision.end_radius);
-				De[De_idx++] = new Vector2(((float)i) / edges, 1);
+				uvs[uv_idx++] = new Vector2(((float)i) / edges, 1);
 			}
 			index = 0;
 			for (int i=0; i<edges; ++i) {
@@ -182,7 +182,7 @@ public class CollisionGizmo : MonoBehaviour {
 			}
 			gizmo_mesh.Clear();
 			gizmo_mesh.vertices = vertices;
-			gizmo_mesh.uv = De;
+			gizmo_mesh.uv = uvs;
 			gizmo_mesh.SetIndices(indices, MeshTopology.Triangles, 0);
 			break;
 		}
