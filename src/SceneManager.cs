@@ -285,11 +285,11 @@ public class SceneManager : MonoBehaviour
         }
     }
 
-    public void SetCamera(Transform transform, float dist, Vector3 vector3)
+    public void SetCamera(Transform transform, float dist, Vector3 lookPoint)
     {
         mainCameraScript.SetTarget(transform);
         mainCameraScript.SetDist(dist);
-        mainCameraScript.SetDir(vector3);
+        mainCameraScript.SetDir(lookPoint);
     }
 
     public void SetTargetFlag(bool ok)
