@@ -477,13 +477,13 @@ public class SceneManager : MonoBehaviour
         // looking 4 units ahead.
         FubenSlowMotionTimer timer = new FubenSlowMotionTimer(finish,2, true);
         Control.eventTimerManager.Add(timer);
-        Vector3[] vec1 = new Vector3[3];
-        vec1[0] = mainCamera.transform.position;
-        vec1[1] = mainCamera.transform.position + mainCamera.transform.forward * 3;
-        vec1[2] = mainCamera.transform.position;
-        Vector3[] vec2 = new Vector3[1];
-        vec2[0] = mainCamera.transform.position + mainCamera.transform.forward * 4f;
-        Control.cameraAnimationManager.MoveCamera(.5f, vec1, vec2);
+        Vector3[] pathPoints = new Vector3[3];
+        pathPoints[0] = mainCamera.transform.position;
+        pathPoints[1] = mainCamera.transform.position + mainCamera.transform.forward * 3;
+        pathPoints[2] = mainCamera.transform.position;
+        Vector3[] lookPoints = new Vector3[1];
+        lookPoints[0] = mainCamera.transform.position + mainCamera.transform.forward * 4f;
+        Control.cameraAnimationManager.MoveCamera(.5f, pathPoints, lookPoints);
     }
 
     public void DisplayCompleteFuben()
