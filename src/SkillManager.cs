@@ -384,11 +384,11 @@ public class SkillManager
             Control.assetManager.LoadAsset(new VisualRequest(visual), Resource.EFFECT_DIR);
         }
     }
-    protected void LoadSound(string visual)
+    protected void LoadSound(string sound)
     {
-        if (visual != null && visual != string.Empty && visual != "-1")
+        if (sound != null && sound != string.Empty && sound != "-1")
         {
-            Control.assetManager.LoadAsset(new VisualRequest(visual), Resource.AUDIO_DIR);
+            Control.assetManager.LoadAsset(new VisualRequest(sound), Resource.AUDIO_DIR);
         }
     }
 
