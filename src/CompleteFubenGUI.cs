@@ -296,7 +296,7 @@ public class CompleteFubenGUI : IGUI
             case EVENT_LEAVE:
                 // 先退出副本状态（关闭所有界面），再释放场景回到主界面
                 Control.playerManager.LogoutFuben();
-                Control.sceneManager.ExistFuben();
+                Control.sceneManager.ExitFuben();
                 break;
             case EVENT_STRONGER:
                 // 离开副本，以强化总界面代替主界面（其“重玩”重开本关，关闭时回到主界面）

@@ -503,7 +503,7 @@ public class SceneManager : MonoBehaviour
         }
     }
 
-    public void ExistFuben()
+    public void ExitFuben()
     {
         StartCoroutine(Exit());
     }

@@ -316,7 +316,7 @@ public class EndFubenQuestion : IGUIEvent
         else if (bType == 1)
         {
             Control.playerManager.LogoutFuben();
-            Control.sceneManager.ExistFuben();
+            Control.sceneManager.ExitFuben();
         }
 
         Control.guiManager.CloseGUI(1);
