@@ -120,7 +120,7 @@ public class MilitaryBornSync : BornSync
         {
             case EUnitType.EPlayer:
             case EUnitType.EVirtualPlayer:
-                character.layer = 8;
+                character.layer = Layers.LAYER_PLAYER;
                 character.tag = "Player";
 
                 unitCore = DomeUnitBuilder.BuildUnit(iRealId, iBaseId, bigType, iCamp, character, 0);
@@ -175,7 +175,7 @@ public class MilitaryBornSync : BornSync
                 }
                 else
                 {
-                    character.layer = 10;
+                    character.layer = Layers.LAYER_MONSTER;
                 }
                 Animation anim = character.GetComponent<Animation>();
                 if (!anim)
@@ -214,7 +214,7 @@ public class MilitaryBornSync : BornSync
                 Utils.ChangeActorSkinShader(character);
                 Utils.ChangeSkinColor(character, skinColor);
                 DomeSceneCore.fightManager.Actors.AddLast(unitCore);
-                Control.sceneManager.RegisterMonster(unitCore.iRealId, 1);
+                Control.sceneManager.RegisterMonster(unitCore.iRealId, (byte)EMonsterState.ELoaded);
                 // The AI starts once the "chusheng" animation ends. If that animation cannot play,
                 // the AI starts at once so the monster never stays idle.
                 if (!unitCore.Action.PlaySpecifiedAnimation("chusheng", 0f, false, 1f, unitCore.CheckStartAi))
@@ -226,7 +226,7 @@ public class MilitaryBornSync : BornSync
                 break;
             case EUnitType.EPet:
                 character.tag = "Daemon";
-                character.layer = 16;
+                character.layer = Layers.LAYER_DAEMON;
                 Animation panim = character.GetComponent<Animation>();
                 if (!panim)
                 {

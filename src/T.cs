@@ -316,7 +316,7 @@ public class EndFubenQuestion : IGUIEvent
         else if (bType == 1)
         {
             Control.playerManager.LogoutFuben();
-            Control.sceneManager.ExistFuben();
+            Control.sceneManager.ExitFuben();
         }
 
         Control.guiManager.CloseGUI(1);
@@ -352,7 +352,7 @@ public class BaseMonster
     public string strDes;
     public float fScale;
     public float fVisualScale;
-    public Color skilColor;
+    public Color skinColor;
 
     public string strSkinTex;
     public int[] skills;
