@@ -61,10 +61,10 @@ public class ClickBoxGUI
 
 
         this.guiRes = new GUIResource("ClickBoxGUI");
-        this.gdata.x = (float)guiRes.ox;
-        this.gdata.y = (float)guiRes.oy;
-        this.gdata.width = (float)guiRes.width;
-        this.gdata.height = (float)guiRes.height;
+        this.gdata.x = guiRes.ox;
+        this.gdata.y = guiRes.oy;
+        this.gdata.width = guiRes.width;
+        this.gdata.height = guiRes.height;
 
         this.fStoreTime = Time.time;
 
@@ -130,11 +130,11 @@ public class ClickBoxGUI
 
         if (isBoxOpen)
         {
-            GUI.DrawTexture(guiRes.rects[32], guiRes.images[32] as Texture);
+            GUI.DrawTexture(guiRes.rects[32], guiRes.images[32]);
         }
         else
         {
-            GUI.DrawTexture(guiRes.rects[70], guiRes.images[70] as Texture);
+            GUI.DrawTexture(guiRes.rects[70], guiRes.images[70]);
         }
 
         Graphics.DrawTextureWithPixBorder(guiRes.rects[6], guiRes.images[6], 14);
@@ -144,7 +144,7 @@ public class ClickBoxGUI
         // takes the tap.
         if (GUI.Button(guiRes.rects[70], string.Empty, GUIStyle.none))
         {
-            this.GUIEvent((int)GUIEventType.CLICK);
+            this.GUIEvent(GUIEventType.CLICK);
         }
 
         MyGUI.Label(guiRes.rects[3], strChat, CommonText.str18middleStyles[0], 1.0f);
@@ -156,7 +156,7 @@ public class ClickBoxGUI
 
     public void GUIEvent(int eventType)
     {
-        if (eventType == (int)GUIEventType.CLICK)
+        if (eventType == GUIEventType.CLICK)
         {
             // Clicks while the box is open are ignored, so each opening rolls only once.
             if (!isBoxOpen)
