@@ -201,7 +201,7 @@ public class FightGUI:MonoBehaviour
 						clickSkillID = PlayerManager.CurrQuickSkillItems[index].iBaseSkillID;
 						clickSkillType = PlayerManager.CurrQuickSkillItems[index].iType;
 						strGetSkill=PlayerManager.CurrQuickSkillItems[index].strGet;
-						GUIEvent((int)GUIEventType.SKILL_ATTACK_PRESSED);
+						GUIEvent(GUIEventType.SKILL_ATTACK_PRESSED);
 					}
 				}
 			}
@@ -370,7 +370,7 @@ public class FightGUI:MonoBehaviour
 					// it.
 					if(GUI.Button(guiRes.rects[5],string.Empty,vipStyle))
 					{
-						GUIEvent((int)GUIEventType.END_AUTO);
+						GUIEvent(GUIEventType.END_AUTO);
 					}
 				}
 				else
@@ -388,13 +388,13 @@ public class FightGUI:MonoBehaviour
 					
 					if(GUI.Button(guiRes.rects[5],string.Empty,vipStyle))
 					{
-						GUIEvent((int)GUIEventType.OPEN_AUTO);
+						GUIEvent(GUIEventType.OPEN_AUTO);
 					}
 				}
 			}
 			if(GUI.Button(guiRes.rects[22],string.Empty,CommonStyle.pauseBtnStyle))
 		    {
-			    GUIEvent((int)GUIEventType.PAUSE);
+			    GUIEvent(GUIEventType.PAUSE);
 				// Returning after pause keeps anything else from drawing or handling input in the
 				// same pass once the pause screen opens.
 				return ;
@@ -425,7 +425,7 @@ public class FightGUI:MonoBehaviour
 	}
 	
 	public int CurrentClickButton(){
-		return (int)GUIEventType.PAUSE;
+		return GUIEventType.PAUSE;
 	}
 	
 	public void GUIEvent(int eventType){
@@ -441,7 +441,7 @@ public class FightGUI:MonoBehaviour
 			return;
 		}
 		//---------------play sound-------------------
-		if(eventType != (int)GUIEventType.SKILL_ATTACK_PRESSED)
+		if(eventType != GUIEventType.SKILL_ATTACK_PRESSED)
 		{
 			Control.audioManager.PlaySound("ui/anjian",0,0);
 		}
@@ -454,19 +454,19 @@ public class FightGUI:MonoBehaviour
 		SceneManager.isTouchGUIButton = true;
 		
 		switch (eventType) {
-		case (int)GUIEventType.QUIT:
+		case GUIEventType.QUIT:
 			DeviceInterface.ExitSDK();
 			break;
-		case (int)GUIEventType.PAUSE:
+		case GUIEventType.PAUSE:
 			Control.guiManager.OpenGUI(new PauseGUI());
 			break;
-		case (int)GUIEventType.CONDITION:
+		case GUIEventType.CONDITION:
 			if (conditionState == ConditionShowState.EShow)
 				conditionState = ConditionShowState.EShowToClose;
 			else if (conditionState == ConditionShowState.EClose)
 				conditionState = ConditionShowState.ECloseToShow;
 			break;
-		case (int)GUIEventType.SKILL_ATTACK_PRESSED:
+		case GUIEventType.SKILL_ATTACK_PRESSED:
 			// Skill state 0 shows how to unlock the skill, a negative state ignores the press, and
 			// a positive state sends the attack. An id of zero or less does nothing.
 			if (clickSkillID>0) 
@@ -480,9 +480,9 @@ public class FightGUI:MonoBehaviour
 				}
 			}
 			break;
-		case (int)GUIEventType.VIP:
+		case GUIEventType.VIP:
 			break;
-		case (int)GUIEventType.OPEN_AUTO:
+		case GUIEventType.OPEN_AUTO:
 			if(PlayerManager.currRecord.canAutoFight)
 			{
 				PlayerManager.playerState.StartAiControl(200.0f,null);
@@ -492,13 +492,13 @@ public class FightGUI:MonoBehaviour
 				Control.guiManager.OpenGUI(new GiftGUI("战斗界面",StoreManager.VIP_GIFT,false,null,null));
 			}
 			break;
-        case (int)GUIEventType.CHANGE_BATTLE_PET:
+        case GUIEventType.CHANGE_BATTLE_PET:
             // Index 0 is the pet already fighting, so tapping it does nothing.
             if (iClickIndex == 0)
                 return;
             PetManager.ChangeCurrBattlePet(iClickIndex);
             break;
-		case (int)GUIEventType.END_AUTO:
+		case GUIEventType.END_AUTO:
 			PlayerManager.playerState.EndAiControl();
 			break;
 		}
@@ -534,7 +534,7 @@ public class FightGUI:MonoBehaviour
 		
 		if(GUI.Button(guiRes.rects[66],string.Empty,GUIStyle.none))
 		{
-			GUIEvent((int)GUIEventType.VIP);
+			GUIEvent(GUIEventType.VIP);
 			return ;
 		}
 	}
@@ -584,7 +584,7 @@ public class FightGUI:MonoBehaviour
 		{
 			if (GUI.Button (petIconRects [petI], string.Empty, GUIStyle.none)) {
 				iClickIndex=petI;
-				GUIEvent((int)GUIEventType.CHANGE_BATTLE_PET);
+				GUIEvent(GUIEventType.CHANGE_BATTLE_PET);
 			}
 			if (pets[petI].unitCore==null || pets[petI].isDead){
 				Graphics.DrawGrayTexture(petIconRect[petI],pets[petI].texPhoto);
@@ -638,7 +638,7 @@ public class FightGUI:MonoBehaviour
 				// them, so the state machine cannot flip halfway.
 				if (GUI.Button(guiRes.rects[60],string.Empty,GUIStyle.none))
 				{
-					GUIEvent((int)GUIEventType.CONDITION);
+					GUIEvent(GUIEventType.CONDITION);
 					return;
 				}
 				break;
@@ -659,7 +659,7 @@ public class FightGUI:MonoBehaviour
 				}
 				if (GUI.Button(guiRes.rects[60],string.Empty,GUIStyle.none))
 				{
-					GUIEvent((int)GUIEventType.CONDITION);
+					GUIEvent(GUIEventType.CONDITION);
 					return;
 				}
 				break;
