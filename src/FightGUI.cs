@@ -82,7 +82,7 @@ public class FightGUI:MonoBehaviour
 		gdata.y=0;
 		gdata.width=Screen.width;
 		gdata.height=Screen.height;
-		gdata.id=50;
+		gdata.id=GUIDef.GUI_FightGUI;
 		guiRes = new GUIResource("FightGUI",true,0,0,true);
 		
 		skillButtonRects=new Rect[5];
@@ -96,11 +96,11 @@ public class FightGUI:MonoBehaviour
 		Texture2D chargeTex = (Texture2D)Resources.Load("UI/ui_jineng_up",typeof(Texture2D));
 		
 		skill_buttons =new Button[5];
-		skill_buttons[0]=new Button(0,guiRes.images[23],guiRes.images[24],true);
-		skill_buttons[1]=new Button(0,null,guiRes.images[46],false);
-		skill_buttons[2]=new Button(0,null,guiRes.images[46],false);
-		skill_buttons[3]=new Button(0,null,guiRes.images[46],false);
-		skill_buttons[4]=new Button(0,null,guiRes.images[46],false);
+		skill_buttons[0]=new Button(Button.TYPE_NORMAL,guiRes.images[23],guiRes.images[24],true);
+		skill_buttons[1]=new Button(Button.TYPE_NORMAL,null,guiRes.images[46],false);
+		skill_buttons[2]=new Button(Button.TYPE_NORMAL,null,guiRes.images[46],false);
+		skill_buttons[3]=new Button(Button.TYPE_NORMAL,null,guiRes.images[46],false);
+		skill_buttons[4]=new Button(Button.TYPE_NORMAL,null,guiRes.images[46],false);
 		
 		texSkill = null;
 		chargeTex = null;
