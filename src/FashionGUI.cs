@@ -57,13 +57,13 @@ public class FashionGUI:IGUI,IPropModify
         switch (ShowType)
         {
             case EFashionType.ECloth:
-                gdata.id = 61;
+                gdata.id = GUIDef.GUI_FashionClothGUI;
                 break;
             case EFashionType.EHead:
-                gdata.id = 63;
+                gdata.id = GUIDef.GUI_FashionHeadGUI;
                 break;
             case EFashionType.EWeapon:
-                gdata.id = 62;
+                gdata.id = GUIDef.GUI_FashionWeaponGUI;
                 break;
         }
         guiRes = new GUIResource("FashionGUI",true);
