@@ -475,17 +475,17 @@ public class CommonTexture2
             // Each load builds a new dictionary, and Add throws on a duplicate key, so every
             // feature id may appear only once here.
             GUINames = new Dictionary<int, string>();
-            GUINames.Add(59, "挖宝");
-            GUINames.Add(61, "时装");
-            GUINames.Add(62, "武器");
-            GUINames.Add(63, "头饰");
-            GUINames.Add(51, "副本");
-            GUINames.Add(56, "奖励");
-            GUINames.Add(111, "宠物");
-            GUINames.Add(55, "技能");
-            GUINames.Add(57, "商城");
-            GUINames.Add(102, "竞技");
-            GUINames.Add(103, "世界BOSS");
+            GUINames.Add(GUIDef.GUI_DigGUI, "挖宝");
+            GUINames.Add(GUIDef.GUI_FashionClothGUI, "时装");
+            GUINames.Add(GUIDef.GUI_FashionWeaponGUI, "武器");
+            GUINames.Add(GUIDef.GUI_FashionHeadGUI, "头饰");
+            GUINames.Add(GUIDef.GUI_ChooseFubenGUI, "副本");
+            GUINames.Add(GUIDef.GUI_AwardGUI, "奖励");
+            GUINames.Add(GUIDef.GUI_PetGUI, "宠物");
+            GUINames.Add(GUIDef.GUI_SkillGUI, "技能");
+            GUINames.Add(GUIDef.GUI_StoreGUI, "商城");
+            GUINames.Add(GUIDef.GUI_AthleticsGUI, "竞技");
+            GUINames.Add(GUIDef.GUI_WorldBoss, "世界BOSS");
         }
         else
         {
