@@ -43,7 +43,7 @@ public class ActivityMainGUI : IGUI, IPropModify
     private const int MAX_TAB = 5;
     GameObject player;     //显示的到player
 
-    public int tempInt;
+    public int clickedAct;
     public int currentAct;
     ModelView modelView;
 
@@ -442,9 +442,9 @@ public class ActivityMainGUI : IGUI, IPropModify
         {
             if (GUI.Button(tagTexRect[i], string.Empty, tagStyle[i]))
             {
-                // The clicked tab is passed through tempInt because GUIEvent only takes an event
+                // The clicked tab is passed through clickedAct because GUIEvent only takes an event
                 // id.
-                tempInt =i;
+                clickedAct =i;
                 GUIEvent((int)GUIEventType.OPEN_SON_GUI);
             }
             // The active texture is drawn over the button so the current tab stays highlighted
@@ -532,9 +532,9 @@ public class ActivityMainGUI : IGUI, IPropModify
         else if (eventType == (int)GUIEventType.OPEN_SON_GUI)
         {
             // Clicking the tab that is already current does nothing.
-            if (tempInt != currentAct)
+            if (clickedAct != currentAct)
             {
-                OpenSonGUI(tempInt);
+                OpenSonGUI(clickedAct);
             }
         }
         else if (eventType == (int)GUIEventType.OPEN_CHOOSE_FUBEN)

@@ -48,7 +48,7 @@ public class AwardGUI : IGUI
     private Rect[] getRect;
     private Rect[] dayRect;
 
-    public int tempInt;
+    public int clickedAct;
     public int currentAct;
     int[] ShowAct;
 
@@ -302,7 +302,7 @@ public class AwardGUI : IGUI
             // ShowAct[i].
             if (GUI.Button(tagTexRect[i], string.Empty, tagStyle[ShowAct[i]]))
             {
-                tempInt = ShowAct[i];
+                clickedAct = ShowAct[i];
                 GUIEvent((int)GUIEventType.OPEN_SON_GUI);
             }
             if (currentAct == ShowAct[i])
@@ -617,9 +617,9 @@ public class AwardGUI : IGUI
         }
         else if (eventType == (int)GUIEventType.OPEN_SON_GUI)
         {
-            if (tempInt != currentAct)
+            if (clickedAct != currentAct)
             {
-                currentAct = tempInt;
+                currentAct = clickedAct;
             }
         }
         else if (eventType == (int)GUIEventType.OPEN_CHOOSE_FUBEN)
