@@ -70,7 +70,7 @@ public class ActivityMainGUI : IGUI, IPropModify
         modelView = new ModelView(rect);
         
         tagTexRect = new Rect[MAX_TAB];
-        Texture2D[] tagtn = new Texture2D[MAX_TAB];
+        Texture2D[] tagNormalTex = new Texture2D[MAX_TAB];
         tagActiveTex = new Texture2D[MAX_TAB];
         tagStyle = new GUIStyle[MAX_TAB];
 
@@ -82,11 +82,11 @@ public class ActivityMainGUI : IGUI, IPropModify
 
         // Normal and active textures are not taken in the same index order as the rects, so each
         // tab's images are picked by hand; keep the three tables in step when moving a tab.
-        tagtn[0] = guiRes.images[3];
-        tagtn[1] = guiRes.images[6];
-        tagtn[2] = guiRes.images[5];
-        tagtn[3] = guiRes.images[7];
-        tagtn[4] = guiRes.images[8];
+        tagNormalTex[0] = guiRes.images[3];
+        tagNormalTex[1] = guiRes.images[6];
+        tagNormalTex[2] = guiRes.images[5];
+        tagNormalTex[3] = guiRes.images[7];
+        tagNormalTex[4] = guiRes.images[8];
 
         tagActiveTex[0] = guiRes.images[13];
         tagActiveTex[1] = guiRes.images[11];
@@ -97,7 +97,7 @@ public class ActivityMainGUI : IGUI, IPropModify
         for (int i = 0; i < tagStyle.Length; i++)
         {
             tagStyle[i] = new GUIStyle();
-            tagStyle[i].normal.background = tagtn[i];
+            tagStyle[i].normal.background = tagNormalTex[i];
             tagStyle[i].active.background = tagActiveTex[i];
         }
     }

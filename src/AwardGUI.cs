@@ -99,7 +99,7 @@ public class AwardGUI : IGUI
         missionRes = new GUIResource("MissionGUI");
 
         tagTexRect = new Rect[MAX_TAB];
-        Texture2D[] tagtn = new Texture2D[MAX_TAB];
+        Texture2D[] tagNormalTex = new Texture2D[MAX_TAB];
         tagActiveTex = new Texture2D[MAX_TAB];
         tagStyle = new GUIStyle[MAX_TAB];
         flagTexRect = new Rect[MAX_TAB];
@@ -112,9 +112,9 @@ public class AwardGUI : IGUI
         flagTexRect[1] = guiRes.rects[60];
         flagTexRect[2] = guiRes.rects[61];
 
-        tagtn[0] = guiRes.images[56];
-        tagtn[1] = guiRes.images[54];
-        tagtn[2] = guiRes.images[55];
+        tagNormalTex[0] = guiRes.images[56];
+        tagNormalTex[1] = guiRes.images[54];
+        tagNormalTex[2] = guiRes.images[55];
 
         // The active textures are assigned out of order; each entry still matches its ActEnum
         // slot.
@@ -125,7 +125,7 @@ public class AwardGUI : IGUI
         for (int i = 0; i < tagStyle.Length; i++)
         {
             tagStyle[i] = new GUIStyle();
-            tagStyle[i].normal.background = tagtn[i];
+            tagStyle[i].normal.background = tagNormalTex[i];
             tagStyle[i].active.background = tagActiveTex[i];
         }
 
