@@ -60,9 +60,9 @@ public class AwardGUI : IGUI
 
     static AwardGUI()
     {
-        AwardState.Add(0 , false);
-        AwardState.Add(1, false);
-        AwardState.Add(2, false);
+        AwardState.Add((int)ActEnum.ELogin, false);
+        AwardState.Add((int)ActEnum.EDayMission, false);
+        AwardState.Add((int)ActEnum.EAchievement, false);
     }
 
     public AwardGUI()
@@ -133,11 +133,11 @@ public class AwardGUI : IGUI
 
         // Five slots, one per login day; slot i draws logins[i], so a reward list longer than five
         // overruns these arrays.
-        iconRect = new Rect[5];
-        numberRect = new Rect[5];
-        nameRect = new Rect[5];
-        getRect = new Rect[5];
-        dayRect = new Rect[5];
+        iconRect = new Rect[MAX_LOGIN_DAY];
+        numberRect = new Rect[MAX_LOGIN_DAY];
+        nameRect = new Rect[MAX_LOGIN_DAY];
+        getRect = new Rect[MAX_LOGIN_DAY];
+        dayRect = new Rect[MAX_LOGIN_DAY];
 
         iconRect[0] = guiRes.rects[65];
         iconRect[1] = guiRes.rects[34];
@@ -194,11 +194,11 @@ public class AwardGUI : IGUI
     {
         if (RewardManager.iCurrLoginDay > RewardManager.MAX_LOGIN_DAY)
         {
-          ShowAct = new int[] { 1, 2 };
+          ShowAct = new int[] { (int)ActEnum.EDayMission, (int)ActEnum.EAchievement };
         }
         else
         {
-            ShowAct = new int[] { 0, 1, 2 };
+            ShowAct = new int[] { (int)ActEnum.ELogin, (int)ActEnum.EDayMission, (int)ActEnum.EAchievement };
         }
 
         // Starts on the first visible tab.
