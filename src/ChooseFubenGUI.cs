@@ -1002,7 +1002,7 @@ public class ChooseFubenGUI:IGUI
         }
 
         // Only event codes below 101 play the click sound.
-        if (eventType < 101)
+        if (eventType < GUIEventType.EVENT_DELAY_LINE)
         {
             Control.audioManager.PlaySound("ui/anjian", 0, 0);
         }

@@ -653,7 +653,7 @@ public class FashionGUI:IGUI,IPropModify
 
 
         // All event ids used here are below 101, so each one plays the click sound.
-        if (eventType < 101)
+        if (eventType < GUIEventType.EVENT_DELAY_LINE)
             Control.audioManager.PlaySound("ui/anjian", 0.0f, 0.0f);
 
         switch (eventType)
