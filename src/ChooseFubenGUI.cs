@@ -24,7 +24,7 @@ public class ChooseFubenGUI:IGUI
     private static int iMaxChapterIndex = -1; //最大章节
 
     private FubenInfoGUI fubenInfoGUI;
-    private const int PET_PAG_SHOW_SCENE = 4;
+    private const int PER_PAGE_SHOW_SCENE = 4;
     private const int MAX_STAR = 3;
     private GUIResource guiRes;
     private GuiData gdata;
@@ -824,9 +824,9 @@ public class ChooseFubenGUI:IGUI
         slide.MaxLength = currChapter.checkpoints.Count * guiRes.rects[55].height;
         // Four rows fit on screen. For index 6 it scrolls up by 3 row heights so the target is the
         // last visible row.
-        if (iCurrSceneIndex >= PET_PAG_SHOW_SCENE)
+        if (iCurrSceneIndex >= PER_PAGE_SHOW_SCENE)
         {
-            slide.SlideTo(-(guiRes.rects[55].height * (iCurrSceneIndex - PET_PAG_SHOW_SCENE + 1)));
+            slide.SlideTo(-(guiRes.rects[55].height * (iCurrSceneIndex - PER_PAGE_SHOW_SCENE + 1)));
         }
     }
 
