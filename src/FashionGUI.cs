@@ -150,13 +150,13 @@ public class FashionGUI:IGUI,IPropModify
             modelRect.x += gdata.x;
             modelRect.y += gdata.y;
             modelView = new ModelView(modelRect, null, 0.5f, 1.5f, ViewMode.RenderBufferMode);
-			ModelViewSync play = new ModelViewSync ();
-			play.strName =	PlayerManager.player.strName;
-			play.strModelName = PlayerManager.player.strBaseModel;
-			play.elements = currElements;
-			play.iInGUI = this.gdata.id;
-			play.fSize =1.35f;
-			Control.assetManager.SetActorBornAsset(play);
+			ModelViewSync modelViewSync = new ModelViewSync ();
+			modelViewSync.strName =	PlayerManager.player.strName;
+			modelViewSync.strModelName = PlayerManager.player.strBaseModel;
+			modelViewSync.elements = currElements;
+			modelViewSync.iInGUI = this.gdata.id;
+			modelViewSync.fSize =1.35f;
+			Control.assetManager.SetActorBornAsset(modelViewSync);
         }
     }
     public void Open()
