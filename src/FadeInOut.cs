@@ -49,11 +49,11 @@ public class FadeInOut : MonoBehaviour
         fadeOutTexture = (Texture2D)Resources.Load("UI/fade", typeof(Texture2D));
     }
 
-    public static void DrawAlpha(Rect rect, float a = -1)
+    public static void DrawAlpha(Rect rect, float alpha = -1)
     {
-        if (a == -1)
-            a = 0.5f;
-        color.a = a;
+        if (alpha == -1)
+            alpha = 0.5f;
+        color.a = alpha;
         Color c = GUI.color;
         GUI.color = color;
         GUI.DrawTexture(rect, fadeOutTexture);
