@@ -115,7 +115,7 @@ public class GUIDef
     {
         // Athletics and world boss are the only closed systems. Every other id, including ids not
         // defined above, counts as open.
-        switch ((int)id)
+        switch (id)
         {
             case GUI_AthleticsGUI:
             case GUI_WorldBoss:
