@@ -48,7 +48,7 @@ public class AwardGUI : IGUI
     private Rect[] getRect;
     private Rect[] dayRect;
 
-    public int tempInt;
+    public int clickedAct;
     public int currentAct;
     int[] ShowAct;
 
@@ -60,9 +60,9 @@ public class AwardGUI : IGUI
 
     static AwardGUI()
     {
-        AwardState.Add(0 , false);
-        AwardState.Add(1, false);
-        AwardState.Add(2, false);
+        AwardState.Add((int)ActEnum.ELogin, false);
+        AwardState.Add((int)ActEnum.EDayMission, false);
+        AwardState.Add((int)ActEnum.EAchievement, false);
     }
 
     public AwardGUI()
@@ -99,7 +99,7 @@ public class AwardGUI : IGUI
         missionRes = new GUIResource("MissionGUI");
 
         tagTexRect = new Rect[MAX_TAB];
-        Texture2D[] tagtn = new Texture2D[MAX_TAB];
+        Texture2D[] tagNormalTex = new Texture2D[MAX_TAB];
         tagActiveTex = new Texture2D[MAX_TAB];
         tagStyle = new GUIStyle[MAX_TAB];
         flagTexRect = new Rect[MAX_TAB];
@@ -112,9 +112,9 @@ public class AwardGUI : IGUI
         flagTexRect[1] = guiRes.rects[60];
         flagTexRect[2] = guiRes.rects[61];
 
-        tagtn[0] = guiRes.images[56];
-        tagtn[1] = guiRes.images[54];
-        tagtn[2] = guiRes.images[55];
+        tagNormalTex[0] = guiRes.images[56];
+        tagNormalTex[1] = guiRes.images[54];
+        tagNormalTex[2] = guiRes.images[55];
 
         // The active textures are assigned out of order; each entry still matches its ActEnum
         // slot.
@@ -125,7 +125,7 @@ public class AwardGUI : IGUI
         for (int i = 0; i < tagStyle.Length; i++)
         {
             tagStyle[i] = new GUIStyle();
-            tagStyle[i].normal.background = tagtn[i];
+            tagStyle[i].normal.background = tagNormalTex[i];
             tagStyle[i].active.background = tagActiveTex[i];
         }
 
@@ -133,11 +133,11 @@ public class AwardGUI : IGUI
 
         // Five slots, one per login day; slot i draws logins[i], so a reward list longer than five
         // overruns these arrays.
-        iconRect = new Rect[5];
-        numberRect = new Rect[5];
-        nameRect = new Rect[5];
-        getRect = new Rect[5];
-        dayRect = new Rect[5];
+        iconRect = new Rect[MAX_LOGIN_DAY];
+        numberRect = new Rect[MAX_LOGIN_DAY];
+        nameRect = new Rect[MAX_LOGIN_DAY];
+        getRect = new Rect[MAX_LOGIN_DAY];
+        dayRect = new Rect[MAX_LOGIN_DAY];
 
         iconRect[0] = guiRes.rects[65];
         iconRect[1] = guiRes.rects[34];
@@ -194,11 +194,11 @@ public class AwardGUI : IGUI
     {
         if (RewardManager.iCurrLoginDay > RewardManager.MAX_LOGIN_DAY)
         {
-          ShowAct = new int[] { 1, 2 };
+          ShowAct = new int[] { (int)ActEnum.EDayMission, (int)ActEnum.EAchievement };
         }
         else
         {
-            ShowAct = new int[] { 0, 1, 2 };
+            ShowAct = new int[] { (int)ActEnum.ELogin, (int)ActEnum.EDayMission, (int)ActEnum.EAchievement };
         }
 
         // Starts on the first visible tab.
@@ -302,7 +302,7 @@ public class AwardGUI : IGUI
             // ShowAct[i].
             if (GUI.Button(tagTexRect[i], string.Empty, tagStyle[ShowAct[i]]))
             {
-                tempInt = ShowAct[i];
+                clickedAct = ShowAct[i];
                 GUIEvent((int)GUIEventType.OPEN_SON_GUI);
             }
             if (currentAct == ShowAct[i])
@@ -617,9 +617,9 @@ public class AwardGUI : IGUI
         }
         else if (eventType == (int)GUIEventType.OPEN_SON_GUI)
         {
-            if (tempInt != currentAct)
+            if (clickedAct != currentAct)
             {
-                currentAct = tempInt;
+                currentAct = clickedAct;
             }
         }
         else if (eventType == (int)GUIEventType.OPEN_CHOOSE_FUBEN)

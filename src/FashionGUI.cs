@@ -57,13 +57,13 @@ public class FashionGUI:IGUI,IPropModify
         switch (ShowType)
         {
             case EFashionType.ECloth:
-                gdata.id = 61;
+                gdata.id = GUIDef.GUI_FashionClothGUI;
                 break;
             case EFashionType.EHead:
-                gdata.id = 63;
+                gdata.id = GUIDef.GUI_FashionHeadGUI;
                 break;
             case EFashionType.EWeapon:
-                gdata.id = 62;
+                gdata.id = GUIDef.GUI_FashionWeaponGUI;
                 break;
         }
         guiRes = new GUIResource("FashionGUI",true);
@@ -150,13 +150,13 @@ public class FashionGUI:IGUI,IPropModify
             modelRect.x += gdata.x;
             modelRect.y += gdata.y;
             modelView = new ModelView(modelRect, null, 0.5f, 1.5f, ViewMode.RenderBufferMode);
-			ModelViewSync play = new ModelViewSync ();
-			play.strName =	PlayerManager.player.strName;
-			play.strModelName = PlayerManager.player.strBaseModel;
-			play.elements = currElements;
-			play.iInGUI = this.gdata.id;
-			play.fSize =1.35f;
-			Control.assetManager.SetActorBornAsset(play);
+			ModelViewSync modelViewSync = new ModelViewSync ();
+			modelViewSync.strName =	PlayerManager.player.strName;
+			modelViewSync.strModelName = PlayerManager.player.strBaseModel;
+			modelViewSync.elements = currElements;
+			modelViewSync.iInGUI = this.gdata.id;
+			modelViewSync.fSize =1.35f;
+			Control.assetManager.SetActorBornAsset(modelViewSync);
         }
     }
     public void Open()
@@ -653,7 +653,7 @@ public class FashionGUI:IGUI,IPropModify
 
 
         // All event ids used here are below 101, so each one plays the click sound.
-        if (eventType < 101)
+        if (eventType < GUIEventType.EVENT_DELAY_LINE)
             Control.audioManager.PlaySound("ui/anjian", 0.0f, 0.0f);
 
         switch (eventType)
