@@ -37,7 +37,7 @@ public class MainGUI : IGUI, IPropModify
     {
         gdata = new GuiData();
         gdata.isShow = false;
-        gdata.id = 0;
+        gdata.id = GUIDef.GUI_MainGUI;
         guiRes = new GUIResource("MainGUI", true, 0, 0, false);
         gdata.width = guiRes.width;
         gdata.height = guiRes.height;
@@ -122,34 +122,34 @@ public class MainGUI : IGUI, IPropModify
         Rect newRect = res.rects[2];
         newRect.x = res.rects[25].x + offx;
         newRect.y = res.rects[25].y + offy;
-        systemRect.Add(59, newRect);
+        systemRect.Add(GUIDef.GUI_DigGUI, newRect);
         newRect.x = res.rects[17].x + offx;
         newRect.y = res.rects[17].y + offy;
-        systemRect.Add(57, newRect);
+        systemRect.Add(GUIDef.GUI_StoreGUI, newRect);
         newRect.x = res.rects[26].x + offx;
         newRect.y = res.rects[26].y + offy;
-        systemRect.Add(111, newRect);
+        systemRect.Add(GUIDef.GUI_PetGUI, newRect);
         newRect.x = res.rects[28].x + offx;
         newRect.y = res.rects[28].y + offy;
-        systemRect.Add(55, newRect);
+        systemRect.Add(GUIDef.GUI_SkillGUI, newRect);
         newRect.x = res.rects[29].x + offx;
         newRect.y = res.rects[29].y + offy;
-        systemRect.Add(62, newRect);
+        systemRect.Add(GUIDef.GUI_FashionWeaponGUI, newRect);
         newRect.x = res.rects[30].x + offx;
         newRect.y = res.rects[30].y + offy;
-        systemRect.Add(61, newRect);
+        systemRect.Add(GUIDef.GUI_FashionClothGUI, newRect);
         newRect.x = res.rects[31].x + offx;
         newRect.y = res.rects[31].y + offy;
-        systemRect.Add(63, newRect);
+        systemRect.Add(GUIDef.GUI_FashionHeadGUI, newRect);
         newRect.x = res.rects[19].x + offx;
         newRect.y = res.rects[19].y + offy;
-        systemRect.Add(56, newRect);
+        systemRect.Add(GUIDef.GUI_AwardGUI, newRect);
         newRect.x = res.rects[20].x + offx;
         newRect.y = res.rects[20].y + offy;
-        systemRect.Add(102, newRect);
+        systemRect.Add(GUIDef.GUI_AthleticsGUI, newRect);
         newRect.x = res.rects[21].x + offx;
         newRect.y = res.rects[21].y + offy;
-        systemRect.Add(103, newRect);
+        systemRect.Add(GUIDef.GUI_WorldBoss, newRect);
         // Every button that can carry a mark starts unmarked. ModifySystemState can only change
         // ids added here.
         foreach (var item in systemRect)
@@ -247,7 +247,7 @@ public class MainGUI : IGUI, IPropModify
         // Drawn through logoEffectMat to get the moving highlight. GUI.DrawTexture cannot take a
         // material.
         UnityEngine.Graphics.DrawTexture(leftRect[leftRectIndex], guiRes.images[16], logoEffectMat);
-        systemRect[59] = MarkRect(leftRect[leftRectIndex]);
+        systemRect[GUIDef.GUI_DigGUI] = MarkRect(leftRect[leftRectIndex]);
         if (GUI.Button(leftRect[leftRectIndex], string.Empty, leftBtnStyle))
         {
             GUIEvent(12);
@@ -256,7 +256,7 @@ public class MainGUI : IGUI, IPropModify
 
         // The last slot needs no increment, because nothing is drawn after it in the left column.
         GUI.DrawTexture(leftRect[leftRectIndex], guiRes.images[17]);
-        systemRect[57] = MarkRect(leftRect[leftRectIndex]);
+        systemRect[GUIDef.GUI_StoreGUI] = MarkRect(leftRect[leftRectIndex]);
         if (GUI.Button(leftRect[leftRectIndex], string.Empty, leftBtnStyle))
         {
             GUIEvent(11);
@@ -360,7 +360,7 @@ public class MainGUI : IGUI, IPropModify
 
         // Events numbered 101 and above are silent. Every event this screen raises is below that,
         // so every click plays the sound.
-        if (eventType < 101)
+        if (eventType < GUIEventType.EVENT_DELAY_LINE)
         {
             Control.audioManager.PlaySound("ui/anjian", 0, 0);
         }
