@@ -28,7 +28,7 @@ public class OneDigAwardGUI : IGUI
     {
         gdata = new GuiData();
         gdata.isShow = false;
-        gdata.id = 76;
+        gdata.id = GUIDef.GUI_OneDigAwardGUI;
         guiRes = new GUIResource("OneDigAwardGUI", true, 0, 0, false);
         gdata.width = guiRes.width;
         gdata.height = guiRes.height;
@@ -167,7 +167,7 @@ public class OneDigAwardGUI : IGUI
 
         if (!Control.myGuideManager.CanTriggerUiEvent()) return;
 
-        if (eventType < 101)
+        if (eventType < GUIEventType.EVENT_DELAY_LINE)
         {
             Control.audioManager.PlaySound("ui/anjian", 0, 0);
         }
