@@ -25,7 +25,7 @@ public class OrigionGUI : IGUI, IPropModify
         {
             // For gui 57, parms[0] is parsed as a store id. A parse failure, or no matching store,
             // keeps the entry as a normal source button.
-            if (origion[i].iGUI == 57)
+            if (origion[i].iGUI == GUIDef.GUI_StoreGUI)
             {
                 try
                 {
@@ -67,7 +67,7 @@ public class OrigionGUI : IGUI, IPropModify
     {
         gdata = new GuiData();
         gdata.isShow = false;
-        gdata.id = 9;
+        gdata.id = GUIDef.GUI_OrigionGUI;
         guiRes = new GUIResource("OrigionGUI", true, 0, 0, false);
         gdata.width = guiRes.width;
         gdata.height = guiRes.height;
@@ -266,7 +266,7 @@ public class OrigionGUI : IGUI, IPropModify
 
         if (!Control.myGuideManager.CanTriggerUiEvent()) return;
 
-        if (eventType < 101)
+        if (eventType < GUIEventType.EVENT_DELAY_LINE)
         {
             Control.audioManager.PlaySound("ui/anjian", 0, 0);
         }
