@@ -100,7 +100,7 @@ public class OneDigAwardGUI : IGUI
         GUI.DrawTexture(guiRes.rects[6], CommonTexture2.DigShowTexs[iShowIndex]);
         if (toGetGoods != null && finishShow)
         {
-            GUI.DrawTexture(guiRes.rects[5], CommonTexture2.PropsColorBGSquare[(int)toGetGoods.bQuality]);
+            GUI.DrawTexture(guiRes.rects[5], CommonTexture2.PropsColorBGSquare[toGetGoods.bQuality]);
             GUI.DrawTexture(guiRes.rects[5], toGetGoods.icon);
             GUI.DrawTexture(guiRes.rects[84], guiRes.images[84]);
             GUI.Label(guiRes.rects[37], toGetGoods.strName, CommonText.str16middleStyles[0]);

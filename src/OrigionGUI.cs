@@ -213,7 +213,7 @@ public class OrigionGUI : IGUI, IPropModify
         for (int i = 0; i < currStoreData.Length; i++)
         {
             GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[12], offset, 0, 0), guiRes.images[12]);
-            GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[14], offset, 0, 0), CommonTexture2.PropsColorBGSquare[(int)currStoreData[i].bQuality]);
+            GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[14], offset, 0, 0), CommonTexture2.PropsColorBGSquare[currStoreData[i].bQuality]);
             GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[14], offset, 0, 0), currStoreData[i].texPhoto);
             GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[57], offset, 0, 0), guiRes.images[57]);
             // Shows the total quantity, which is the buy count times the stack size.
