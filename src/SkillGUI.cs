@@ -200,16 +200,16 @@ public class SkillGUI : IGUI, IPropModify
 
         // Shifts every tile by the slide position; each loop pass then moves one slot width to the
         // right.
-        Vector2 vec2 = new Vector2(skillSlide.CurrSlidePos - this.guiRes.rects[2].x, -guiRes.rects[2].y);
+        Vector2 offset = new Vector2(skillSlide.CurrSlidePos - this.guiRes.rects[2].x, -guiRes.rects[2].y);
         GUI.BeginGroup(guiRes.rects[89]);
         for (int i = 1; i < allSkills.Length; i++)
         {
-            Rect rect = Slide.OffsetRect(guiRes.rects[3], vec2);
+            Rect rect = Slide.OffsetRect(guiRes.rects[3], offset);
             GUI.DrawTexture(rect, guiRes.images[3]);
             GUI.DrawTexture(rect, allSkills[i].texPicture);
             if (allSkills[i].iState == SkillItem.ETALENT_NOT_ACTIVATION)
             {
-                GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[21], vec2), guiRes.images[21]);
+                GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[21], offset), guiRes.images[21]);
             }
             if (i == iSelectSkill)
             {
@@ -217,7 +217,7 @@ public class SkillGUI : IGUI, IPropModify
             }
             else if (allSkills[i].canLevelUp)
             {
-                GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[30], vec2), guiRes.images[30]);
+                GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[30], offset), guiRes.images[30]);
             }
 
             // A press counts only when the slide reports a click, so dragging the list does not
@@ -229,7 +229,7 @@ public class SkillGUI : IGUI, IPropModify
                 GUIEvent(GUIEventType.SKILL_SELECT);
             }
 
-            vec2.x += guiRes.rects[2].width;
+            offset.x += guiRes.rects[2].width;
         }
         GUI.EndGroup();
     }
