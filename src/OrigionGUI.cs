@@ -180,13 +180,13 @@ public class OrigionGUI : IGUI, IPropModify
         }
     }
 
-    void DrawOnlyOrigion(Rect area, Rect duration, Rect desBgRect, Rect desRect, Rect button)
+    void DrawOnlyOrigion(Rect area, Rect rowRect, Rect desBgRect, Rect desRect, Rect button)
     {
         if (currOrigion != null && currOrigion.Length > 0)
         {
             // Rows start at the top of the area and are shifted by the slide position. Each row
-            // moves down by duration.height.
-            Vector2 offset = new Vector2(-duration.x, origionSlide.CurrSlidePos - duration.y);
+            // moves down by rowRect.height.
+            Vector2 offset = new Vector2(-rowRect.x, origionSlide.CurrSlidePos - rowRect.y);
             GUI.BeginGroup(area);
             for (int i = 0; i < currOrigion.Length; i++)
             {
@@ -198,7 +198,7 @@ public class OrigionGUI : IGUI, IPropModify
                     clickOrigion = currOrigion[i];
                     GUIEvent(1);
                 }
-                offset.y += duration.height;
+                offset.y += rowRect.height;
             }
             GUI.EndGroup();
         }
