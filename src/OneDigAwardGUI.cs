@@ -28,7 +28,7 @@ public class OneDigAwardGUI : IGUI
     {
         gdata = new GuiData();
         gdata.isShow = false;
-        gdata.id = 76;
+        gdata.id = GUIDef.GUI_OneDigAwardGUI;
         guiRes = new GUIResource("OneDigAwardGUI", true, 0, 0, false);
         gdata.width = guiRes.width;
         gdata.height = guiRes.height;
@@ -100,7 +100,7 @@ public class OneDigAwardGUI : IGUI
         GUI.DrawTexture(guiRes.rects[6], CommonTexture2.DigShowTexs[iShowIndex]);
         if (toGetGoods != null && finishShow)
         {
-            GUI.DrawTexture(guiRes.rects[5], CommonTexture2.PropsColorBGSquare[(int)toGetGoods.bQuality]);
+            GUI.DrawTexture(guiRes.rects[5], CommonTexture2.PropsColorBGSquare[toGetGoods.bQuality]);
             GUI.DrawTexture(guiRes.rects[5], toGetGoods.icon);
             GUI.DrawTexture(guiRes.rects[84], guiRes.images[84]);
             GUI.Label(guiRes.rects[37], toGetGoods.strName, CommonText.str16middleStyles[0]);
@@ -167,7 +167,7 @@ public class OneDigAwardGUI : IGUI
 
         if (!Control.myGuideManager.CanTriggerUiEvent()) return;
 
-        if (eventType < 101)
+        if (eventType < GUIEventType.EVENT_DELAY_LINE)
         {
             Control.audioManager.PlaySound("ui/anjian", 0, 0);
         }

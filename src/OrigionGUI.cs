@@ -25,7 +25,7 @@ public class OrigionGUI : IGUI, IPropModify
         {
             // For gui 57, parms[0] is parsed as a store id. A parse failure, or no matching store,
             // keeps the entry as a normal source button.
-            if (origion[i].iGUI == 57)
+            if (origion[i].iGUI == GUIDef.GUI_StoreGUI)
             {
                 try
                 {
@@ -67,7 +67,7 @@ public class OrigionGUI : IGUI, IPropModify
     {
         gdata = new GuiData();
         gdata.isShow = false;
-        gdata.id = 9;
+        gdata.id = GUIDef.GUI_OrigionGUI;
         guiRes = new GUIResource("OrigionGUI", true, 0, 0, false);
         gdata.width = guiRes.width;
         gdata.height = guiRes.height;
@@ -180,13 +180,13 @@ public class OrigionGUI : IGUI, IPropModify
         }
     }
 
-    void DrawOnlyOrigion(Rect area, Rect duration, Rect desBgRect, Rect desRect, Rect button)
+    void DrawOnlyOrigion(Rect area, Rect rowRect, Rect desBgRect, Rect desRect, Rect button)
     {
         if (currOrigion != null && currOrigion.Length > 0)
         {
             // Rows start at the top of the area and are shifted by the slide position. Each row
-            // moves down by duration.height.
-            Vector2 offset = new Vector2(-duration.x, origionSlide.CurrSlidePos - duration.y);
+            // moves down by rowRect.height.
+            Vector2 offset = new Vector2(-rowRect.x, origionSlide.CurrSlidePos - rowRect.y);
             GUI.BeginGroup(area);
             for (int i = 0; i < currOrigion.Length; i++)
             {
@@ -198,7 +198,7 @@ public class OrigionGUI : IGUI, IPropModify
                     clickOrigion = currOrigion[i];
                     GUIEvent(1);
                 }
-                offset.y += duration.height;
+                offset.y += rowRect.height;
             }
             GUI.EndGroup();
         }
@@ -213,7 +213,7 @@ public class OrigionGUI : IGUI, IPropModify
         for (int i = 0; i < currStoreData.Length; i++)
         {
             GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[12], offset, 0, 0), guiRes.images[12]);
-            GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[14], offset, 0, 0), CommonTexture2.PropsColorBGSquare[(int)currStoreData[i].bQuality]);
+            GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[14], offset, 0, 0), CommonTexture2.PropsColorBGSquare[currStoreData[i].bQuality]);
             GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[14], offset, 0, 0), currStoreData[i].texPhoto);
             GUI.DrawTexture(Slide.OffsetRect(guiRes.rects[57], offset, 0, 0), guiRes.images[57]);
             // Shows the total quantity, which is the buy count times the stack size.
@@ -266,7 +266,7 @@ public class OrigionGUI : IGUI, IPropModify
 
         if (!Control.myGuideManager.CanTriggerUiEvent()) return;
 
-        if (eventType < 101)
+        if (eventType < GUIEventType.EVENT_DELAY_LINE)
         {
             Control.audioManager.PlaySound("ui/anjian", 0, 0);
         }
