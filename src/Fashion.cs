@@ -803,19 +803,19 @@ public class Goods
             return false;
         }
         HadCount = PropsManager.GetPropsCount(iPropId);
-        bool flag = HadCount >= NeedCount;
+        bool isEnough = HadCount >= NeedCount;
 
         // Items show owned/needed and currencies show only the amount needed, green when there is
         // enough and red when there is not.
         if (iPropId > 1000)
         {//物品当前拥有个数/需求个数
-            strCount = string.Format("<color={0}>{1}</color>/{2}", flag ? "green" : "red", HadCount, NeedCount);
+            strCount = string.Format("<color={0}>{1}</color>/{2}", isEnough ? "green" : "red", HadCount, NeedCount);
         }
         else
         {//货币只显示需求数量
-            strCount = string.Format("<color={0}>{1}</color>", flag ? "green" : "red", NeedCount);
+            strCount = string.Format("<color={0}>{1}</color>", isEnough ? "green" : "red", NeedCount);
         }
-        return flag;
+        return isEnough;
     }
     public void LoadIcon(bool free = false)
     {
