@@ -300,7 +300,7 @@ public class Control : MonoBehaviour
         {
             if (!isHadBeginGame)
             {
-                if (guiManager.FindGUI(71) == null)
+                if (guiManager.FindGUI(GUIDef.GUI_StoryGUI) == null)
                 {
                     Graphics.DrawBGImage();
                     Graphics.DrawLogoImage();

@@ -900,7 +900,7 @@ public class Goods
     /// </summary>
     void OpenGUI()
     {
-        StoreGUI store = (StoreGUI)Control.guiManager.FindGUI(57);
+        StoreGUI store = (StoreGUI)Control.guiManager.FindGUI(GUIDef.GUI_StoreGUI);
         switch (iPropId)
         {
             case 1:
