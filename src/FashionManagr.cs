@@ -46,14 +46,14 @@ public class FashionManagr
     /// <param name="Type"></param>
     public static void CheckFashionNeed(EFashionType Type, int gui_id)
     {
-        int num = 0;
+        int canBeautifyCount = 0;
         List<Fashion> myFashion = myFashionsData[Type];
 
         for (int i = 0; i < myFashion.Count; i++)
         {
-            num += myFashion[i].CheckNeed();
+            canBeautifyCount += myFashion[i].CheckNeed();
         }
-        MainGUI.ModifySystemState(gui_id, num > 0);
+        MainGUI.ModifySystemState(gui_id, canBeautifyCount > 0);
     }
     /// <summary>
     /// 检查所有时装是否需要更换
