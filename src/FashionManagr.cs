@@ -316,17 +316,17 @@ public class FashionManagr
     public static void HandleTryUseFashion()
     {
         Dictionary<string, CharacterElement> characterElement = new Dictionary<string, CharacterElement>();
-        foreach (KeyValuePair<string, CharacterElement> guiPair in PlayerManager.player.elements)
+        foreach (KeyValuePair<string, CharacterElement> elementPair in PlayerManager.player.elements)
         {
-            characterElement.Add(guiPair.Key, new CharacterElement(guiPair.Value.strCategory, guiPair.Value.strMaterialName, guiPair.Value.strAssetBundleName));
+            characterElement.Add(elementPair.Key, new CharacterElement(elementPair.Value.strCategory, elementPair.Value.strMaterialName, elementPair.Value.strAssetBundleName));
         }
-        string type = string.Empty;
+        string model = string.Empty;
         foreach (FashionState fs in tryUseFashions)
         {
-            type = HandleTryUseFashion(fs.Type, fs.bQuality, fs.iLevel, fs.iStar);
-            if (type != string.Empty)
+            model = HandleTryUseFashion(fs.Type, fs.bQuality, fs.iLevel, fs.iStar);
+            if (model != string.Empty)
             {
-                CharacterDownloader.ModifyCharacterElement(ref characterElement, type, string.Empty);
+                CharacterDownloader.ModifyCharacterElement(ref characterElement, model, string.Empty);
             }
         }
 
