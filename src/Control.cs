@@ -441,7 +441,7 @@ public class Control : MonoBehaviour
         if (hadAllStaticData)
             return;
 
-        bool bRe = false;
+        bool isSameDay = false;
         if (isHadRecord)
         {
             if (PlayerPrefs.HasKey(RecordId.LAST_EXIT_TIME))
@@ -449,9 +449,9 @@ public class Control : MonoBehaviour
                 string last_exit_time = PlayerPrefs.GetString(RecordId.LAST_EXIT_TIME);
                 if (last_exit_time != null && last_exit_time != string.Empty)
                 {
-                    DateTime lockDate = DateTime.Parse(last_exit_time);
-                    DateTime duqinDate = DateTime.Now;
-                    bRe = (duqinDate.Year == lockDate.Year && duqinDate.Month == lockDate.Month && duqinDate.Day == lockDate.Day);
+                    DateTime lastExitDate = DateTime.Parse(last_exit_time);
+                    DateTime nowDate = DateTime.Now;
+                    isSameDay = (nowDate.Year == lastExitDate.Year && nowDate.Month == lastExitDate.Month && nowDate.Day == lastExitDate.Day);
                 }
             }
         }
@@ -470,7 +470,7 @@ public class Control : MonoBehaviour
         ChooseFubenGUI.LoadAllSceneDataFromDat();
         CURR_BAR_VALUE += 40;
         //加载任务信息
-        RewardManager.LoadMissionInfo(bRe);
+        RewardManager.LoadMissionInfo(isSameDay);
         //加载商店信息
         StoreManager.LoadAllStoreDataFromDat();
         CURR_BAR_VALUE += 20;
@@ -493,7 +493,7 @@ public class Control : MonoBehaviour
         DigManager.LoadDigDataFromDat();
         CURR_BAR_VALUE += 20;
         //初始化地图上面的宝箱
-        MyGiftTipManager.LoadGuideDataFromDat(bRe);
+        MyGiftTipManager.LoadGuideDataFromDat(isSameDay);
 
         myGuideManager.LoadGuideDataFromDat();            //加载引导信息
     }
