@@ -604,9 +604,9 @@ public class NetManager
 		// The JSON field name is 9 hex characters taken from offset 9 of a 32-character MD5. It
 		// changes with every guid, so the server has to rebuild it from type, token and the same
 		// secret.
-		string key = DeDe01(((byte)type) + guid + a);
+		string key = Md5Hex(((byte)type) + guid + a);
 		key = key.Substring(9, 9);
-		string profile = DeDe01(Config.DEVICE_ID + guid + b) + c;
+		string profile = Md5Hex(Config.DEVICE_ID + guid + b) + c;
 		// Formatted with "x", which has no zero padding, so the value can be shorter than 8
 		// characters.
 		profile = PublicHaveHash(System.Text.Encoding.UTF8.GetBytes(profile), str_sign_seed).ToString("x");
@@ -636,14 +636,13 @@ public class NetManager
 	/// Returns the MD5 of the UTF-8 bytes as 32 lowercase hex characters, two per byte, so
 	/// Substring(9, 9) in Log always has enough characters.
 	/// </summary>
-	private static string DeDe01(string content) 
+	private static string Md5Hex(string content) 
 	{
-		string tuple = content;
-		string step = string.Empty;
-		MD5 Exe = new MD5CryptoServiceProvider();
-		byte[] Rate = Exe.ComputeHash(System.Text.Encoding.UTF8.GetBytes(tuple));
-		for(int i = 0; i < Rate.Length; ++i) step += Rate[i].ToString("x2");
-		return step;
+		string hex = string.Empty;
+		MD5 md5 = new MD5CryptoServiceProvider();
+		byte[] hash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(content));
+		for(int i = 0; i < hash.Length; ++i) hex += hash[i].ToString("x2");
+		return hex;
 	}
 
 	private static uint PublicHaveHash(byte[] key, uint seed)
