@@ -609,7 +609,7 @@ public class NetManager
 		string profile = Md5Hex(Config.DEVICE_ID + guid + b) + c;
 		// Formatted with "x", which has no zero padding, so the value can be shorter than 8
 		// characters.
-		profile = PublicHaveHash(System.Text.Encoding.UTF8.GetBytes(profile), str_sign_seed).ToString("x");
+		profile = MurmurHash(System.Text.Encoding.UTF8.GetBytes(profile), str_sign_seed).ToString("x");
 		
 		// Stored in the shared field st instead of being passed to the thread. A second SendLog
 		// before the first thread sends will overwrite it.
@@ -645,10 +645,9 @@ public class NetManager
 		return hex;
 	}
 
-	private static uint PublicHaveHash(byte[] key, uint seed)
+	private static uint MurmurHash(byte[] key, uint seed)
 	{
-		uint d = _Murmur2(key, seed);
-			return d;
+		return _Murmur2(key, seed);
 	}
 
 	/// <summary>
