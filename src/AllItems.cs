@@ -117,10 +117,10 @@ public class SkillMark
         get { return enforceCold || isColdDown; }
     }
 
-    public void SetMode(float model = 0)
+    public void SetMode(float mode = 0)
     {
         if (coldMaterial != null)
-            coldMaterial.SetFloat("_Mode", model);
+            coldMaterial.SetFloat("_Mode", mode);
     }
 
     public void SetMarkColor(Color color)
