@@ -257,16 +257,16 @@ public class NetManager
 		
 		string result = GetResponseData(JSONData, GET_ATH_AWARD);
 		Debuger.LogError(result);
-		NetReq loginReq = new NetReq(NetReq.ATH_AWARD_GET);
+		NetReq awardReq = new NetReq(NetReq.ATH_AWARD_GET);
 		
 		try
 		{
 			JsonData obj = JsonMapper.ToObject(result);
-			loginReq.iResult = (int)obj["result"];
-			loginReq.iAwardDownTime = (int)obj["lingjiang_time"];
+			awardReq.iResult = (int)obj["result"];
+			awardReq.iAwardDownTime = (int)obj["lingjiang_time"];
 			// Sets isReq after enqueuing, because GetAthAward does not set it before starting the
 			// thread. Without this, Update would never drain the reply.
-			netReqs.Enqueue(loginReq);
+			netReqs.Enqueue(awardReq);
 			isReq = true;
 		}
 		catch(Exception e)
@@ -299,13 +299,13 @@ public class NetManager
 		
 		string result = GetResponseData(JSONData, ATH_RANK_UPDATE);
 		Debuger.LogError(result);
-		NetReq loginReq = new NetReq(NetReq.ATH_UPDATE_RANK);
+		NetReq rankReq = new NetReq(NetReq.ATH_UPDATE_RANK);
 		
 		try
 		{					
 			// No reply body is parsed. Only the request type is queued so the handler can close
 			// the wait dialog.
-			netReqs.Enqueue(loginReq);
+			netReqs.Enqueue(rankReq);
 			isReq = true;
 		}
 		catch(Exception e)
