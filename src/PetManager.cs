@@ -1236,7 +1236,7 @@ public class PetManager
                 ModifyLevelUpData(ref pet);
                 // Skill icons are reloaded only while the pet window is open. Otherwise they are
                 // loaded later by LoadIcon.
-                if (Control.guiManager.FindGUI((int)GUIType.PET) != null && pet.hadSkillItems != null)
+                if (Control.guiManager.FindGUI(GUIType.PET) != null && pet.hadSkillItems != null)
                 {
                     for (int i = 0; i < pet.hadSkillItems.Length; ++i)
                     {
@@ -1319,7 +1319,7 @@ public class PetManager
             }
         }
         // The pet menu shows its alert state when at least one pet can be obtained or levelled up.
-        MainGUI.ModifySystemState((int)GUIType.PET, count > 0);
+        MainGUI.ModifySystemState(GUIType.PET, count > 0);
     }
 
     static public void LoadIcon(PetData value)
@@ -1404,7 +1404,7 @@ public class PetManager
         foreach (PetData val in AllPets)
         {
             ModelViewSync sync = new ModelViewSync();
-            sync.iInGUI = (int)GUIType.PET; 
+            sync.iInGUI = GUIType.PET; 
             sync.iModelId = val.iGuid;
             sync.strName = val.strName;
             sync.strModelName = val.strModel;
