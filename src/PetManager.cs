@@ -249,34 +249,34 @@ public class PetManager
         }
 
         //读取宠物配置信息
-        FileIO file1 = new FileIO("ti_chongwu.dat", true);
-        if (file1.CheckFile())
+        FileIO petFile = new FileIO("ti_chongwu.dat", true);
+        if (petFile.CheckFile())
         {
             try
             {
-                int nSize = file1.GetShort();
+                int nSize = petFile.GetShort();
                 Debuger.Log("ti_chongwu = " + nSize);
                 for (int i = 0; i < nSize; i++)
                 {
                     PetData value = new PetData();
-                    value.iGuid = file1.GetInt();
-                    value.strName = file1.GetString();
-                    value.strIcon = Resource.GetResName(file1.GetInt());
-                    value.strModel = Resource.GetResName(file1.GetInt());
-                    value.fScale = file1.GetFloat();
-                    value.fPos_Y = file1.GetFloat();
-                    value.fPos_Z = file1.GetFloat();
-                    value.iMaxArmor = file1.GetInt();
-                    value.fArmorRecovery = file1.GetFloat();
-                    value.strSkinTex = Resource.GetResName(file1.GetInt());
+                    value.iGuid = petFile.GetInt();
+                    value.strName = petFile.GetString();
+                    value.strIcon = Resource.GetResName(petFile.GetInt());
+                    value.strModel = Resource.GetResName(petFile.GetInt());
+                    value.fScale = petFile.GetFloat();
+                    value.fPos_Y = petFile.GetFloat();
+                    value.fPos_Z = petFile.GetFloat();
+                    value.iMaxArmor = petFile.GetInt();
+                    value.fArmorRecovery = petFile.GetFloat();
+                    value.strSkinTex = Resource.GetResName(petFile.GetInt());
                     // The file stores colour channels as 0–255 and Unity's Color expects 0–1.
                     // Example: 255 becomes 1.0 and 128 becomes about 0.502.
-                    value.skinColor = new Color(file1.GetFloat() / 255, file1.GetFloat() / 255, file1.GetFloat() / 255);
-                    value.strAiScript = file1.GetString();
+                    value.skinColor = new Color(petFile.GetFloat() / 255, petFile.GetFloat() / 255, petFile.GetFloat() / 255);
+                    value.strAiScript = petFile.GetString();
                     value.toGetNeed = new UpNeed();
-                    value.toGetNeed.InitGoods(file1.GetString());
-                    value.strGet = file1.GetString();
-                    value.strDes = file1.GetString();
+                    value.toGetNeed.InitGoods(petFile.GetString());
+                    value.strGet = petFile.GetString();
+                    value.strDes = petFile.GetString();
 
                     value.currUpAttr = new Dictionary<string, string>();
                     // Only the first saved entry with a matching id is used. Duplicate entries in
@@ -319,7 +319,7 @@ public class PetManager
                 Debuger.Log(e.ToString());
             }
 
-            file1.Close();
+            petFile.Close();
         }
 
         allHadPets.Clear();
@@ -1337,13 +1337,13 @@ public class PetManager
         value.texPhoto = Resource.GetIcon(value.strIcon, 60, 60, false, false);
         if (value.hadSkillItems != null)
         {
-            foreach (SkillItem val1 in value.hadSkillItems)
+            foreach (SkillItem skill in value.hadSkillItems)
             {
-                if (val1.strIcon != null)
+                if (skill.strIcon != null)
                 {
                     // Skill icons are loaded at 84x84 here but at 60x60 elsewhere. FreeIcon
                     // releases them by name only.
-                    val1.texPicture = Resource.GetIcon(val1.strIcon, 84, 84, false, false);
+                    skill.texPicture = Resource.GetIcon(skill.strIcon, 84, 84, false, false);
                 }
             }
         }
@@ -1372,11 +1372,11 @@ public class PetManager
         }
         if (value.hadSkillItems != null)
         {
-            foreach (SkillItem val1 in value.hadSkillItems)
+            foreach (SkillItem skill in value.hadSkillItems)
             {
-                if (val1.strIcon != null)
+                if (skill.strIcon != null)
                 {
-                    Resource.FreeIcon(val1.strIcon);
+                    Resource.FreeIcon(skill.strIcon);
                 }
             }
         }
