@@ -74,7 +74,7 @@ public class PlayerManager
 		currQuickSkillItems = player.skillItems;
 		
 		// Logs role creation before scene and record setup.
-		Control.netManager.SendLog(NetManager.LogType.ERegister, 0, (byte)1, 1, String.Empty);
+		Control.netManager.SendLog(NetManager.LogType.ERegister, 0, 1, 1, String.Empty);
 		player.InitScene();
 		
 		//创建存档处理
@@ -101,7 +101,7 @@ public class PlayerManager
 	{
 		if (InitPlayersData())
 		{
-			Control.netManager.SendLog(NetManager.LogType.ELogin, 0, (byte)1, 1, String.Empty);
+			Control.netManager.SendLog(NetManager.LogType.ELogin, 0, 1, 1, String.Empty);
 			Control.netManager.GameLogin();
 		}
 	}
