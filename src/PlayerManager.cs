@@ -455,12 +455,12 @@ public class PlayerManager
         {
             return;
         }
-        string[] iSkillData = data.Split('|');
-        if (iSkillData == null || iSkillData.Length <= 0)
+        string[] skillData = data.Split('|');
+        if (skillData == null || skillData.Length <= 0)
         {
             return;
         }
-        foreach (string item in iSkillData)
+        foreach (string item in skillData)
         {
             if (item == null)
             {
@@ -509,7 +509,7 @@ public class PlayerManager
 		{
 			try
 			{
-				List<Player> iTemPlayerList = new List<Player>();
+				List<Player> playerList = new List<Player>();
 				int iCount = stream.GetShort();
 				Debuger.Log("ti_chuangjian_juese = " + iCount);
 				for (int i = 0; i < iCount; i++)
@@ -554,12 +554,12 @@ public class PlayerManager
 					stream.GetString();
 					stream.GetString();//主角开场白
 					
-					iTemPlayerList.Add(player);
+					playerList.Add(player);
 
 				}
 				// Left unset if reading throws, in which case CreateRecord and LoadRecordData fail
 				// when they index it.
-				allCreatePlayer = iTemPlayerList.ToArray();
+				allCreatePlayer = playerList.ToArray();
 			}
 			catch (Exception ex)
 			{
