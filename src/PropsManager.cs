@@ -136,32 +136,32 @@ public class PropsManager
     public void LoadPropsFromDat()
     {
         allProps.Clear();
-        FileIO bmp = new FileIO("ti_wupin.dat", true);
-        if (bmp.CheckFile())
+        FileIO file = new FileIO("ti_wupin.dat", true);
+        if (file.CheckFile())
         {
             try
             {
                 // The field order below must match the file layout exactly; any mismatch shifts
                 // every later read. A read failure keeps the templates loaded so far.
-                int count = bmp.GetShort();
+                int count = file.GetShort();
                 Debuger.Log("ti_wupin = " + count);
                 for (int i = 0; i < count; i++)
                 {
                     Props data = new Props();
-                    data.iTempleteId = bmp.GetInt();
-                    data.strName = bmp.GetString();
-                    data.strIcon = Resource.GetResName(bmp.GetInt()); 
-                    data.strModel = Resource.GetResName(bmp.GetInt());
-                    data.iBigType = bmp.GetByte();
-                    data.iQuality = bmp.GetByte();
-                    data.iLevel = bmp.GetShort();
-                    data.iMaxStack = bmp.GetInt();
+                    data.iTempleteId = file.GetInt();
+                    data.strName = file.GetString();
+                    data.strIcon = Resource.GetResName(file.GetInt()); 
+                    data.strModel = Resource.GetResName(file.GetInt());
+                    data.iBigType = file.GetByte();
+                    data.iQuality = file.GetByte();
+                    data.iLevel = file.GetShort();
+                    data.iMaxStack = file.GetInt();
                     // The cool time is read only to advance past that field and is not stored.
-                    int coolTime = bmp.GetInt();
-                    data.strEvent = bmp.GetString();
-                    data.InitOrigon(bmp.GetString());
+                    int coolTime = file.GetInt();
+                    data.strEvent = file.GetString();
+                    data.InitOrigon(file.GetString());
 
-                    data.strDes = bmp.GetString();
+                    data.strDes = file.GetString();
                     // On a duplicate template id the first definition wins.
                     if (!allProps.ContainsKey(data.iTempleteId))
                         allProps.Add(data.iTempleteId, data);
@@ -171,7 +171,7 @@ public class PropsManager
             {
                 Debuger.Log(ex.ToString());
             }
-            bmp.Close();
+            file.Close();
         }
 
         //初始化军阶事件
