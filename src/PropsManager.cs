@@ -213,7 +213,7 @@ public class PropsManager
 
         if (allProps.ContainsKey(goods.iPropId))
         {
-            Props prop = allProps[goods.iPropId] as Props;
+            Props prop = allProps[goods.iPropId];
             goods.strName = prop.strName;
             goods.strIcon = prop.strIcon;
             goods.bQuality = prop.iQuality;
@@ -229,7 +229,7 @@ public class PropsManager
     {
         if(allProps.ContainsKey(templete))
         {
-            return(allProps[templete] as Props).origions;
+            return allProps[templete].origions;
         }
         
         return null;
@@ -513,7 +513,7 @@ public class PropsManager
     {
         if (allProps.ContainsKey(templete))
         {
-            Props prop = allProps[templete] as Props;
+            Props prop = allProps[templete];
             if (prop == null)
                 return;
 
