@@ -119,18 +119,18 @@ public class PropsManager
         }
         
         
-        int num = 0;
+        int count = 0;
         // Only the first matching entry is counted, so a duplicated template reports the stack of
         // its first entry alone.
         foreach (Props prop in myProps)
         {
             if (prop.iTempleteId == templete)
             {
-                num = prop.iCurrStack;
+                count = prop.iCurrStack;
                 break;
             }
         }
-        return num;
+        return count;
     }
 
     public void LoadPropsFromDat()
