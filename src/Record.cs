@@ -551,9 +551,7 @@ public class AwardItem
         if (allGoods == null)
             return null;
 
-        int sum = iSumWeight;
-
-        int value = UnityEngine.Random.Range(0, sum);
+        int value = UnityEngine.Random.Range(0, iSumWeight);
 
         for (int i = 0; i < allGoods.Length; i++)
         {
