@@ -185,7 +185,7 @@ public class StoreManager
             {
                 // The item table and tab list are rebuilt from scratch on every call, so old
                 // counts are replaced by the saved ones read above.
-                int iCount = (int)fileIO.GetShort();
+                int iCount = fileIO.GetShort();
                 showTabs = new List<EStoreType>();
                 allStoreData = new Dictionary<EStoreType, List<StoreData>>();
                 Debuger.Log("ti_shangcheng_wupin = " + iCount);
@@ -241,7 +241,7 @@ public class StoreManager
             {
                 try
                 {
-                    int iCount = (int)fileIO.GetShort();
+                    int iCount = fileIO.GetShort();
                     storeShowInfo = new Dictionary<EStoreType, StoreShow>();
                     Debuger.Log("ti_shangcheng_peizhi = " + iCount);
                     for (int i = 0; i < iCount; i++)
@@ -298,7 +298,7 @@ public class StoreManager
         {
             try
             {
-                int iCount = (int)fileIO.GetShort();
+                int iCount = fileIO.GetShort();
                 timeLimitGift = new List<TimeLimitGift>();
                 Debuger.Log("ti_xianshi_libao = " + iCount);
                 for (int i = 0; i < iCount; i++)
