@@ -119,49 +119,49 @@ public class PropsManager
         }
         
         
-        int num = 0;
+        int count = 0;
         // Only the first matching entry is counted, so a duplicated template reports the stack of
         // its first entry alone.
         foreach (Props prop in myProps)
         {
             if (prop.iTempleteId == templete)
             {
-                num = prop.iCurrStack;
+                count = prop.iCurrStack;
                 break;
             }
         }
-        return num;
+        return count;
     }
 
     public void LoadPropsFromDat()
     {
         allProps.Clear();
-        FileIO bmp = new FileIO("ti_wupin.dat", true);
-        if (bmp.CheckFile())
+        FileIO file = new FileIO("ti_wupin.dat", true);
+        if (file.CheckFile())
         {
             try
             {
                 // The field order below must match the file layout exactly; any mismatch shifts
                 // every later read. A read failure keeps the templates loaded so far.
-                int count = bmp.GetShort();
+                int count = file.GetShort();
                 Debuger.Log("ti_wupin = " + count);
                 for (int i = 0; i < count; i++)
                 {
                     Props data = new Props();
-                    data.iTempleteId = bmp.GetInt();
-                    data.strName = bmp.GetString();
-                    data.strIcon = Resource.GetResName(bmp.GetInt()); 
-                    data.strModel = Resource.GetResName(bmp.GetInt());
-                    data.iBigType = bmp.GetByte();
-                    data.iQuality = bmp.GetByte();
-                    data.iLevel = bmp.GetShort();
-                    data.iMaxStack = bmp.GetInt();
+                    data.iTempleteId = file.GetInt();
+                    data.strName = file.GetString();
+                    data.strIcon = Resource.GetResName(file.GetInt()); 
+                    data.strModel = Resource.GetResName(file.GetInt());
+                    data.iBigType = file.GetByte();
+                    data.iQuality = file.GetByte();
+                    data.iLevel = file.GetShort();
+                    data.iMaxStack = file.GetInt();
                     // The cool time is read only to advance past that field and is not stored.
-                    int coolTime = bmp.GetInt();
-                    data.strEvent = bmp.GetString();
-                    data.InitOrigon(bmp.GetString());
+                    int coolTime = file.GetInt();
+                    data.strEvent = file.GetString();
+                    data.InitOrigon(file.GetString());
 
-                    data.strDes = bmp.GetString();
+                    data.strDes = file.GetString();
                     // On a duplicate template id the first definition wins.
                     if (!allProps.ContainsKey(data.iTempleteId))
                         allProps.Add(data.iTempleteId, data);
@@ -171,7 +171,7 @@ public class PropsManager
             {
                 Debuger.Log(ex.ToString());
             }
-            bmp.Close();
+            file.Close();
         }
 
         //初始化军阶事件
@@ -213,7 +213,7 @@ public class PropsManager
 
         if (allProps.ContainsKey(goods.iPropId))
         {
-            Props prop = allProps[goods.iPropId] as Props;
+            Props prop = allProps[goods.iPropId];
             goods.strName = prop.strName;
             goods.strIcon = prop.strIcon;
             goods.bQuality = prop.iQuality;
@@ -229,7 +229,7 @@ public class PropsManager
     {
         if(allProps.ContainsKey(templete))
         {
-            return(allProps[templete] as Props).origions;
+            return allProps[templete].origions;
         }
         
         return null;
@@ -513,7 +513,7 @@ public class PropsManager
     {
         if (allProps.ContainsKey(templete))
         {
-            Props prop = allProps[templete] as Props;
+            Props prop = allProps[templete];
             if (prop == null)
                 return;
 
