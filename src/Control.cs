@@ -493,7 +493,7 @@ public class Control : MonoBehaviour
         DigManager.LoadDigDataFromDat();
         CURR_BAR_VALUE += 20;
         //初始化地图上面的宝箱
-        MyGiftTipManager.LoadGuideDataFromDat(bRe);
+        MyGiftTipManager.LoadGiftTipDataFromDat(bRe);
 
         myGuideManager.LoadGuideDataFromDat();            //加载引导信息
     }

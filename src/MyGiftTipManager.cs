@@ -71,7 +71,7 @@ public class MyGiftTipManager
 		PlayerPrefs.SetString(RecordId.GIFT_TIP_STATE, text);
 	}
 
-	public static void LoadGuideDataFromDat(bool sameDay)
+	public static void LoadGiftTipDataFromDat(bool sameDay)
 	{
 		if (MyGiftTipManager.hadLoadAllData)
 		{
