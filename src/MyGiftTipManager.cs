@@ -36,7 +36,7 @@ public class MyGiftTipManager
 							continue;
 						}
 					}
-					if (MyGiftTipManager.DoStroy(gui_name, current, clickScene, closeEvent))
+					if (MyGiftTipManager.DoGiftTip(gui_name, current, clickScene, closeEvent))
 					{
 						return true;
 					}
@@ -144,7 +144,7 @@ public class MyGiftTipManager
 		MyGiftTipManager.hadLoadAllData = true;
 	}
 
-	private static bool DoStroy(string gui_name, GiftTip giftTip, Scene clickScene = null, MyGiftTipManager.CloseGiftTip closeEvent = null)
+	private static bool DoGiftTip(string gui_name, GiftTip giftTip, Scene clickScene = null, MyGiftTipManager.CloseGiftTip closeEvent = null)
 	{
 		// A max of -1 means unlimited showings.
 		if (giftTip.iMaxTime != -1 && giftTip.iMaxTime <= giftTip.iCurrTime)
