@@ -22,21 +22,21 @@ public class MyGiftTipManager
 		}
 		if (MyGiftTipManager.giftTipInfo != null)
 		{
-			foreach (GiftTip current in MyGiftTipManager.giftTipInfo)
+			foreach (GiftTip giftTip in MyGiftTipManager.giftTipInfo)
 			{
-				if (current.Trigger != null && current.Trigger.Type == trigger && current.Trigger.Fir_parm == parm)
+				if (giftTip.Trigger != null && giftTip.Trigger.Type == trigger && giftTip.Trigger.Fir_parm == parm)
 				{
 					// For offers with store id -1 the parameter must be a scene id; the offer is
 					// skipped when the player's equipment score is already above the scene's
 					// required fight score.
-					if (current.iStoreId == -1)
+					if (giftTip.iStoreId == -1)
 					{
 						if (ChooseFubenGUI.GetSceneNeedFight(int.Parse(parm)) < PlayerManager.player.EuqipTotalScore)
 						{
 							continue;
 						}
 					}
-					if (MyGiftTipManager.DoGiftTip(gui_name, current, clickScene, closeEvent))
+					if (MyGiftTipManager.DoGiftTip(gui_name, giftTip, clickScene, closeEvent))
 					{
 						return true;
 					}
@@ -56,19 +56,19 @@ public class MyGiftTipManager
 		{
 			return;
 		}
-		string text = string.Empty;
+		string strState = string.Empty;
 		for (int i = 0; i < MyGiftTipManager.giftTipInfo.Count; i++)
 		{
 			if (MyGiftTipManager.giftTipInfo[i].iCurrTime > 0)
 			{
-				if (text != string.Empty)
+				if (strState != string.Empty)
 				{
-					text += "|";
+					strState += "|";
 				}
-				text += string.Format("{0},{1}", MyGiftTipManager.giftTipInfo[i].iTipId, MyGiftTipManager.giftTipInfo[i].iCurrTime);
+				strState += string.Format("{0},{1}", MyGiftTipManager.giftTipInfo[i].iTipId, MyGiftTipManager.giftTipInfo[i].iCurrTime);
 			}
 		}
-		PlayerPrefs.SetString(RecordId.GIFT_TIP_STATE, text);
+		PlayerPrefs.SetString(RecordId.GIFT_TIP_STATE, strState);
 	}
 
 	public static void LoadGiftTipDataFromDat(bool sameDay)
@@ -77,33 +77,33 @@ public class MyGiftTipManager
 		{
 			return;
 		}
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
+		Dictionary<int, int> savedTimes = new Dictionary<int, int>();
 		// Saved show counts are restored only on the same day, so counts reset daily; a repeated
 		// id in the saved string makes Add throw.
 		if (Control.isHadRecord && sameDay)
 		{
-			string @string = PlayerPrefs.GetString(RecordId.GIFT_TIP_STATE);
-			if (@string != null && @string != string.Empty)
+			string strState = PlayerPrefs.GetString(RecordId.GIFT_TIP_STATE);
+			if (strState != null && strState != string.Empty)
 			{
-				string[] array = @string.Split(new char[]
+				string[] tipStates = strState.Split(new char[]
 				{
 					'|'
 				});
-				if (array != null)
+				if (tipStates != null)
 				{
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < tipStates.Length; i++)
 					{
-						string[] array2 = array[i].Split(new char[]
+						string[] tipState = tipStates[i].Split(new char[]
 						{
 							','
 						});
-						if (array2 != null)
+						if (tipState != null)
 						{
-							if (array2.Length >= 2)
+							if (tipState.Length >= 2)
 							{
-								int num = int.Parse(array2[0]);
-								int value = int.Parse(array2[1]);
-								dictionary.Add(num, value);
+								int iTipId = int.Parse(tipState[0]);
+								int iCurrTime = int.Parse(tipState[1]);
+								savedTimes.Add(iTipId, iCurrTime);
 							}
 						}
 					}
@@ -116,19 +116,19 @@ public class MyGiftTipManager
 			try
 			{
 				MyGiftTipManager.giftTipInfo = new List<GiftTip>();
-				int @short = (int)fileIO.GetShort();
-				Debuger.LogWarning("ti_libao_tankuang count =  " + @short);
-				for (int j = 0; j < @short; j++)
+				int iCount = fileIO.GetShort();
+				Debuger.LogWarning("ti_libao_tankuang count =  " + iCount);
+				for (int j = 0; j < iCount; j++)
 				{
 					GiftTip giftTip = new GiftTip();
 					giftTip.iTipId = fileIO.GetInt();
 					giftTip.ComputeTrigger(fileIO.GetString());
 					giftTip.ComputeConditions(fileIO.GetString());
 					giftTip.iStoreId = fileIO.GetInt();
-					giftTip.iMaxTime = (int)fileIO.GetShort();
-					if (dictionary.ContainsKey(giftTip.iTipId))
+					giftTip.iMaxTime = fileIO.GetShort();
+					if (savedTimes.ContainsKey(giftTip.iTipId))
 					{
-						giftTip.iCurrTime = dictionary[giftTip.iTipId];
+						giftTip.iCurrTime = savedTimes[giftTip.iTipId];
 					}
 					MyGiftTipManager.giftTipInfo.Add(giftTip);
 				}
