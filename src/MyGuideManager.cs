@@ -53,16 +53,16 @@ public class MyGuideManager
 		{
 			return;
 		}
-		string text = string.Empty;
-		foreach (KeyValuePair<int, MyGuide> current in MyGuideManager.guideInfo)
+		string strState = string.Empty;
+		foreach (KeyValuePair<int, MyGuide> pair in MyGuideManager.guideInfo)
 		{
-			if (text != string.Empty)
+			if (strState != string.Empty)
 			{
-				text += "|";
+				strState += "|";
 			}
-			text += string.Format("{0},{1}", current.Key, current.Value.iCurrTime);
+			strState += string.Format("{0},{1}", pair.Key, pair.Value.iCurrTime);
 		}
-		PlayerPrefs.SetString(RecordId.GUIDE_STATE, text);
+		PlayerPrefs.SetString(RecordId.GUIDE_STATE, strState);
 	}
 
 	public bool TriggerGuide(MyGuide.ETrigger trigger, string parm)
@@ -73,25 +73,25 @@ public class MyGuideManager
 		}
 		if (MyGuideManager.guideInfo != null)
 		{
-			foreach (MyGuide current in MyGuideManager.guideInfo.Values)
+			foreach (MyGuide guide in MyGuideManager.guideInfo.Values)
 			{
-				if (current.Trigger != null)
+				if (guide.Trigger != null)
 				{
-					if (current.Trigger.Type == trigger)
+					if (guide.Trigger.Type == trigger)
 					{
 						if (trigger == MyGuide.ETrigger.EEnterScene)
 						{
 							// Enter-scene guides with parameter "-1" fire in any scene.
-							if (current.Trigger.Fir_parm != "-1" && current.Trigger.Fir_parm != parm)
+							if (guide.Trigger.Fir_parm != "-1" && guide.Trigger.Fir_parm != parm)
 							{
 								continue;
 							}
 						}
-						else if (current.Trigger.Fir_parm != parm)
+						else if (guide.Trigger.Fir_parm != parm)
 						{
 							continue;
 						}
-						if (this.DoGuide(current))
+						if (this.DoGuide(guide))
 						{
 							return true;
 						}
@@ -108,31 +108,31 @@ public class MyGuideManager
 		{
 			return;
 		}
-		Dictionary<int, int> dictionary = new Dictionary<int, int>();
+		Dictionary<int, int> savedTimes = new Dictionary<int, int>();
 		if (Control.isHadRecord)
 		{
-			string @string = PlayerPrefs.GetString(RecordId.GUIDE_STATE);
-			if (@string != null && @string != string.Empty)
+			string strState = PlayerPrefs.GetString(RecordId.GUIDE_STATE);
+			if (strState != null && strState != string.Empty)
 			{
-				string[] array = @string.Split(new char[]
+				string[] guideStates = strState.Split(new char[]
 				{
 					'|'
 				});
-				if (array != null)
+				if (guideStates != null)
 				{
-					for (int i = 0; i < array.Length; i++)
+					for (int i = 0; i < guideStates.Length; i++)
 					{
-						string[] array2 = array[i].Split(new char[]
+						string[] guideState = guideStates[i].Split(new char[]
 						{
 							','
 						});
-						if (array2 != null)
+						if (guideState != null)
 						{
-							if (array2.Length >= 2)
+							if (guideState.Length >= 2)
 							{
-								int num = int.Parse(array2[0]);
-								int value = int.Parse(array2[1]);
-								dictionary.Add(num, value);
+								int iGuideId = int.Parse(guideState[0]);
+								int iCurrTime = int.Parse(guideState[1]);
+								savedTimes.Add(iGuideId, iCurrTime);
 							}
 						}
 					}
@@ -145,9 +145,9 @@ public class MyGuideManager
 			try
 			{
 				MyGuideManager.guideInfo = new Dictionary<int, MyGuide>();
-				int @short = (int)fileIO.GetShort();
-				Debuger.LogWarning("ti_yindao count =  " + @short);
-				for (int j = 0; j < @short; j++)
+				int iCount = fileIO.GetShort();
+				Debuger.LogWarning("ti_yindao count =  " + iCount);
+				for (int j = 0; j < iCount; j++)
 				{
 					MyGuide myGuide = new MyGuide();
 					myGuide.iGuideId = fileIO.GetInt();
@@ -155,11 +155,11 @@ public class MyGuideManager
 					myGuide.ComputeTrigger(fileIO.GetString());
 					myGuide.ComputeConditions(fileIO.GetString());
 					// A max of -1 means the guide can repeat without limit.
-					myGuide.iMaxTime = (int)fileIO.GetShort();
+					myGuide.iMaxTime = fileIO.GetShort();
 					myGuide.iCurrTime = 0;
-					if (dictionary.ContainsKey(myGuide.iGuideId))
+					if (savedTimes.ContainsKey(myGuide.iGuideId))
 					{
-						myGuide.iCurrTime = dictionary[myGuide.iGuideId];
+						myGuide.iCurrTime = savedTimes[myGuide.iGuideId];
 					}
 					// A later record with the same guide id replaces the earlier one.
 					if (MyGuideManager.guideInfo.ContainsKey(myGuide.iGuideId))
@@ -199,9 +199,9 @@ public class MyGuideManager
 		this.currAllSteps = new List<BaseGuideStep>();
 		if (this.currGuide.AllSteps != null)
 		{
-			foreach (BaseGuideStep current in this.currGuide.AllSteps)
+			foreach (BaseGuideStep step in this.currGuide.AllSteps)
 			{
-				this.currAllSteps.Add(current);
+				this.currAllSteps.Add(step);
 			}
 		}
 		// The steps are copied into a separate list so clearing it on exit leaves the guide's own
