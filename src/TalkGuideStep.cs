@@ -42,7 +42,7 @@ public class TalkGuideStep : BaseGuideStep
         InitRects();
         // The flag's top-left corner sits at the centre of the click area, as the click step places
         // its hand. The exit rect keeps the same offset from the flag that rects[87] has from rects[2].
-        clickFlagRect = guiRes.rects[2];
+        clickFlagRect = guiRes.rects[(int)ERect.rect2];
         clickFlagRect.x = clickRect.x + clickRect.width * 0.5f;
         clickFlagRect.y = clickRect.y + clickRect.height * 0.5f;
         fFlagScaleStartTime = Time.time;
@@ -51,9 +51,9 @@ public class TalkGuideStep : BaseGuideStep
         fFlagScale = 1.5f;
         // The step finishes on its own after 15 seconds if it is not clicked.
         fCurStepDuration = 15;
-        exitRect = guiRes.rects[87];
-        exitRect.x = clickFlagRect.x + guiRes.rects[87].x - guiRes.rects[2].x;
-        exitRect.y = clickFlagRect.y + guiRes.rects[87].y - guiRes.rects[2].y;
+        exitRect = guiRes.rects[(int)ERect.rect87];
+        exitRect.x = clickFlagRect.x + guiRes.rects[(int)ERect.rect87].x - guiRes.rects[(int)ERect.rect2].x;
+        exitRect.y = clickFlagRect.y + guiRes.rects[(int)ERect.rect87].y - guiRes.rects[(int)ERect.rect2].y;
         return GuideEvent.ENone;
     }
 
@@ -73,12 +73,12 @@ public class TalkGuideStep : BaseGuideStep
 
         GUIUtility.ScaleAroundPivot(new Vector2(fClickBgScale, fClickBgScale), clickBgPivot);
 
-        GUI.DrawTexture(clickRect, guiRes.images[3]);
+        GUI.DrawTexture(clickRect, guiRes.images[(int)ETempImage.common_round_hightlight]);
 
         // This second scale multiplies the background scale, so the flag's effective size is
         // fClickBgScale*fFlagScale.
         GUIUtility.ScaleAroundPivot(new Vector2(fFlagScale, fFlagScale), clickFlagPivot);
-        GUI.DrawTexture(clickFlagRect, guiRes.images[2]);
+        GUI.DrawTexture(clickFlagRect, guiRes.images[(int)ETempImage.guide_hand_icon]);
 
         GUI.matrix = matrix;
 
