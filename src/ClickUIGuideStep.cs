@@ -70,7 +70,7 @@ public class ClickUIGuideStep : BaseGuideStep
         tagBgRect.height = tagBgRect.height + 4;
 
         // Seconds before the close button appears; Action counts this down to exactly 0.
-        fCurStepDuration = 15f;
+        fCurStepDuration = MyGuideManager.UI_GUIDE_DURATION;
 
 
         exitRect = guiRes.rects[(int)ERect.rect87];

@@ -65,7 +65,7 @@ public class MoveUIGuideStep : BaseGuideStep
         //需要点击的UI区域
         canReciveInputRect = new Rect(startRect.x, startRect.y, endRect.x + endRect.width - startRect.x, endRect.height + endRect.y - startRect.y);
 
-        fCurStepDuration = 15f;
+        fCurStepDuration = MyGuideManager.UI_GUIDE_DURATION;
        
 
         // fSpeed is the number of seconds for one pass: distance 200 with fSpeed 2 gives 100 px/s.

@@ -50,7 +50,7 @@ public class TalkGuideStep : BaseGuideStep
         clickFlagPivot = new Vector2(clickFlagRect.x + clickFlagRect.width * 0.5f, clickFlagRect.y + clickFlagRect.height * 0.5f);
         fFlagScale = 1.5f;
         // The step finishes on its own after 15 seconds if it is not clicked.
-        fCurStepDuration = 15;
+        fCurStepDuration = MyGuideManager.UI_GUIDE_DURATION;
         exitRect = guiRes.rects[(int)ERect.rect87];
         exitRect.x = clickFlagRect.x + guiRes.rects[(int)ERect.rect87].x - guiRes.rects[(int)ERect.rect2].x;
         exitRect.y = clickFlagRect.y + guiRes.rects[(int)ERect.rect87].y - guiRes.rects[(int)ERect.rect2].y;
