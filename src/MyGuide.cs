@@ -154,7 +154,7 @@ public class MyGuide
             }
             // Step types outside the handled cases leave baseStep null, and that null is still
             // added to AllSteps.
-            MyGuideType type =(MyGuideType)((byte)(int.Parse(step[0])));
+            MyGuideType type =(MyGuideType)int.Parse(step[0]);
             BaseGuideStep baseStep = null;
             switch (type)
             {
