@@ -210,9 +210,9 @@ public class MyGuideManager
 		return true;
 	}
 
-	public bool DoGuide(int task)
+	public bool DoGuide(int guideId)
 	{
-		return MyGuideManager.guideInfo.ContainsKey(task) && this.DoGuide(MyGuideManager.guideInfo[task]);
+		return MyGuideManager.guideInfo.ContainsKey(guideId) && this.DoGuide(MyGuideManager.guideInfo[guideId]);
 	}
 
 	private void InitToStroyMode()
