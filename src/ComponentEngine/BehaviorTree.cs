@@ -70,7 +70,7 @@ namespace ComponentEngine
             {
                 // The shared child list is reordered in place, so the new order carries over to
                 // later runs and to other users of the same tree.
-                InterruptNode(nodes);
+                ShuffleNodes(nodes);
                 foreach (BTNode myNode in nodes)
                 {
                     bResult = ProcessChild(obj, myNode, ref toDoNodes);
@@ -117,7 +117,7 @@ namespace ComponentEngine
             }
             else if (node.type == EBehaviorNodeType.SequenceRandom)
             {
-                InterruptNode(nodes);
+                ShuffleNodes(nodes);
                 foreach (BTNode myNode in nodes)
                 {
                     bResult = ProcessChild(obj, myNode, ref toDoNodes);
@@ -236,7 +236,7 @@ namespace ComponentEngine
         /// Makes five swaps of randomly chosen neighbouring pairs, each swap made or skipped at
         /// random. Lists with fewer than two entries are left as they are.
         /// </summary>
-        private void InterruptNode(List<BTNode> nodes)
+        private void ShuffleNodes(List<BTNode> nodes)
         {
             if (nodes.Count < 2)
             {
