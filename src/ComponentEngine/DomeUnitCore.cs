@@ -22,7 +22,7 @@ namespace ComponentEngine
         /// </summary>
         public Int64 iTeamId = 0;
         /// <summary>
-        /// 任务类型
+        /// 小类：怪物为 EMonsterType，其它单位为 0
         /// </summary>
         public int iSmallType = 0;
         /// <summary>
@@ -594,7 +594,7 @@ namespace ComponentEngine
         {
             // Only the first action of a skill, or an action whose trigger mode is non-zero, opens
             // a cache entry; later chained actions reuse the first one's entry.
-            if (action_helper.action_index == 0 || action_helper.action.triger_mode != 0)
+            if (action_helper.action_index == 0 || action_helper.action.triger_mode != TrigerMode.None)
             {
                 AttackCache cache = new AttackCache();
                 cache.iAttackNumber = action_helper.iAttackNumber;
