@@ -365,9 +365,9 @@ public static class RewardManager
         bool login = iCurrLoginDay >= 1 && iCurrLoginDay <= MAX_LOGIN_DAY && !hadGetCurrLoginAward && loginReward.Count >= iCurrLoginDay;
         bool day = allDayMission.Exists(m => m.State == 0);
         bool achieve = allAchieveMission.Exists(m => m.State == 0);
-        AwardGUI.AwardState[0] = login;
-        AwardGUI.AwardState[1] = day;
-        AwardGUI.AwardState[2] = achieve;
+        AwardGUI.AwardState[(int)AwardGUI.ActEnum.ELogin] = login;
+        AwardGUI.AwardState[(int)AwardGUI.ActEnum.EDayMission] = day;
+        AwardGUI.AwardState[(int)AwardGUI.ActEnum.EAchievement] = achieve;
         MainGUI.ModifySystemState(GUIDef.GUI_AwardGUI, login || day || achieve);
     }
 
