@@ -39,15 +39,15 @@ public class FashionGUI:IGUI,IPropModify
     private UpNeed selectedUpNeed;
     private Dictionary<string,CharacterElement> currElements;
     private const int SLIDE_ATTR_COUNT = 4;
-    private bool isSunGUI;
+    private bool isSubGUI;
     //下一级装备属性
     private Dictionary<string, string> currFashionUpAttr;
     private GUIStyle levelUpStyle;
     private GUIStyle starUpStyle;
-    public FashionGUI(EFashionType Type,bool sun_gui = false)
+    public FashionGUI(EFashionType Type,bool sub_gui = false)
     {
         this.ShowType = Type;
-        this.isSunGUI = sun_gui;
+        this.isSubGUI = sub_gui;
     }
 
     public void Init()
@@ -144,7 +144,7 @@ public class FashionGUI:IGUI,IPropModify
 
         // Only the non-sub panel owns a model view. The character model arrives later through
         // SetModel, once the asset manager has spawned it.
-        if(isSunGUI == false)
+        if(isSubGUI == false)
         {
             Rect modelRect = guiRes.rects[91];
             modelRect.x += gdata.x;

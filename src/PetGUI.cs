@@ -17,7 +17,7 @@ public class PetGUI : IGUI, IPropModify
 
     private GUIResource guiRes;
     private GuiData gdata;
-    private bool isSunGUI;
+    private bool isSubGUI;
     private Slide petSlide;
     private Slide attrSlide;
     private ModelView modelView;
@@ -29,9 +29,9 @@ public class PetGUI : IGUI, IPropModify
     private UpNeed selectedUpNeed;
     private Goods clickGoods;
 
-    public PetGUI(bool sun_gui = false)
+    public PetGUI(bool sub_gui = false)
     {
-        isSunGUI = sun_gui;
+        isSubGUI = sub_gui;
     }
 
     public void Init()
@@ -210,7 +210,7 @@ public class PetGUI : IGUI, IPropModify
             DrawOperate();
         }
 
-        if (!isSunGUI && GUI.Button(guiRes.rects[87], string.Empty, CommonStyle.closeBtnStyle))
+        if (!isSubGUI && GUI.Button(guiRes.rects[87], string.Empty, CommonStyle.closeBtnStyle))
         {
             GUIEvent(EVENT_CLOSE);
         }
