@@ -232,7 +232,7 @@ public class StoreData
     public string		 strIcon;														// 商品图标
     public string		 strBigIcon;													// 商品大图
     public Texture2D     texPhoto;														// 商品展示图片
-    public Texture2D     bitTexPhoto;													// 商品大图(背景图片)
+    public Texture2D     bigTexPhoto;													// 商品大图(背景图片)
     public EStoreType    bigType;														// 商品大类
     public byte          bSmallType;													// 商品小类(子类) 2:商铺商品 3:VIP商铺 5:时装 6:武学
     public byte		     bQuality;														// 商品品质
@@ -749,7 +749,7 @@ public class TimeLimitGift
         style.active.background = activeIcon;
         if (storeData != null)
         {
-            storeData.bitTexPhoto = Resource.GetIcon(storeData.strBigIcon, 670, 456);
+            storeData.bigTexPhoto = Resource.GetIcon(storeData.strBigIcon, 670, 456);
         }
     }
 

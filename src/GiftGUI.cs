@@ -107,7 +107,7 @@ public class GiftGUI : IGUI, IPropModify
         {
             if (currStoreData != null)
             {
-                currStoreData.bitTexPhoto = Resource.GetIcon(currStoreData.strBigIcon, 670, 456);
+                currStoreData.bigTexPhoto = Resource.GetIcon(currStoreData.strBigIcon, 670, 456);
             }
         }
     }
@@ -243,7 +243,7 @@ public class GiftGUI : IGUI, IPropModify
         }
         if (currStoreData != null)
         {
-            GUI.DrawTexture(guiRes.rects[6], currStoreData.bitTexPhoto);
+            GUI.DrawTexture(guiRes.rects[6], currStoreData.bigTexPhoto);
             // The matrix is restored before the flag is scaled, so the button and flag scales
             // never compound.
             Matrix4x4 tempMatrix = GUI.matrix;
