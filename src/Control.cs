@@ -492,7 +492,7 @@ public class Control : MonoBehaviour
         //寻宝信息
         DigManager.LoadDigDataFromDat();
         CURR_BAR_VALUE += 20;
-        //初始化地图上面的宝箱
+        //礼包弹框信息
         MyGiftTipManager.LoadGiftTipDataFromDat(isSameDay);
 
         myGuideManager.LoadGuideDataFromDat();            //加载引导信息
