@@ -137,17 +137,17 @@ public class MonsterManager
 		int count = 0;
 		if (this.sceneMonster.Count > 0)
 		{
-			foreach (SceneMonster current in this.sceneMonster)
+			foreach (SceneMonster monster in this.sceneMonster)
 			{
-				if (current.iPartition == partition)
+				if (monster.iPartition == partition)
 				{
-					if (this.allMonster.ContainsKey(current.iTemplateId))
+					if (this.allMonster.ContainsKey(monster.iTemplateId))
 					{
-						this.LoadMonster(this.allMonster[current.iTemplateId], current, current.bornPos, false, -1);
+						this.LoadMonster(this.allMonster[monster.iTemplateId], monster, monster.bornPos, false, -1);
 					}
 					count++;
 				}
-				else if (current.iPartition == partition + 1)
+				else if (monster.iPartition == partition + 1)
 				{
 					fBornMonsterDuration = MonsterManager.BORN_MONSTER_DURATION;
 				}
@@ -343,13 +343,13 @@ public class MonsterManager
 	/// </summary>
 	public bool SummonMonster(int monsterId, Vector3 pos, int partiton)
 	{
-		foreach (SceneMonster current in this.sceneMonster)
+		foreach (SceneMonster monster in this.sceneMonster)
 		{
-			if (current.iTemplateId == monsterId)
+			if (monster.iTemplateId == monsterId)
 			{
 				if (this.allMonster.ContainsKey(monsterId))
 				{
-					return this.LoadMonster(this.allMonster[monsterId], current, pos, false, partiton);
+					return this.LoadMonster(this.allMonster[monsterId], monster, pos, false, partiton);
 				}
 				return false;
 			}
@@ -374,9 +374,9 @@ public class MonsterManager
 			if (rewardInfo != null)
 			{
 				List<Props> award = rewardInfo.GetAward();
-				foreach (Props current in award)
+				foreach (Props prop in award)
 				{
-					Control.assetManager.LoadAsset(new DropAssetEvent(current.strModel, current, pos), Resource.EFFECT_DIR);
+					Control.assetManager.LoadAsset(new DropAssetEvent(prop.strModel, prop, pos), Resource.EFFECT_DIR);
 				}
 			}
 			if (baseMonster.iEvent != null && baseMonster.iEvent.Length > 0)
