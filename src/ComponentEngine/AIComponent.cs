@@ -289,9 +289,9 @@ namespace ComponentEngine {
 
 		public bool CheckSelfEnergy(double min_ratio, double max_ratio)
 		{
-			int curr_hp = currUnitCore.CombatPart.iCurrEnergy;
-			int max_hp = currUnitCore.CombatPart.iMaxEnergy;
-			if(curr_hp < max_hp * max_ratio && curr_hp > max_hp * min_ratio)
+			int curr_energy = currUnitCore.CombatPart.iCurrEnergy;
+			int max_energy = currUnitCore.CombatPart.iMaxEnergy;
+			if(curr_energy < max_energy * max_ratio && curr_energy > max_energy * min_ratio)
 			{
 				return true;
 			}
@@ -304,9 +304,9 @@ namespace ComponentEngine {
 			{
 				return false;
 			}
-			int curr_hp = currTargetUnit.CombatPart.iCurrEnergy;
-			int max_hp = currTargetUnit.CombatPart.iMaxEnergy;
-			if(curr_hp < max_hp * max_ratio && curr_hp > max_hp * min_ratio)
+			int curr_energy = currTargetUnit.CombatPart.iCurrEnergy;
+			int max_energy = currTargetUnit.CombatPart.iMaxEnergy;
+			if(curr_energy < max_energy * max_ratio && curr_energy > max_energy * min_ratio)
 			{
 				return true;
 			}
