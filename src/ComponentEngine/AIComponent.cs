@@ -201,17 +201,17 @@ namespace ComponentEngine {
 			{
 				return ;
 			}
-			bool add = false;
+			bool found = false;
 			foreach(Hatreder r in hatreds)
 			{
 				if(r.castUnit == unit)
 				{
 					r.iHaterd += hatre;
-					add = true;
+					found = true;
 					break;
 				}
 			}
-			if(!add)
+			if(!found)
 				hatreds.Add(new Hatreder(unit, hatre));
 		}
 
