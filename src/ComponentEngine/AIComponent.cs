@@ -750,18 +750,18 @@ namespace ComponentEngine {
 		}
 
 		//移动攻击距离，追踪，逃跑，闪躲
-		protected void TravelMove(Vector3 dis
+		protected void TravelMove(Vector3 goal_pos
                 , float speed , float scale, byte action_flag)
 		{
 			// For the local player the move goes through waypoint input, so speed, scale and
 			// action flag are ignored.
 			if (localPlayer)
 			{
-                DomeSceneCore.Instance.ReceiveMoveInput(currUnitCore.Position.CurrPosition, dis, EMoveType.EWaypoint);
+                DomeSceneCore.Instance.ReceiveMoveInput(currUnitCore.Position.CurrPosition, goal_pos, EMoveType.EWaypoint);
                 return;
 			}
 			FrameTravelSync fts = new FrameTravelSync (currUnitCore.iRealId, (uint)DomeSceneCore.Instance.iCurrSelfFrameNumber);
-			fts.goalPos = dis;
+			fts.goalPos = goal_pos;
 			fts.fSpeed = speed;
 			fts.fAnimationSpeed = scale;
 			fts.actionFlag = action_flag;
