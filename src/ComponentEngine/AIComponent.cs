@@ -162,13 +162,13 @@ namespace ComponentEngine {
 			// Seeds hatred from units already in the scene, since no added events arrive for them;
 			// distance is filtered by the alert range inside UnitAdded.
 			var units = scene.GetAllUnits();
-			foreach (var kv in units) 
+			foreach (var unit in units) 
 			{
-				if (kv == currUnitCore)
+				if (unit == currUnitCore)
 					continue;
-				if(!(kv is DomeUnitCore))
+				if(!(unit is DomeUnitCore))
 					continue;
-				UnitAdded((DomeUnitCore)kv, DomeSceneCore.Instance);
+				UnitAdded((DomeUnitCore)unit, DomeSceneCore.Instance);
 			}
 			//创建目标范围
 
@@ -378,15 +378,15 @@ namespace ComponentEngine {
 		{
 			int enemy_count = 0;
 			var units = scene.GetAllUnits();
-			foreach (var kv in units) 
+			foreach (var unit in units) 
 			{
-				if (kv == currUnitCore)
+				if (unit == currUnitCore)
 					continue;
-				if(!(kv is DomeUnitCore))
+				if(!(unit is DomeUnitCore))
 					continue;
-				var dis = ((DomeUnitCore)kv).Position.CurrPosition - currUnitCore.Position.CurrPosition;
+				var dis = ((DomeUnitCore)unit).Position.CurrPosition - currUnitCore.Position.CurrPosition;
 				dis.y = 0;
-				if(((DomeUnitCore)kv).bCamp != bCamp && dis.sqrMagnitude <= radius * radius)
+				if(((DomeUnitCore)unit).bCamp != bCamp && dis.sqrMagnitude <= radius * radius)
 					enemy_count++;
 			}
 			if(enemy_count >= count)
