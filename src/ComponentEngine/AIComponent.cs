@@ -895,16 +895,16 @@ namespace ComponentEngine {
 		{
 			if(obj is Hatreder)
 			{
-				Hatreder temp = (Hatreder)obj;
-				if(this.iHaterd == temp.iHaterd)
+				Hatreder other = (Hatreder)obj;
+				if(this.iHaterd == other.iHaterd)
 				{
 					if(castUnit != null && castUnit.Position != null
-					   && temp.castUnit != null && temp.castUnit.Position != null)
+					   && other.castUnit != null && other.castUnit.Position != null)
 					{
-						return castUnit.SqrDisWithLocalPlayer.CompareTo(temp.castUnit.SqrDisWithLocalPlayer);
+						return castUnit.SqrDisWithLocalPlayer.CompareTo(other.castUnit.SqrDisWithLocalPlayer);
 					}
 				}
-				return temp.iHaterd.CompareTo(this.iHaterd);
+				return other.iHaterd.CompareTo(this.iHaterd);
 			}
 			return 0;
 		}
