@@ -677,11 +677,11 @@ namespace ComponentEngine
         public List<DomeUnitCore> GetUnits(System.Predicate<DomeUnitCore> match)
         {
             List<DomeUnitCore> list = new List<DomeUnitCore>();
-            foreach (DomeUnitCore kvp in hadUnits.Values)
+            foreach (DomeUnitCore unit in hadUnits.Values)
             {
-                if (match(kvp))
+                if (match(unit))
                 {
-                    list.Add(kvp);
+                    list.Add(unit);
                 }
             }
             return list;
