@@ -488,9 +488,9 @@ namespace ComponentEngine
             {
                 return;
             }
-            foreach (DomeComponent baseStruct in unitAddedEvent)
+            foreach (DomeComponent listener in unitAddedEvent)
             {
-                ((DomeSceneUnitAddedEvent)baseStruct).UnitAdded(unit, this);
+                ((DomeSceneUnitAddedEvent)listener).UnitAdded(unit, this);
             }
         }
 
@@ -553,9 +553,9 @@ namespace ComponentEngine
             unitRemovedEvent = DomeComponentMeta.GetListenComponent(typeof(DomeSceneUnitRemovedEvent), ((int)ComponentEnum.ESCENE_BOX));
             if (unitRemovedEvent != null && unitRemovedEvent.Count > 0)
             {
-                foreach (DomeComponent baseStruct in unitRemovedEvent)
+                foreach (DomeComponent listener in unitRemovedEvent)
                 {
-                    ((DomeUnitRemovedEvent)baseStruct).UnitRemoved(subUnit, this);
+                    ((DomeUnitRemovedEvent)listener).UnitRemoved(subUnit, this);
                 }
             }
 
