@@ -358,19 +358,19 @@ namespace ComponentEngine
                         }
                         if (scriptArrays[i].Contains("="))
                         {
-                            string[] march = scriptArrays[i].Split(new char[] { '=' });
+                            string[] keyValue = scriptArrays[i].Split(new char[] { '=' });
 
-                            if (march[1].Contains("'"))
+                            if (keyValue[1].Contains("'"))
                             {
                                 // Strips the first and last character, which are taken to be the
                                 // quotes.
-                                node.parmStr[strCount++] = march[1].Substring(1, march[1].Length - 2);
+                                node.parmStr[strCount++] = keyValue[1].Substring(1, keyValue[1].Length - 2);
                             }
                             else
                             {
-                                node.parmV[convertCount++] = Convert.ToDouble(march[1], CultureInfo.InvariantCulture);
+                                node.parmV[convertCount++] = Convert.ToDouble(keyValue[1], CultureInfo.InvariantCulture);
                             }
-                            march = null;
+                            keyValue = null;
                         }
                         else if (scriptArrays[i].Contains("'"))
                         {
