@@ -57,16 +57,16 @@ namespace ComponentEngine
                 {
                     try
                     {
-                        string[] arrays = line.Split(new char[] { '|' });
-                        if (interfaceTable.ContainsKey(arrays[0]))
+                        string[] fields = line.Split(new char[] { '|' });
+                        if (interfaceTable.ContainsKey(fields[0]))
                         {
                             continue;
                         }
-                        int paramCount = int.Parse(arrays[1]);
-                        interfaceTable.Add(arrays[0], int.Parse(arrays[2]));
-                        paramTable.Add(arrays[0], paramCount);
+                        int paramCount = int.Parse(fields[1]);
+                        interfaceTable.Add(fields[0], int.Parse(fields[2]));
+                        paramTable.Add(fields[0], paramCount);
 
-						arrays = null;
+						fields = null;
                     }
                     catch (Exception innerE)
                     {
