@@ -924,7 +924,7 @@ namespace ComponentEngine
         {
             float mul1 = 1.0f;
             float mul2 = 1.0f;
-            float first = 0;
+            float flat_sum = 0;
             foreach (var item in bonusAttr)
             {
                 if (item.Value.attrName != attr_name)
@@ -949,7 +949,7 @@ namespace ComponentEngine
                 }
                 else if (item.Value.bType == '+')
                 {
-                    first += item.Value.iValue;
+                    flat_sum += item.Value.iValue;
                 }
             }
 
@@ -967,7 +967,7 @@ namespace ComponentEngine
             // Applies the bonuses as ((base × positive multipliers) + flat sum) × negative
             // multipliers, then clamps to the configured range. Example: base 100, +20% and −10%
             // ('*' values 200 and −100), flat +30 gives ((100 × 1.2) + 30) × 0.9 = 135.
-            value = System.Math.Max(min, System.Math.Min(max, (int)(((value * mul1) + first) * mul2)));
+            value = System.Math.Max(min, System.Math.Min(max, (int)(((value * mul1) + flat_sum) * mul2)));
             if (attr_name == EnumAttrType.iMaxHp) 
             {
                 // 容错
