@@ -130,8 +130,8 @@ namespace ComponentEngine
 				return;
 
 			// Alpha pulses between 0.6 and 1.4.
-			var v = 0.6f + (Mathf.Sin(Time.time * 7) + 1) * 0.4f;
-			flashTextureMaterial.SetColor("_TintColor", new Color(1f, 1f, 1f, v));
+			var alpha = 0.6f + (Mathf.Sin(Time.time * 7) + 1) * 0.4f;
+			flashTextureMaterial.SetColor("_TintColor", new Color(1f, 1f, 1f, alpha));
 			UnityEngine.Graphics.DrawTexture(rect, texture, flashTextureMaterial);
 		}
 		
