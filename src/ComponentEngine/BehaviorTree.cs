@@ -92,8 +92,8 @@ namespace ComponentEngine
 
                 for (int i = 0; i < nodes.Count; i++)
                 {
-                    int v = UnityEngine.Random.Range(1, value + 1);
-                    if (v <= nodes[i].weight)
+                    int roll = UnityEngine.Random.Range(1, value + 1);
+                    if (roll <= nodes[i].weight)
                     {
                         return ProcessChild(obj, nodes[i], ref toDoNodes);
                     }
