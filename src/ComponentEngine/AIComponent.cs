@@ -162,13 +162,13 @@ namespace ComponentEngine {
 			// Seeds hatred from units already in the scene, since no added events arrive for them;
 			// distance is filtered by the alert range inside UnitAdded.
 			var units = scene.GetAllUnits();
-			foreach (var kv in units) 
+			foreach (var unit in units) 
 			{
-				if (kv == currUnitCore)
+				if (unit == currUnitCore)
 					continue;
-				if(!(kv is DomeUnitCore))
+				if(!(unit is DomeUnitCore))
 					continue;
-				UnitAdded((DomeUnitCore)kv, DomeSceneCore.Instance);
+				UnitAdded((DomeUnitCore)unit, DomeSceneCore.Instance);
 			}
 			//创建目标范围
 
@@ -201,17 +201,17 @@ namespace ComponentEngine {
 			{
 				return ;
 			}
-			bool add = false;
+			bool found = false;
 			foreach(Hatreder r in hatreds)
 			{
 				if(r.castUnit == unit)
 				{
 					r.iHaterd += hatre;
-					add = true;
+					found = true;
 					break;
 				}
 			}
-			if(!add)
+			if(!found)
 				hatreds.Add(new Hatreder(unit, hatre));
 		}
 
@@ -289,9 +289,9 @@ namespace ComponentEngine {
 
 		public bool CheckSelfEnergy(double min_ratio, double max_ratio)
 		{
-			int curr_hp = currUnitCore.CombatPart.iCurrEnergy;
-			int max_hp = currUnitCore.CombatPart.iMaxEnergy;
-			if(curr_hp < max_hp * max_ratio && curr_hp > max_hp * min_ratio)
+			int curr_energy = currUnitCore.CombatPart.iCurrEnergy;
+			int max_energy = currUnitCore.CombatPart.iMaxEnergy;
+			if(curr_energy < max_energy * max_ratio && curr_energy > max_energy * min_ratio)
 			{
 				return true;
 			}
@@ -304,9 +304,9 @@ namespace ComponentEngine {
 			{
 				return false;
 			}
-			int curr_hp = currTargetUnit.CombatPart.iCurrEnergy;
-			int max_hp = currTargetUnit.CombatPart.iMaxEnergy;
-			if(curr_hp < max_hp * max_ratio && curr_hp > max_hp * min_ratio)
+			int curr_energy = currTargetUnit.CombatPart.iCurrEnergy;
+			int max_energy = currTargetUnit.CombatPart.iMaxEnergy;
+			if(curr_energy < max_energy * max_ratio && curr_energy > max_energy * min_ratio)
 			{
 				return true;
 			}
@@ -378,15 +378,15 @@ namespace ComponentEngine {
 		{
 			int enemy_count = 0;
 			var units = scene.GetAllUnits();
-			foreach (var kv in units) 
+			foreach (var unit in units) 
 			{
-				if (kv == currUnitCore)
+				if (unit == currUnitCore)
 					continue;
-				if(!(kv is DomeUnitCore))
+				if(!(unit is DomeUnitCore))
 					continue;
-				var dis = ((DomeUnitCore)kv).Position.CurrPosition - currUnitCore.Position.CurrPosition;
+				var dis = ((DomeUnitCore)unit).Position.CurrPosition - currUnitCore.Position.CurrPosition;
 				dis.y = 0;
-				if(((DomeUnitCore)kv).bCamp != bCamp && dis.sqrMagnitude <= radius * radius)
+				if(((DomeUnitCore)unit).bCamp != bCamp && dis.sqrMagnitude <= radius * radius)
 					enemy_count++;
 			}
 			if(enemy_count >= count)
@@ -750,18 +750,18 @@ namespace ComponentEngine {
 		}
 
 		//移动攻击距离，追踪，逃跑，闪躲
-		protected void TravelMove(Vector3 dis
+		protected void TravelMove(Vector3 goal_pos
                 , float speed , float scale, byte action_flag)
 		{
 			// For the local player the move goes through waypoint input, so speed, scale and
 			// action flag are ignored.
 			if (localPlayer)
 			{
-                DomeSceneCore.Instance.ReceiveMoveInput(currUnitCore.Position.CurrPosition, dis, EMoveType.EWaypoint);
+                DomeSceneCore.Instance.ReceiveMoveInput(currUnitCore.Position.CurrPosition, goal_pos, EMoveType.EWaypoint);
                 return;
 			}
 			FrameTravelSync fts = new FrameTravelSync (currUnitCore.iRealId, (uint)DomeSceneCore.Instance.iCurrSelfFrameNumber);
-			fts.goalPos = dis;
+			fts.goalPos = goal_pos;
 			fts.fSpeed = speed;
 			fts.fAnimationSpeed = scale;
 			fts.actionFlag = action_flag;
@@ -895,16 +895,16 @@ namespace ComponentEngine {
 		{
 			if(obj is Hatreder)
 			{
-				Hatreder temp = (Hatreder)obj;
-				if(this.iHaterd == temp.iHaterd)
+				Hatreder other = (Hatreder)obj;
+				if(this.iHaterd == other.iHaterd)
 				{
 					if(castUnit != null && castUnit.Position != null
-					   && temp.castUnit != null && temp.castUnit.Position != null)
+					   && other.castUnit != null && other.castUnit.Position != null)
 					{
-						return castUnit.SqrDisWithLocalPlayer.CompareTo(temp.castUnit.SqrDisWithLocalPlayer);
+						return castUnit.SqrDisWithLocalPlayer.CompareTo(other.castUnit.SqrDisWithLocalPlayer);
 					}
 				}
-				return temp.iHaterd.CompareTo(this.iHaterd);
+				return other.iHaterd.CompareTo(this.iHaterd);
 			}
 			return 0;
 		}

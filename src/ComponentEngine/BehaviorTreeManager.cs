@@ -57,16 +57,16 @@ namespace ComponentEngine
                 {
                     try
                     {
-                        string[] arrays = line.Split(new char[] { '|' });
-                        if (interfaceTable.ContainsKey(arrays[0]))
+                        string[] fields = line.Split(new char[] { '|' });
+                        if (interfaceTable.ContainsKey(fields[0]))
                         {
                             continue;
                         }
-                        int paramCount = int.Parse(arrays[1]);
-                        interfaceTable.Add(arrays[0], int.Parse(arrays[2]));
-                        paramTable.Add(arrays[0], paramCount);
+                        int paramCount = int.Parse(fields[1]);
+                        interfaceTable.Add(fields[0], int.Parse(fields[2]));
+                        paramTable.Add(fields[0], paramCount);
 
-						arrays = null;
+						fields = null;
                     }
                     catch (Exception innerE)
                     {
@@ -358,19 +358,19 @@ namespace ComponentEngine
                         }
                         if (scriptArrays[i].Contains("="))
                         {
-                            string[] march = scriptArrays[i].Split(new char[] { '=' });
+                            string[] keyValue = scriptArrays[i].Split(new char[] { '=' });
 
-                            if (march[1].Contains("'"))
+                            if (keyValue[1].Contains("'"))
                             {
                                 // Strips the first and last character, which are taken to be the
                                 // quotes.
-                                node.parmStr[strCount++] = march[1].Substring(1, march[1].Length - 2);
+                                node.parmStr[strCount++] = keyValue[1].Substring(1, keyValue[1].Length - 2);
                             }
                             else
                             {
-                                node.parmV[convertCount++] = Convert.ToDouble(march[1], CultureInfo.InvariantCulture);
+                                node.parmV[convertCount++] = Convert.ToDouble(keyValue[1], CultureInfo.InvariantCulture);
                             }
-                            march = null;
+                            keyValue = null;
                         }
                         else if (scriptArrays[i].Contains("'"))
                         {

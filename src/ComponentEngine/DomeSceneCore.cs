@@ -488,9 +488,9 @@ namespace ComponentEngine
             {
                 return;
             }
-            foreach (DomeComponent baseStruct in unitAddedEvent)
+            foreach (DomeComponent listener in unitAddedEvent)
             {
-                ((DomeSceneUnitAddedEvent)baseStruct).UnitAdded(unit, this);
+                ((DomeSceneUnitAddedEvent)listener).UnitAdded(unit, this);
             }
         }
 
@@ -553,9 +553,9 @@ namespace ComponentEngine
             unitRemovedEvent = DomeComponentMeta.GetListenComponent(typeof(DomeSceneUnitRemovedEvent), ((int)ComponentEnum.ESCENE_BOX));
             if (unitRemovedEvent != null && unitRemovedEvent.Count > 0)
             {
-                foreach (DomeComponent baseStruct in unitRemovedEvent)
+                foreach (DomeComponent listener in unitRemovedEvent)
                 {
-                    ((DomeUnitRemovedEvent)baseStruct).UnitRemoved(subUnit, this);
+                    ((DomeUnitRemovedEvent)listener).UnitRemoved(subUnit, this);
                 }
             }
 
@@ -677,11 +677,11 @@ namespace ComponentEngine
         public List<DomeUnitCore> GetUnits(System.Predicate<DomeUnitCore> match)
         {
             List<DomeUnitCore> list = new List<DomeUnitCore>();
-            foreach (DomeUnitCore kvp in hadUnits.Values)
+            foreach (DomeUnitCore unit in hadUnits.Values)
             {
-                if (match(kvp))
+                if (match(unit))
                 {
-                    list.Add(kvp);
+                    list.Add(unit);
                 }
             }
             return list;
