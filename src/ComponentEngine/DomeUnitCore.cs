@@ -22,7 +22,7 @@ namespace ComponentEngine
         /// </summary>
         public Int64 iTeamId = 0;
         /// <summary>
-        /// 小类：怪物为 EMonsterType，其它单位为 0
+        /// 小类：怪物为 EMonsterType，宠物为出战位置（PetData.Pos）
         /// </summary>
         public int iSmallType = 0;
         /// <summary>
