@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// 跟随摄像机：摄像机在目标后上方（水平距离 dist、高度 height、绕目标的水平角度 angle），平滑跟随并看向目标。
-/// 特殊查看时（SetTargetFlag(true)）看向 SetDir 给出的点。
+/// 特殊查看时（SetTargetFlag(true)）看向 SetLookPoint 给出的点。
 /// </summary>
 public class CameraFollow : MonoBehaviour
 {
@@ -49,7 +49,7 @@ public class CameraFollow : MonoBehaviour
     /// <summary>
     /// 设置特殊查看点
     /// </summary>
-    public void SetDir(Vector3 point)
+    public void SetLookPoint(Vector3 point)
     {
         lookPoint = point;
     }

@@ -289,7 +289,7 @@ public class SceneManager : MonoBehaviour
     {
         mainCameraScript.SetTarget(transform);
         mainCameraScript.SetDist(dist);
-        mainCameraScript.SetDir(lookPoint);
+        mainCameraScript.SetLookPoint(lookPoint);
     }
 
     public void SetTargetFlag(bool ok)
