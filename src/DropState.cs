@@ -17,7 +17,7 @@ public class DropState : MonoBehaviour
     private bool isFlyToPlayer;
     private bool isFinishFlyToPlayer;
 
-    private Quaternion quaternion;
+    private Quaternion initRotation;
     private float per;
 
     private float fDuration = 5;//停留时间 在地上
@@ -36,7 +36,7 @@ public class DropState : MonoBehaviour
     void Awake()
     {
         trans = transform;
-        quaternion = trans.rotation;
+        initRotation = trans.rotation;
         gameObject.layer = Layers.LAYER_DROP;
         //禁止Collider
         Collider[] colliders = gameObject.GetComponentsInChildren<Collider>();
@@ -106,7 +106,7 @@ public class DropState : MonoBehaviour
             else
             {
                 isDrop = false;
-                trans.rotation = quaternion;
+                trans.rotation = initRotation;
                 isStart = true;
             }
             return;
