@@ -307,7 +307,7 @@ public class CompleteFubenGUI : IGUI
             case EVENT_CLICK_AWARD:
                 if (clickAward != null)
                 {
-                    Control.guiManager.OpenGUI(new PropsInfoGUI(clickAward.icon, clickAward.strDes, clickAward.strName, (short)clickAward.iQuality));
+                    Control.guiManager.OpenGUI(new PropsInfoGUI(clickAward.icon, clickAward.strDes, clickAward.strName, clickAward.iQuality));
                 }
                 break;
         }
