@@ -257,7 +257,7 @@ public class FashionGUI:IGUI,IPropModify
         if(selectFashion != null)
         {
             DrawStar(guiRes.rects[122],fStarWidth,selectFashion.iStar,MAX_STAR);
-            GUI.Label(guiRes.rects[22],selectFashion.strName, CommonText.str18leftStyles[(int)selectFashion.bQuality]);
+            GUI.Label(guiRes.rects[22],selectFashion.strName, CommonText.str18leftStyles[selectFashion.bQuality]);
             GUI.Label(guiRes.rects[23],string.Format("Lv.{0}",selectFashion.iLevel),CommonText.str18leftStyles[0]);
             GUI.Label(guiRes.rects[60],selectFashion.strDes, CommonText.str16middleStyles[9]);
             if(selectFashion.hadGet == true)
@@ -354,7 +354,7 @@ public class FashionGUI:IGUI,IPropModify
         for(int i = 0; i < currShowFashionList.Count ; ++i)
         {
 			Rect fashionRect = Slide.OffsetRect(guiRes.rects[21],fashionOffset);
-            GUI.DrawTexture(fashionRect,CommonTexture2.PropsColorBGSquare[(int)currShowFashionList[i].bQuality]);
+            GUI.DrawTexture(fashionRect,CommonTexture2.PropsColorBGSquare[currShowFashionList[i].bQuality]);
             if (currShowFashionList[i].hadGet == false)
             {
                 GUI.DrawTexture(fashionRect,currShowFashionList[i].icon);
@@ -408,7 +408,7 @@ public class FashionGUI:IGUI,IPropModify
             if(selectFashion.levelUpNeed == null || selectFashion.levelUpNeed.goods == null)
                 return;
             goods = selectFashion.levelUpNeed.goods;
-            GUI.DrawTexture(guiRes.rects[82], CommonTexture2.PropsColorBGSquare[(int)goods.bQuality]);
+            GUI.DrawTexture(guiRes.rects[82], CommonTexture2.PropsColorBGSquare[goods.bQuality]);
             GUI.DrawTexture(guiRes.rects[84], guiRes.images[84]);
             GUI.DrawTexture(guiRes.rects[82], goods.icon);
             GUI.Label(guiRes.rects[85], goods.strCount, CommonText.str18middleStyles[0]);
@@ -468,7 +468,7 @@ public class FashionGUI:IGUI,IPropModify
                 return;
 
             goods = selectFashion.starUpNeed.goods;
-            GUI.DrawTexture(guiRes.rects[82], CommonTexture2.PropsColorBGSquare[(int)goods.bQuality]);
+            GUI.DrawTexture(guiRes.rects[82], CommonTexture2.PropsColorBGSquare[goods.bQuality]);
             GUI.DrawTexture(guiRes.rects[84], guiRes.images[84]);
             GUI.DrawTexture(guiRes.rects[82], goods.icon);
             
@@ -541,7 +541,7 @@ public class FashionGUI:IGUI,IPropModify
             {
                 GUI.Label(guiRes.rects[39],"解锁消耗:",CommonText.str16leftStyles[0]);
                 goods = selectFashion.toGetNeed.goods;
-                GUI.DrawTexture(guiRes.rects[82], CommonTexture2.PropsColorBGSquare[(int)goods.bQuality]);
+                GUI.DrawTexture(guiRes.rects[82], CommonTexture2.PropsColorBGSquare[goods.bQuality]);
                 GUI.DrawTexture(guiRes.rects[82], goods.icon);
                 GUI.DrawTexture(guiRes.rects[84], guiRes.images[84]);
                 GUI.Label(guiRes.rects[85], goods.strCount, CommonText.str18middleStyles[0]);
