@@ -126,7 +126,7 @@ public class ClickBoxGUI
         }
 
         // Anchors the group to the bottom-left corner of the screen.
-        GUI.BeginGroup(new Rect(0f, (float)Screen.height - gdata.height, gdata.width, gdata.height));
+        GUI.BeginGroup(new Rect(0f, Screen.height - gdata.height, gdata.width, gdata.height));
 
         if (isBoxOpen)
         {
