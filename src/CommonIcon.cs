@@ -9,11 +9,11 @@ public class CommonIcon
     public static Texture2D FullScreenBGTexture;
     public static int fullScreenBGTextureCount = 0;
 
-    public static Texture2D[] ProfessorIcon;
-    public static int professorIconCount = 0;
+    public static Texture2D[] ProfessionIcon;
+    public static int professionIconCount = 0;
 
-    public static Texture2D[] ProfessorBigPic;
-    public static int professorBigPicCount = 0;
+    public static Texture2D[] ProfessionBigPic;
+    public static int professionBigPicCount = 0;
 
     /// <summary>
     /// Indexes match the currency numbers; slots 0, 8 and 9 hold the "_icon" texture.
@@ -52,30 +52,30 @@ public class CommonIcon
     /// 加载职业icons
     /// </summary>
     /// <param name="load"></param>
-    public static void LoadProfessorIcon(bool load)
+    public static void LoadProfessionIcon(bool load)
     {
         if (load)
         {
-            if (professorIconCount == 0)
+            if (professionIconCount == 0)
             {
                 // The array has 9 slots but only 0 to 6 are filled; slots 7 and 8 stay null.
-                ProfessorIcon = new Texture2D[9];
-                ProfessorIcon[0] = Resource.GetIcon("_icon", 1, 1,false,false);
-                ProfessorIcon[1] = Resource.GetIcon("Icon_yx_qishi", 1, 1, false, false);
-                ProfessorIcon[2] = Resource.GetIcon("Icon_yx_zhanshi", 1, 1, false, false);
-                ProfessorIcon[3] = Resource.GetIcon("Icon_yx_fashi", 1, 1, false, false);
-                ProfessorIcon[4] = Resource.GetIcon("Icon_yx_mushi", 1, 1, false, false);
-                ProfessorIcon[5] = Resource.GetIcon("Icon_yx_lieren", 1, 1, false, false);
-                ProfessorIcon[6] = Resource.GetIcon("Icon_yx_cike", 1, 1, false, false);
+                ProfessionIcon = new Texture2D[9];
+                ProfessionIcon[0] = Resource.GetIcon("_icon", 1, 1,false,false);
+                ProfessionIcon[1] = Resource.GetIcon("Icon_yx_qishi", 1, 1, false, false);
+                ProfessionIcon[2] = Resource.GetIcon("Icon_yx_zhanshi", 1, 1, false, false);
+                ProfessionIcon[3] = Resource.GetIcon("Icon_yx_fashi", 1, 1, false, false);
+                ProfessionIcon[4] = Resource.GetIcon("Icon_yx_mushi", 1, 1, false, false);
+                ProfessionIcon[5] = Resource.GetIcon("Icon_yx_lieren", 1, 1, false, false);
+                ProfessionIcon[6] = Resource.GetIcon("Icon_yx_cike", 1, 1, false, false);
             }
-            professorIconCount++;
+            professionIconCount++;
         }
         else
         {
-            professorIconCount--;
-            if (professorIconCount < 1)
+            professionIconCount--;
+            if (professionIconCount < 1)
             {
-                professorIconCount = 0;
+                professionIconCount = 0;
                 // "_icon" is freed here while the other groups may still hold it in their arrays.
                 Resource.FreeIcon("_icon");
                 Resource.FreeIcon("Icon_yx_qishi");
@@ -84,7 +84,7 @@ public class CommonIcon
                 Resource.FreeIcon("Icon_yx_mushi");
                 Resource.FreeIcon("Icon_yx_lieren");
                 Resource.FreeIcon("Icon_yx_cike");
-                ProfessorIcon = null;
+                ProfessionIcon = null;
             }
         }
     }
@@ -93,29 +93,29 @@ public class CommonIcon
     /// 加载职业弓图
     /// </summary>
     /// <param name="load"></param>
-    public static void LoadProfessorBigPic(bool load)
+    public static void LoadProfessionBigPic(bool load)
     {
         if (load)
         {
-            if (professorBigPicCount == 0)
+            if (professionBigPicCount == 0)
             {
-                ProfessorBigPic = new Texture2D[9];
-                ProfessorBigPic[0] = Resource.GetIcon("_icon", 1, 1, false, false);
-                ProfessorBigPic[1] = Resource.GetIcon("yx_qishi_big", 1, 1, false, false);
-                ProfessorBigPic[2] = Resource.GetIcon("yx_zhanshi_big", 1, 1, false, false);
-                ProfessorBigPic[3] = Resource.GetIcon("yx_fashi_big", 1, 1, false, false);
-                ProfessorBigPic[4] = Resource.GetIcon("yx_mushi_big", 1, 1, false, false);
-                ProfessorBigPic[5] = Resource.GetIcon("yx_lieren_big", 1, 1, false, false);
-                ProfessorBigPic[6] = Resource.GetIcon("yx_cike_big", 1, 1, false, false);
+                ProfessionBigPic = new Texture2D[9];
+                ProfessionBigPic[0] = Resource.GetIcon("_icon", 1, 1, false, false);
+                ProfessionBigPic[1] = Resource.GetIcon("yx_qishi_big", 1, 1, false, false);
+                ProfessionBigPic[2] = Resource.GetIcon("yx_zhanshi_big", 1, 1, false, false);
+                ProfessionBigPic[3] = Resource.GetIcon("yx_fashi_big", 1, 1, false, false);
+                ProfessionBigPic[4] = Resource.GetIcon("yx_mushi_big", 1, 1, false, false);
+                ProfessionBigPic[5] = Resource.GetIcon("yx_lieren_big", 1, 1, false, false);
+                ProfessionBigPic[6] = Resource.GetIcon("yx_cike_big", 1, 1, false, false);
             }
-            professorBigPicCount++;
+            professionBigPicCount++;
         }
         else
         {
-            professorBigPicCount--;
-            if (professorBigPicCount < 1)
+            professionBigPicCount--;
+            if (professionBigPicCount < 1)
             {
-                professorBigPicCount = 0;
+                professionBigPicCount = 0;
                 Resource.FreeIcon("_icon");
                 Resource.FreeIcon("yx_qishi_big");
                 Resource.FreeIcon("yx_zhanshi_big");
@@ -123,7 +123,7 @@ public class CommonIcon
                 Resource.FreeIcon("yx_mushi_big");
                 Resource.FreeIcon("yx_lieren_big");
                 Resource.FreeIcon("yx_cike_big");
-                ProfessorBigPic = null;
+                ProfessionBigPic = null;
             }
         }
     }
@@ -191,8 +191,8 @@ public class CommonIcon
     /// </summary>
     public static void Load(bool isLoad)
     {
-        LoadProfessorIcon(isLoad);
-        LoadProfessorBigPic(isLoad);
+        LoadProfessionIcon(isLoad);
+        LoadProfessionBigPic(isLoad);
         LoadEconomicIcon(isLoad);
 
         LoadFullScreenBGTexture(isLoad);
