@@ -16,7 +16,7 @@ public class GetPropsTipsGUI
     private Props curShowProps;
     private float fCurShowX = 0;
     private float fCenterX = 0;
-    private float fStoreStartTime = 0;
+    private float fShowStartTime = 0;
     /// <summary>
     /// 进场、离场速度, 
     /// </summary>
@@ -160,7 +160,7 @@ public class GetPropsTipsGUI
         }
         // The hold is timed from here, so the item leaves once enter plus stop time (1.4 s) has
         // passed since it began entering.
-        fStoreStartTime = Time.time;
+        fShowStartTime = Time.time;
     }
     /// <summary>
     /// 在游戏循环中执行
@@ -175,7 +175,7 @@ public class GetPropsTipsGUI
                 // hold starts.
                 fCurShowX -= Time.deltaTime * fEnterSpeed;
             }
-            else if (Time.time - fStoreStartTime > fEnterTime + fStopTime)//进入 停留
+            else if (Time.time - fShowStartTime > fEnterTime + fStopTime)//进入 停留
             {
                 fCurShowX -= Time.deltaTime * fLeaveSpeed;
                 if (fCurShowX <= 0)//离场结束
