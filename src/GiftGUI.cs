@@ -173,19 +173,19 @@ public class GiftGUI : IGUI, IPropModify
         {
             // The flag pulses with a 0.5 s period: 1.1 to 1 in the first half, then 1 to 1.1. The
             // 0.25 divisor is half of fFlagScaleDuration and must change with it.
-            float tempTimeSpace = Time.time - fFlagScaleStartTime;
-            if (tempTimeSpace <= fFlagScaleDuration)
+            float flagElapsed = Time.time - fFlagScaleStartTime;
+            if (flagElapsed <= fFlagScaleDuration)
             {
-                if (tempTimeSpace < fFlagScaleDuration * 0.5f)
+                if (flagElapsed < fFlagScaleDuration * 0.5f)
                 {
-                    fFlagScale = Mathf.Lerp(1.1f, 1f, tempTimeSpace / 0.25f);
+                    fFlagScale = Mathf.Lerp(1.1f, 1f, flagElapsed / 0.25f);
                 }
                 else
                 {
                     // At the flag's midpoint, a button pulse starts if none is running, so the
                     // button pulses once per flag cycle. -1 means idle.
                     if (fBgScaleStartTime == -1) fBgScaleStartTime = Time.time;
-                    fFlagScale = Mathf.Lerp(1, 1.1f, tempTimeSpace / 0.25f - 1);
+                    fFlagScale = Mathf.Lerp(1, 1.1f, flagElapsed / 0.25f - 1);
                 }
             }
             else
@@ -195,17 +195,17 @@ public class GiftGUI : IGUI, IPropModify
             }
             if (fBgScaleStartTime != -1)
             {
-                float tempSpace = Time.time - fBgScaleStartTime;
-                if (tempSpace <= fClickScaleDuration)
+                float bgElapsed = Time.time - fBgScaleStartTime;
+                if (bgElapsed <= fClickScaleDuration)
                 {
-                    if (tempSpace < fClickScaleDuration * 0.5f)
+                    if (bgElapsed < fClickScaleDuration * 0.5f)
                     {
                         // 0.125 is half of fClickScaleDuration and must change with it.
-                        fClickBgScale = Mathf.Lerp(1.1f, 1f, tempSpace / 0.125f);
+                        fClickBgScale = Mathf.Lerp(1.1f, 1f, bgElapsed / 0.125f);
                     }
                     else
                     {
-                        fClickBgScale = Mathf.Lerp(1, 1.1f, tempSpace / 0.125f - 1);
+                        fClickBgScale = Mathf.Lerp(1, 1.1f, bgElapsed / 0.125f - 1);
                     }
                 }
                 else
