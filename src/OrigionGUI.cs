@@ -33,15 +33,15 @@ public class OrigionGUI : IGUI, IPropModify
                     // is dropped.
                     if (origion[i].parms != null && origion[i].parms.Length > 0)
                     {
-                        int tid = int.Parse(origion[i].parms[0]);
-                        StoreData temp = StoreManager.GetStoreById(tid);
-                        if (temp == null)
+                        int storeId = int.Parse(origion[i].parms[0]);
+                        StoreData store = StoreManager.GetStoreById(storeId);
+                        if (store == null)
                         {
                             tempOri.Add(origion[i]);
                         }
                         else
                         {
-                            tempData.Add(temp);
+                            tempData.Add(store);
                         }
                     }
                 }
