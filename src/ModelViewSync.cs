@@ -75,11 +75,11 @@ public class ModelViewSync : BornSync
                 }
                 else
                 {
-                    ActivityMainGUI activityMainGUI2 =
+                    ActivityMainGUI activityHostGUI =
                         (ActivityMainGUI)Control.guiManager.FindGUI(EGUIWindow.ActivityMainGUI);
-                    if (activityMainGUI2 != null && activityMainGUI2.petGUI != null)
+                    if (activityHostGUI != null && activityHostGUI.petGUI != null)
                     {
-                        activityMainGUI2.petGUI.SetModel(iModelId, character);
+                        activityHostGUI.petGUI.SetModel(iModelId, character);
                         return;
                     }
                 }
