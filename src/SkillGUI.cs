@@ -22,10 +22,10 @@ public class SkillGUI : IGUI, IPropModify
     {
     }
 
-    public void SetModel(GameObject ob)
+    public void SetModel(GameObject model)
     {
-        player = ob;
-        modelView.SetModel(ob, 0.5f, 1.5f, 0);
+        player = model;
+        modelView.SetModel(model, 0.5f, 1.5f, 0);
     }
 
     public void Init()
