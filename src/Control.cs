@@ -645,7 +645,7 @@ public class Control : MonoBehaviour
 
     private void OnApplicationQuit()
     {
-        netManager.SendLog(NetManager.LogType.EExit, (int)(Time.realtimeSinceStartup - startTime), (byte)1, 1.0f, string.Empty);
+        netManager.SendLog(NetManager.LogType.EExit, (int)(Time.realtimeSinceStartup - startTime), 1, 1.0f, string.Empty);
         if (playerManager != null)
             playerManager.SaveAllPlayerData();
         CommonStyle.Load(false);
