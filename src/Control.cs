@@ -657,7 +657,7 @@ public class Control : MonoBehaviour
     public void DeviceCallback(string info)
     {
         //设置等待GUI的返回状态
-       WaitForReqGUI wait_gui = (WaitForReqGUI)guiManager.FindGUI(6);
+       WaitForReqGUI wait_gui = (WaitForReqGUI)guiManager.FindGUI(GUIDef.GUI_WaitForReqGUI);
        if (wait_gui != null)
        {
            wait_gui.CallBack(1);
