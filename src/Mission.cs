@@ -151,7 +151,7 @@ public class DayMission : Mission
         Value += value;
         if (State == 0)
         {
-            Statistics.OnMission(2, string.Format("每日任务:{0}",strName), string.Empty);
+            Statistics.OnMission((int)Statistics.EMissionStatus.Finish, string.Format("每日任务:{0}",strName), string.Empty);
         }
     }
 
@@ -381,7 +381,7 @@ public class AchievementMission : Mission
 
         if (State == 0)
         {
-            Statistics.OnMission(2, string.Format("成就任务:{0}", strName), string.Empty);
+            Statistics.OnMission((int)Statistics.EMissionStatus.Finish, string.Format("成就任务:{0}", strName), string.Empty);
             // Auto claim may move to the next tier, whose State is recomputed within the same
             // call.
             if (autoGetAward)
