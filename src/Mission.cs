@@ -244,13 +244,13 @@ public class AchievementMission : Mission
         List<RewardInfo> rewardInfoList = new List<RewardInfo>();
         foreach (string item in allCondition)
         {
-            string[] c = item.Split(',');
-            if (c == null || c.Length < 2)
+            string[] pair = item.Split(',');
+            if (pair == null || pair.Length < 2)
                 continue;
             try
             {
-                int need = int.Parse(c[0]);
-                rewardInfoList.Add(RewardManager.GetRewardInfo(int.Parse(c[1])));
+                int need = int.Parse(pair[0]);
+                rewardInfoList.Add(RewardManager.GetRewardInfo(int.Parse(pair[1])));
                 needList.Add(need);
             }
             catch (Exception)
