@@ -419,17 +419,17 @@ public class FashionManagr
         {
             if (nextAttr != null)
             {
-                foreach(AffectAttr a in nextAttr)
+                foreach(AffectAttr affectAttr in nextAttr)
                 {
-                    if (attr.ContainsKey(a.eAttrType))
+                    if (attr.ContainsKey(affectAttr.eAttrType))
                     {
-                        int value = attr[a.eAttrType];
-                        value += a.AffectValue;
-                        attr[a.eAttrType] = value;
+                        int value = attr[affectAttr.eAttrType];
+                        value += affectAttr.AffectValue;
+                        attr[affectAttr.eAttrType] = value;
                     }
                     else
                     {
-                        attr.Add(a.eAttrType, a.AffectValue);
+                        attr.Add(affectAttr.eAttrType, affectAttr.AffectValue);
                     }
                 }
                 return attr;
