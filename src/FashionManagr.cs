@@ -739,7 +739,7 @@ public class FashionManagr
 
                 for (int i = 0; i < iSize; ++i)
                 {
-                    EFashionType iType = (EFashionType)fileIO.GetByte();
+                    EFashionType eType = (EFashionType)fileIO.GetByte();
 
                     FashionAttr attr = new FashionAttr();
                     attr.bQuality = fileIO.GetByte();
@@ -753,15 +753,15 @@ public class FashionManagr
                     attr.InitAffectAttr(fileIO.GetString(), false);
                     attr.InitAffectAttr(fileIO.GetString(), true);
 
-                    if (!fashionLevelDatas.ContainsKey(iType))
+                    if (!fashionLevelDatas.ContainsKey(eType))
                     {
-                        fashionLevelDatas.Add(iType, new Dictionary<byte, List<FashionAttr>>());
+                        fashionLevelDatas.Add(eType, new Dictionary<byte, List<FashionAttr>>());
                     }
-                    if (!fashionLevelDatas[iType].ContainsKey(attr.bQuality))
+                    if (!fashionLevelDatas[eType].ContainsKey(attr.bQuality))
                     {
-                        fashionLevelDatas[iType].Add(attr.bQuality, new List<FashionAttr>());
+                        fashionLevelDatas[eType].Add(attr.bQuality, new List<FashionAttr>());
                     }
-                    fashionLevelDatas[iType][attr.bQuality].Add(attr);
+                    fashionLevelDatas[eType][attr.bQuality].Add(attr);
                 }
             }
             catch (Exception e)
@@ -790,7 +790,7 @@ public class FashionManagr
                 for (int i = 0; i < iSize; ++i)
                 {
                     FashionAttr attr = new FashionAttr();
-                    EFashionType iType = (EFashionType)fileIO.GetByte();
+                    EFashionType eType = (EFashionType)fileIO.GetByte();
 
                     attr.bQuality = fileIO.GetByte();
                     attr.iLevel = fileIO.GetByte();
@@ -804,15 +804,15 @@ public class FashionManagr
                     attr.InitAffectAttr(fileIO.GetString(), false);
                     attr.InitAffectAttr(fileIO.GetString(), true);
 
-                    if (!fashionStarsDatas.ContainsKey(iType))
+                    if (!fashionStarsDatas.ContainsKey(eType))
                     {
-                        fashionStarsDatas.Add(iType, new Dictionary<byte, List<FashionAttr>>());
+                        fashionStarsDatas.Add(eType, new Dictionary<byte, List<FashionAttr>>());
                     }
-                    if (!fashionStarsDatas[iType].ContainsKey(attr.bQuality))
+                    if (!fashionStarsDatas[eType].ContainsKey(attr.bQuality))
                     {
-                        fashionStarsDatas[iType].Add(attr.bQuality, new List<FashionAttr>());
+                        fashionStarsDatas[eType].Add(attr.bQuality, new List<FashionAttr>());
                     }
-                    fashionStarsDatas[iType][attr.bQuality].Add(attr);
+                    fashionStarsDatas[eType][attr.bQuality].Add(attr);
                 }
             }
             catch (Exception e)
