@@ -193,15 +193,15 @@ public class NetManager
 		string result = GetResponseData(JSONData, GAME_LOGIN, 9000);
 		
 		Debuger.Log(result);
-		NetReq saveReq = new NetReq(NetReq.GAME_LOGIN);
+		NetReq loginReq = new NetReq(NetReq.GAME_LOGIN);
 		
 		try
 		{
 			JsonData obj = JsonMapper.ToObject(result);
-			saveReq.iResult = (int)obj["result"];
-			saveReq.iTime_Ge = (int)obj["jian_ge"];
-			Debuger.Log("Login Result= " + saveReq.iResult);
-			Debuger.LogError("result:" + saveReq.iResult + "jian_ge" + saveReq.iTime_Ge);
+			loginReq.iResult = (int)obj["result"];
+			loginReq.iTime_Ge = (int)obj["jian_ge"];
+			Debuger.Log("Login Result= " + loginReq.iResult);
+			Debuger.LogError("result:" + loginReq.iResult + "jian_ge" + loginReq.iTime_Ge);
 			// This reply is never enqueued, so the thread clears isReq itself and no handler runs.
 			isReq = false;
 		}
@@ -338,7 +338,7 @@ public class NetManager
 		
 		string result = GetResponseData(JSONData, VERIFY_AWARD_URL);
 		
-		NetReq saveReq = new NetReq(NetReq.VERIFY_AWARD);
+		NetReq verifyReq = new NetReq(NetReq.VERIFY_AWARD);
 
 		try
 		{
@@ -346,20 +346,20 @@ public class NetManager
 			// as a network-settings message.
 			if(result == null)
 			{
-				saveReq.iResult = -3;
+				verifyReq.iResult = -3;
 			}
 			else
 			{
 				JsonData obj = JsonMapper.ToObject(result);
-				saveReq.iResult = (int)obj["result"];			
-				if (saveReq.iResult == 0)
+				verifyReq.iResult = (int)obj["result"];			
+				if (verifyReq.iResult == 0)
 				{
-					saveReq.iTime = (int)obj["lingqu_times"];
-					saveReq.iGet = (int)obj["has_get"];
+					verifyReq.iTime = (int)obj["lingqu_times"];
+					verifyReq.iGet = (int)obj["has_get"];
 				}
 			}
 
-			netReqs.Enqueue(saveReq);
+			netReqs.Enqueue(verifyReq);
 		}
 		catch(Exception e)
 		{
@@ -404,7 +404,7 @@ public class NetManager
 		string JSONData = "kwargs={\"playerid\":\"" + Config.DEVICE_ID + "\"}";
 		Control.guiManager.OpenGUI(new WaitForReqGUI(2, null));
 		string result = GetResponseData(JSONData, LOGIN_AWARD_URL);
-		NetReq saveReq = new NetReq(NetReq.GET_LOGIN_AWARD);
+		NetReq awardReq = new NetReq(NetReq.GET_LOGIN_AWARD);
 
 		try
 		{
@@ -412,19 +412,19 @@ public class NetManager
 			{
 			    // -4 here means no response. The server's own -3 means the reward was already
 			    // claimed, and it still carries lingqu_times.
-			    saveReq.iResult = -4;
+			    awardReq.iResult = -4;
 			}
 			else
 			{
 			    JsonData obj = JsonMapper.ToObject(result);
-			    saveReq.iResult = (int)obj["result"];
-			    if (saveReq.iResult == 0 || saveReq.iResult == -3)
+			    awardReq.iResult = (int)obj["result"];
+			    if (awardReq.iResult == 0 || awardReq.iResult == -3)
 			    {
-			        saveReq.iTime = (int)obj["lingqu_times"];
+			        awardReq.iTime = (int)obj["lingqu_times"];
 			    }
 			}
 
-			netReqs.Enqueue(saveReq);
+			netReqs.Enqueue(awardReq);
 		}
 		catch(Exception e)
 		{
@@ -484,22 +484,22 @@ public class NetManager
 		
 		string result = GetResponseData(JSONData, EXCHANGE_URL);
 
-		NetReq saveReq = new NetReq(NetReq.EXCHANGE);
+		NetReq exchangeReq = new NetReq(NetReq.EXCHANGE);
 		if(result == null)
 		{
-			saveReq.iResult = -2;
-			netReqs.Enqueue(saveReq);
+			exchangeReq.iResult = -2;
+			netReqs.Enqueue(exchangeReq);
 			return;
 		}
 		
 		try
 		{
 			JsonData obj = JsonMapper.ToObject(result);
-			saveReq.iResult = (int)obj["result"];
-			saveReq.props = new Dictionary<int, int>();
+			exchangeReq.iResult = (int)obj["result"];
+			exchangeReq.props = new Dictionary<int, int>();
 
-			Debuger.Log("Exange Result= " + saveReq.iResult);
-			if(saveReq.iResult == 0)
+			Debuger.Log("Exange Result= " + exchangeReq.iResult);
+			if(exchangeReq.iResult == 0)
 			{
 				ICollection<string> key = obj["jiang_lis"].Keys;
 				foreach(string k in key)
@@ -509,7 +509,7 @@ public class NetManager
 					// only that entry.
 					try
 					{
-						saveReq.props.Add(int.Parse(k), (int)obj["jiang_lis"][k]);
+						exchangeReq.props.Add(int.Parse(k), (int)obj["jiang_lis"][k]);
 					}
 					catch(Exception e)
 					{
@@ -518,7 +518,7 @@ public class NetManager
 				}
 			}
 
-			netReqs.Enqueue(saveReq);
+			netReqs.Enqueue(exchangeReq);
 		}
 		catch(Exception e)
 		{
