@@ -501,8 +501,8 @@ public class NetManager
 			Debuger.Log("Exange Result= " + exchangeReq.iResult);
 			if(exchangeReq.iResult == 0)
 			{
-				ICollection<string> key = obj["jiang_lis"].Keys;
-				foreach(string k in key)
+				ICollection<string> keys = obj["jiang_lis"].Keys;
+				foreach(string k in keys)
 				{
 					Debuger.LogError("key= " + k + "  value= " + obj["jiang_lis"][k]);
 					// Each prize entry is parsed separately, so a key that is not an integer drops
