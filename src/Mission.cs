@@ -151,7 +151,7 @@ public class DayMission : Mission
         Value += value;
         if (State == 0)
         {
-            Statistics.OnMission(2, string.Format("每日任务:{0}",strName), string.Empty);
+            Statistics.OnMission((int)Statistics.EMissionStatus.Finish, string.Format("每日任务:{0}",strName), string.Empty);
         }
     }
 
@@ -244,13 +244,13 @@ public class AchievementMission : Mission
         List<RewardInfo> rewardInfoList = new List<RewardInfo>();
         foreach (string item in allCondition)
         {
-            string[] c = item.Split(',');
-            if (c == null || c.Length < 2)
+            string[] pair = item.Split(',');
+            if (pair == null || pair.Length < 2)
                 continue;
             try
             {
-                int need = int.Parse(c[0]);
-                rewardInfoList.Add(RewardManager.GetRewardInfo(int.Parse(c[1])));
+                int need = int.Parse(pair[0]);
+                rewardInfoList.Add(RewardManager.GetRewardInfo(int.Parse(pair[1])));
                 needList.Add(need);
             }
             catch (Exception)
@@ -381,7 +381,7 @@ public class AchievementMission : Mission
 
         if (State == 0)
         {
-            Statistics.OnMission(2, string.Format("成就任务:{0}", strName), string.Empty);
+            Statistics.OnMission((int)Statistics.EMissionStatus.Finish, string.Format("成就任务:{0}", strName), string.Empty);
             // Auto claim may move to the next tier, whose State is recomputed within the same
             // call.
             if (autoGetAward)
