@@ -136,15 +136,15 @@ public class PetManager
             return;
         string states = string.Empty;
 
-        foreach (PetData val in AllPets)
+        foreach (PetData pet in AllPets)
         {
-            if (!val.isHad)
+            if (!pet.isHad)
                 continue;
             // Only owned pets are written, in "id,level,pos" form joined by '|'. This must stay in
             // step with what LoadPetRecord parses.
             if (states != string.Empty)
                 states += "|";
-            states += string.Format("{0},{1},{2}", val.iGuid, val.iLevel, val.Pos);
+            states += string.Format("{0},{1},{2}", pet.iGuid, pet.iLevel, pet.Pos);
 
         }
 
@@ -939,12 +939,12 @@ public class PetManager
         }
         int score = 0;
 
-        foreach (PetData val in AllPets)
+        foreach (PetData pet in AllPets)
         {
             // Only owned pets with a slot (Pos ≥ 0) count toward the total.
-            if (val.isHad &&  val.Pos >= 0)
+            if (pet.isHad &&  pet.Pos >= 0)
             {
-                score += val.iTotalScore;
+                score += pet.iTotalScore;
             }
         }
         return score;
@@ -1273,9 +1273,9 @@ public class PetManager
         {
             return;
         }
-        foreach (PetData val in AllPets)
+        foreach (PetData pet in AllPets)
         {
-            LoadIcon(val);
+            LoadIcon(pet);
         }
 
     }
@@ -1287,33 +1287,33 @@ public class PetManager
             return;
         }
         int count = 0;
-        foreach (PetData val in AllPets)
+        foreach (PetData pet in AllPets)
         {
-            if (val.isHad)
+            if (pet.isHad)
             {
-                if (val.toGetNeed != null)
+                if (pet.toGetNeed != null)
                 {
-                    val.toGetNeed.Check();
+                    pet.toGetNeed.Check();
                 }
-                if (val.levelUpNeed != null)
+                if (pet.levelUpNeed != null)
                 {
                     // For owned pets only the level-up check counts toward the badge. For unowned
                     // pets only the acquire check counts. The other check still runs so its own
                     // state is refreshed.
-                    val.canLevelUp = val.levelUpNeed.Check();
-                    count += val.canLevelUp ? 1 : 0;
+                    pet.canLevelUp = pet.levelUpNeed.Check();
+                    count += pet.canLevelUp ? 1 : 0;
                 }
             }
             else
             {
-                if (val.toGetNeed != null)
+                if (pet.toGetNeed != null)
                 {
-                    val.canGet = val.toGetNeed.Check();
-                    count += val.canGet ? 1 : 0;
+                    pet.canGet = pet.toGetNeed.Check();
+                    count += pet.canGet ? 1 : 0;
                 }
-                if (val.levelUpNeed != null)
+                if (pet.levelUpNeed != null)
                 {
-                    val.levelUpNeed.Check();
+                    pet.levelUpNeed.Check();
                 }
 
             }
@@ -1357,9 +1357,9 @@ public class PetManager
         {
             return;
         }
-        foreach (PetData val in AllPets)
+        foreach (PetData pet in AllPets)
         {
-            FreeIcon(val);
+            FreeIcon(pet);
         }
     }
 
@@ -1401,16 +1401,16 @@ public class PetManager
         {
             return;
         }
-        foreach (PetData val in AllPets)
+        foreach (PetData pet in AllPets)
         {
             ModelViewSync sync = new ModelViewSync();
             sync.iInGUI = GUIType.PET; 
-            sync.iModelId = val.iGuid;
-            sync.strName = val.strName;
-            sync.strModelName = val.strModel;
-            sync.skinColor = val.skinColor; 
-            sync.fSize = val.fScale;
-            sync.strSkinTex = val.strSkinTex;
+            sync.iModelId = pet.iGuid;
+            sync.strName = pet.strName;
+            sync.strModelName = pet.strModel;
+            sync.skinColor = pet.skinColor; 
+            sync.fSize = pet.fScale;
+            sync.strSkinTex = pet.strSkinTex;
 
             // One model request is queued per pet definition, owned or not.
             Control.assetManager.SetActorBornAsset(sync);
@@ -1425,11 +1425,11 @@ public class PetManager
         {
             return;
         }
-        foreach (PetData val in AllPets)
+        foreach (PetData pet in AllPets)
         {
-            if (val.model != null)
+            if (pet.model != null)
             {
-                GameObject.Destroy(val.model);
+                GameObject.Destroy(pet.model);
             }
         }
     }
