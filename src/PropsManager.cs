@@ -288,9 +288,9 @@ public class PropsManager
                         if (content == null || content.Length < 1)
                             return null;
 
-                        foreach (string val in content)
+                        foreach (string entry in content)
                         {
-                            string[] prms = val.Split(',');
+                            string[] prms = entry.Split(',');
 
                             if (prms == null || prms.Length < 1)
                                 continue;
@@ -438,9 +438,9 @@ public class PropsManager
                 if (content == null || content.Length < 1)
                     return;
 
-                foreach (string val in content)
+                foreach (string entry in content)
                 {
-                    string[] prms = val.Split(',');
+                    string[] prms = entry.Split(',');
 
                     if (prms == null || prms.Length < 1)
                         continue;
