@@ -449,42 +449,42 @@ public class PropsManager
                     {
                         int type = Int32.Parse(prms[0]);
                         int ty = 0;
-                        int num = 1;
-                        int hasGet = 1;
+                        int level = 1;
+                        int star = 1;
                         switch (type)
                         {
                             case 61:          //衣服
                                 ty = byte.Parse(prms[1]);
                                 if (prms.Length > 2)
-                                    num = byte.Parse(prms[2]);
+                                    level = byte.Parse(prms[2]);
                                 if (prms.Length > 3)
-                                    hasGet = byte.Parse(prms[3]);
-                                FashionManagr.SetTryUseFashion(EFashionType.ECloth, (byte)ty, num, hasGet);
+                                    star = byte.Parse(prms[3]);
+                                FashionManagr.SetTryUseFashion(EFashionType.ECloth, (byte)ty, level, star);
                                 use_fashion = true;
                                 break;
                             case 63:          //头饰
                                 ty = byte.Parse(prms[1]);
-                                // The head fashion case ignores a third value and keeps num at 1.
+                                // The head fashion case ignores a third value and keeps level at 1.
                                 if (prms.Length > 3)
-                                    hasGet = byte.Parse(prms[3]);
-                                FashionManagr.SetTryUseFashion(EFashionType.EHead, (byte)ty, num, hasGet);
+                                    star = byte.Parse(prms[3]);
+                                FashionManagr.SetTryUseFashion(EFashionType.EHead, (byte)ty, level, star);
                                 use_fashion = true;
                                 break;
                             case 62:          //武器
                                 if (prms.Length > 2)
-                                    num = byte.Parse(prms[2]);
+                                    level = byte.Parse(prms[2]);
                                 if (prms.Length > 3)
-                                    hasGet = byte.Parse(prms[3]);
+                                    star = byte.Parse(prms[3]);
                                 ty = byte.Parse(prms[1]);
-                                FashionManagr.SetTryUseFashion(EFashionType.EWeapon, (byte)ty, num, hasGet);
+                                FashionManagr.SetTryUseFashion(EFashionType.EWeapon, (byte)ty, level, star);
                                 use_fashion = true;
                                 break;
                             case 111:
                                 ty = Int32.Parse(prms[1]);
-                                num = 1;
+                                level = 1;
                                 if (prms.Length > 2)
-                                    num = byte.Parse(prms[2]);
-                                PetManager.HandleTryUsePet(ty, num);
+                                    level = byte.Parse(prms[2]);
+                                PetManager.HandleTryUsePet(ty, level);
                                 break;
                             case 50:
                                 ty = byte.Parse(prms[1]);
