@@ -218,7 +218,7 @@ public class MyGuideManager
 	private void InitToStroyMode()
 	{
 		Debuger.LogError(" -----------InitToStroyMode----------  " + this.currGuide.iGuideId);
-		Statistics.OnMission(1, string.Format("引导:{0}", this.currGuide.iGuideId), string.Empty);
+		Statistics.OnMission((int)Statistics.EMissionStatus.Begin, string.Format("引导:{0}", this.currGuide.iGuideId), string.Empty);
 		MyGuideManager.isDoingStroy = true;
 		this.iStroyIndex = 0;
 		// Pause is a counter: each entry adds one and ExitStroyMode removes one, so the two calls
@@ -229,7 +229,7 @@ public class MyGuideManager
 
 	private void ExitStroyMode()
 	{
-		Statistics.OnMission(2, string.Format("引导:{0}", this.currGuide.iGuideId), string.Empty);
+		Statistics.OnMission((int)Statistics.EMissionStatus.Finish, string.Format("引导:{0}", this.currGuide.iGuideId), string.Empty);
 		MyGuideManager.isDoingStroy = false;
 		this.currAllSteps.Clear();
 		this.currGuide.iCurrTime++;
